@@ -243,7 +243,7 @@ public static class BuddyUtil
     }  
   
     //Vector2 rotation for radian angle.  
-    public static Vector2 Vector2Rotation(Vector2 v, float radian)  
+    public static Vector2 Vector2Rotation(this Vector2 v, float radian)  
     {  
         Vector2 v_ret = new Vector2();  
   

@@ -67,7 +67,7 @@ public struct EventBinaryBoosterGaugeKey
     public static int GetRecordByte(int _frame, byte[] bytes, int index)
     {
         Array.Copy(
-            BitConverter.GetBytes((ushort)RECORD_TYPE.USED_BOOSTER),
+            BitConverter.GetBytes((ushort)RECORD_TYPE.BOOSTER_GAUGE),
             0,
             bytes,
             index,

@@ -211,7 +211,10 @@ public class JsonEventRecorder : Recorder
 
         RecordEvent(type, frame, obstacleId, pos);
 
-        // Starts position padding so the bounce after the hit is captured.
+        // Starts position padding so the bounce after the hit is captured, interpolated from the
+        // hit.
+        prevFrame = frame;
+        prevPos = pos;
         paddingRecordFrame = PADDING_FRAME;
     }
 
@@ -222,6 +225,8 @@ public class JsonEventRecorder : Recorder
         int frame = (int)controller.curFrame;
         Vector2 pos = controllerTrs.position;
         RecordEvent(eventType, frame, pos);
+        prevFrame = frame;
+        prevPos = pos;
         paddingRecordFrame = PADDING_FRAME;
     }
 
@@ -382,6 +387,7 @@ public class JsonEventRecorder : Recorder
         totalText = System.Text.Encoding.UTF8.GetString(bytes);
 
         recordData = new JsonEventRecorderData();
+        recordData.player = new PlayerData(0, string.Empty);
         recordData.lstKey = new List<JsonEventKey>();
 
         string[] arString = totalText.Split(',');

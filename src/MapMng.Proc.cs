@@ -679,6 +679,49 @@ public partial class MapMng
         }
     }
 
+    /// <summary>
+    /// Checks the character's collision points, placed at p, against the top and bottom curves.
+    /// Returns 0 when a point is above the top edge, 1 when one is below the bottom edge (the
+    /// deeper overlap wins when both are hit) and -1 otherwise. On a hit p is moved back by the
+    /// overlap, so the points touch the edge. range holds the lowest and highest x of the points.
+    /// Without collision points p itself is checked.
+    /// </summary>
+    public int IsCollidedWithMap(Character character, ref Vector3 p, out Vector2 range)
+    {
+        Vector2[] points = character.source.GetCollisionPoints();
+        if (points == null)
+        {
+            points = new Vector2[] { Vector2.zero };
+        }
+
+        float minX = float.MaxValue;
+        float maxX = float.MinValue;
+        float topOver = 0f;
+        float bottomOver = 0f;
+        for (int i = 0; i < points.Length; i++)
+        {
+            float x = p.x + points[i].x;
+            float y = p.y + points[i].y;
+            minX = Mathf.Min(minX, x);
+            maxX = Mathf.Max(maxX, x);
+            topOver = Mathf.Max(topOver, y - GetTopY(x));
+            bottomOver = Mathf.Max(bottomOver, GetBottomY(x) - y);
+        }
+        range = new Vector2(minX, maxX);
+
+        if (topOver <= 0f && bottomOver <= 0f)
+        {
+            return -1;
+        }
+        if (topOver >= bottomOver)
+        {
+            p.y -= topOver;
+            return 0;
+        }
+        p.y += bottomOver;
+        return 1;
+    }
+
     public void ForcedCollision(bool top, Character character, Vector2 r)
     {
         bool tmpBool = true;

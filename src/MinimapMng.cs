@@ -243,7 +243,7 @@ public class MinimapMng : SingletonMonoBehaviour<MinimapMng> {
 		mapCameraTrs = null;
 	}
 
-	public void AttackedPlayer(Character character, float time) {
+	public void AttackedPlayer(Character character, float time = 1f) {
 		int i = 0;
 		// character must be one of players. If it is not, i ends at playerNum and the indexing
 		// below throws.

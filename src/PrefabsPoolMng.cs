@@ -45,7 +45,7 @@ public class PrefabsPoolMng : MonoBehaviour {
         int ver = 0;
         // The cache version is stored per path relative to the server root, so local and server
         // paths of the same bundle share one key.
-        string surl = url.Replace(DefineBuddy.DefineNetwork.m_urlAssetServer, string.Empty);
+        string surl = string.IsNullOrEmpty(DefineBuddy.DefineNetwork.m_urlAssetServer) ? url : url.Replace(DefineBuddy.DefineNetwork.m_urlAssetServer, string.Empty);
         if (PlayerPrefs.HasKey(surl)) {
             ver = PlayerPrefs.GetInt(surl);
         }

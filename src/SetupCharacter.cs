@@ -142,7 +142,7 @@ public class SetupCharacter : MonoBehaviour
 			int _purchaseHeart = _card.data.heart;
 			if (DefineNetwork.m_hearts >= _purchaseHeart)
 			{
-				yield return base.StartCoroutine(DefineNetwork.RequestBuyItemMessage(Request.eBuyType.eBuyCharacter, _id, Request.ePayType.eHeart, _id, null, null));
+				yield return base.StartCoroutine(DefineNetwork.RequestBuyItemMessage(BuddyRunPacket.Request.eBuyType.eBuyCharacter, _id, BuddyRunPacket.Request.ePayType.eHeart, _id, null, null));
 				if (!DefineNetwork.m_bBuyFail)
 				{
 					_card.state.m_fsmEffectBuy.gameObject.SetActive(true);

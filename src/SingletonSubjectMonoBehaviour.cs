@@ -171,7 +171,7 @@ public class SingletonSubjectMonoBehaviour<T, T2> : MonoBehaviour where T : clas
         }
     }
 
-    protected void ResponseToObserver(object eventID, object result)
+    protected void ResponseToObserver(object eventID, object result = null)
     {
         // The counter handles nested dispatch; only the outermost call clears deferred removals.
         ++responsingToObserver;

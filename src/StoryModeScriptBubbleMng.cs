@@ -114,7 +114,7 @@ public class StoryModeScriptBubbleMng : SingletonMonoBehaviour<StoryModeScriptBu
     {
         // The dialogue is looked up by scriptId from the data table; storyDialogData is used with
         // no null check.
-        StoryDialogData storyDialogData = SingletonMonoBehaviour<DataTableManager>.Instance.GetStoryDialogInfo(scriptId);
+        DT_StoryDialog_Info storyDialogData = SingletonMonoBehaviour<DataTableManager>.Instance.GetStoryDialogInfo(scriptId);
         string script = storyDialogData.m_DialogText;
 
         switch ( posType ) {

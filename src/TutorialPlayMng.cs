@@ -91,7 +91,7 @@ public class TutorialPlayMng : PlayMng
 	{
 		CharacterData CD = character.data;
 		
-		GameObject objRoot = BuddyUtil.CreateGameObject("Root_Player1", transform);
+		GameObject objRoot = BuddyUtil.CreateGameObject("Root_Player1", transform, true);
 		character.rootObj.transform.parent = objRoot.transform;
 		character.rootObj.transform.position = new Vector3(0f, 0f, 0f);
 		character.rootObj.transform.localScale = Vector3.one;

@@ -287,6 +287,9 @@ public class comGetCharacter : MonoBehaviour
 				info.ItemKey[2] = data.parts[2];
 				DefineNetwork.m_dicCharacters.Add(info.CharKey, info);
 			}
+
+			// The loaded ids mark the owned toys and parts, as the inventory answer does online.
+			ConnectedInventory(null);
 		}
 		else
 		{
@@ -844,7 +847,11 @@ public class comGetCharacter : MonoBehaviour
 
 		if(!DefineNetwork.m_bServerMode)
 		{
+			// Offline the bought part joins the earned ids that SaveLocal stores, and the coins
+			// paid are saved with the player's data.
+			DefineNetwork.m_listEarnIDs.Add(state.partsID);
 			SaveLocal();
+			mngMyInfo.SaveLocal();
 		}
 
 		UnlockTouchEvent();
@@ -951,10 +958,11 @@ public class comGetCharacter : MonoBehaviour
 		}
 		else
 		{
-			// In local mode hearts are deducted after the purchase handler has already run and
-			// saved.
+			// In local mode hearts are deducted after the purchase handler has run, then saved
+			// with the player's data.
 			ConnectedBuyCharacter(null);
 			DefineNetwork.m_hearts -= chInfo.m_Heart;
+			mngMyInfo.SaveLocal();
 		}
 	}
 	void ConnectedBuyCharacter(CResponeCommon respone)

@@ -772,7 +772,7 @@ public class comGetCharacterList : MonoBehaviour
     /// </summary>
     void SetNOpenToyLevelUpInfo(int levelKey)
     {
-        DT_Character_Level_Info levelInfo = SingletonMonoBehaviour<DataTableManager>.Instance.GetCharacterLevelInfo(levelKey.ToString());
+        DT_CharacterLevel_Info levelInfo = SingletonMonoBehaviour<DataTableManager>.Instance.GetCharacterLevelInfo(levelKey.ToString());
         DT_Shop_Character_Info characterInfo = SingletonMonoBehaviour<DataTableManager>.Instance.GetCharacter(selCharacterID.ToString());
 
         string name = characterInfo.m_Name.ToUpper();

@@ -207,7 +207,7 @@ public class comGetMyInfo : MonoBehaviour {
 
 
 			DT_Reward_ThreeStar_Info rewardinfo = DataTableManager.Instance.GetRewardStarInfo(DefineNetwork.m_nStageRewardId.ToString());
-			if(DefineNetwork.m_Language == ToyRaceLanguage.Korean)
+			if(DefineNetwork.m_Language == ToyRaceLanguage.KOREA)
 				fsmStarRewardDialog.FsmVariables.GetFsmString("strRewardName").Value = rewardinfo.m_ItemNameKor;
 			else
 				fsmStarRewardDialog.FsmVariables.GetFsmString("strRewardName").Value = rewardinfo.m_ItemNameEng;

@@ -3300,6 +3300,18 @@ L_RETRY:
                 Application.LoadLevel("TutorialGame");
         }
 
+        /// <summary>
+        /// The kind of a mail (MailData.MsgType).
+        /// </summary>
+        public enum MAIL_TYPE
+        {
+            EMAIL_TOP_RANK,
+            EMAIL_TOP_RANK_DAY,
+            EMAIL_GAME_EVENT,
+            EMAIL_TOY_BUY,
+            EMAIL_LEVELUP,
+        }
+
 
     }
 }

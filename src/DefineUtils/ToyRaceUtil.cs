@@ -5,6 +5,9 @@ namespace DefineUtils
 {
     public static class ToyRaceUtil
     {
+        // Number of random item kinds.
+        public const int NUM_ITEM = 11;
+
         #region Reset Time
         public const int RESET_TIME_DAY = 0;
         public const int RESET_TIME_HOUR = 0;

@@ -1,0 +1,20 @@
+// The prefabs that the code loads by name (Resources.Load through PoolManager: Download(path, name)
+// loads "path/name", DownloadAll(path, ...) then Load(name) loads "path/name"), built with blank art.
+using UnityEngine;
+
+public static class Prefabs
+{
+    public static void Register()
+    {
+        // SetupLogin.Login downloads ("PlayMng", "PlayMng") and instantiates it once the tutorial was
+        // played; comGetMyInfo instantiates it after the tutorial.
+        EngineHost.RegisterPrefab("PlayMng/PlayMng", PlayMngPrefab);
+    }
+
+    static GameObject PlayMngPrefab()
+    {
+        GameObject go = new GameObject("PlayMng");
+        go.AddComponent<PlayMng>();
+        return go;
+    }
+}

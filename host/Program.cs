@@ -1,0 +1,59 @@
+// The start: does the Unity player's part. It sets up the engine stand-in (data folder with the
+// PlayerPrefs file, invariant culture), registers the scene and prefab builders, loads build scene 0
+// (the login scene) and then runs the player's commands (Commands.cs) from stdin or a file.
+//
+//   dotnet run --project host -- [--data DIR] [--script FILE]
+//     --data DIR     persistentDataPath and PlayerPrefs.json (default: ./save, or $GAME_DATA)
+//     --script FILE  read the commands from FILE instead of stdin
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = Environment.GetEnvironmentVariable("GAME_DATA") ?? "save";
+        string script = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--script" && i + 1 < args.Length) script = args[++i];
+            else
+            {
+                Console.Error.WriteLine("usage: Host [--data DIR] [--script FILE]");
+                return 2;
+            }
+        }
+
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
+        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+
+        Start(Path.GetFullPath(data));
+
+        TextReader input = script != null ? new StreamReader(script) : Console.In;
+        Commands.Run(input, Console.Out);
+        return 0;
+    }
+
+    /// <summary>
+    /// A fresh engine on the data folder, the printing hooks, the builders, then level 0.
+    /// </summary>
+    public static void Start(string dataFolder)
+    {
+        EngineHost.Reset(persistentDataPath: dataFolder);
+        EngineHost.SceneLoaded = name => Console.Out.WriteLine("[Scene] " + name + " (level " + Application.loadedLevel + ")");
+        PlayMakerFSM.EventSent = (fsm, name) => Console.Out.WriteLine("[Event] " + fsm.gameObject.name + " " + fsm.FsmName + ": " + name);
+
+        Scenes.Register();
+        Prefabs.Register();
+
+        EngineHost.LoadLevel(0);
+        // The scene's first frame: its Starts run before the first command.
+        EngineHost.Frame();
+    }
+}

@@ -1,0 +1,11 @@
+// The scenes the code loads, each with its builder.
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register()
+    {
+        EngineHost.RegisterScene(LoginScene.NAME, 0, LoginScene.Build);
+        EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
+    }
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// A recorded control of the heroine.
+/// </summary>
+public enum ControlType {
+	MoveUp,
+	MoveDown,
+	UseSkill,
+	Impact,
+	EnterEnvObstacle,
+	LeftEnvObstacle,
+	Goal,
+}

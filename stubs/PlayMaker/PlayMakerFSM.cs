@@ -1,0 +1,89 @@
+// Stand-in for PlayMaker's PlayMakerFSM component (global namespace, as in PlayMaker).
+// - FsmVariables holds the FSM's named variables (the scripts push data in and read some back).
+// - SendEvent(name) appends to EventsSent and reports to the static EventSent hook (the host prints
+//   it); no graph runs, since the FSM graphs are assets that are not here.
+// - RunAction(action) runs one action as a PlayMaker state would: Fsm/Owner set, Awake, OnEnter;
+//   then OnUpdate every Update (and OnFixedUpdate every FixedUpdate when Fsm.HandleFixedUpdate) while
+//   it is not finished; OnExit once it finishes. Several actions may run at once.
+using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+public class PlayMakerFSM : MonoBehaviour
+{
+    /// <summary>Called for every event sent to any FSM; the host sets it to print them.</summary>
+    public static System.Action<PlayMakerFSM, string> EventSent;
+
+    private string fsmName = "FSM";
+    private readonly FsmVariables fsmVariables = new FsmVariables();
+    private readonly List<string> eventsSent = new List<string>();
+    private readonly List<FsmStateAction> runningActions = new List<FsmStateAction>();
+    private Fsm fsm;
+
+    public string FsmName { get { return fsmName; } set { fsmName = value; } }
+
+    public FsmVariables FsmVariables { get { return fsmVariables; } }
+
+    /// <summary>The names of the events sent to this FSM, oldest first.</summary>
+    public List<string> EventsSent { get { return eventsSent; } }
+
+    public Fsm Fsm
+    {
+        get
+        {
+            if (fsm == null)
+                fsm = new Fsm(this);
+            return fsm;
+        }
+    }
+
+    public void SendEvent(string eventName)
+    {
+        eventsSent.Add(eventName);
+        if (EventSent != null)
+            EventSent(this, eventName);
+    }
+
+    public void RunAction(FsmStateAction action)
+    {
+        action.Fsm = Fsm;
+        action.Owner = gameObject;
+        action.Finished = false;
+        action.Awake();
+        action.OnEnter();
+        if (action.Finished)
+            action.OnExit();
+        else
+            runningActions.Add(action);
+    }
+
+    void Update()
+    {
+        foreach (FsmStateAction action in runningActions.ToArray())
+        {
+            if (!runningActions.Contains(action))
+                continue;
+            action.OnUpdate();
+            EndIfFinished(action);
+        }
+    }
+
+    void FixedUpdate()
+    {
+        if (!Fsm.HandleFixedUpdate)
+            return;
+        foreach (FsmStateAction action in runningActions.ToArray())
+        {
+            if (!runningActions.Contains(action))
+                continue;
+            action.OnFixedUpdate();
+            EndIfFinished(action);
+        }
+    }
+
+    private void EndIfFinished(FsmStateAction action)
+    {
+        if (action.Finished && runningActions.Remove(action))
+            action.OnExit();
+    }
+}

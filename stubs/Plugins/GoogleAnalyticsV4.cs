@@ -1,0 +1,12 @@
+// Stand-in for the Google Analytics V4 Unity plugin (GoogleAnalyticsV4 component): inert.
+using UnityEngine;
+
+public class GoogleAnalyticsV4 : MonoBehaviour
+{
+    public void StartSession() { }
+    public void LogScreen(string title) { }
+    public void DispatchHits() { }
+    public void SetUserIDOverride(string userID) { }
+    public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) { }
+    public void LogException(string exceptionDescription, bool isFatal) { }
+}

@@ -1,0 +1,54 @@
+using DefineBuddy;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class DataTableTests
+{
+    static DataTableManager CreateManager()
+    {
+        EngineHost.Reset();
+        return new GameObject("DataTableManager").AddComponent<DataTableManager>();
+    }
+
+    [Fact]
+    public void AwakeLoadsTablesAndImportsToysAndLeagues()
+    {
+        DataTableManager mng = CreateManager();
+
+        Assert.Same(mng, DataTableManager.Instance);
+        Assert.Equal(10000, mng.GetCharacter(0).m_ID);
+        Assert.Equal("Walter", mng.GetCharacter("10001").m_Name_ENG);
+        Assert.Equal("Theme002", mng.GetMapData("60003").m_ThemeFile);
+        Assert.Equal(3, mng.GetMapData("60003").m_MapFile);
+        Assert.Equal("http://127.0.0.1:19000/", mng.GetServerAddressInfo(0).m_ServerURL);
+
+        // The imports group each toy's parts under its part types, in shop sort order.
+        PartsTypeInfo head = DefineCharacter.m_listCharacter[0].listPartsTypes[0];
+        Assert.Equal("Head", head.name);
+        Assert.Equal(new[] { 50003, 50000 }, head.listParts.ConvertAll(p => p.id).ToArray());
+        Assert.Equal(1, DefineRank.m_dicLeagueLevel["210001"].level);
+    }
+
+    [Fact]
+    public void MissingIdOrIndexGivesNull()
+    {
+        DataTableManager mng = CreateManager();
+
+        // RequestRaceStartMessage keeps its map fields clear for an unknown map id.
+        Assert.Null(mng.GetMapData("69999"));
+        // ConvertToyRaceLevel reads a null row past the last level as the top level.
+        Assert.Null(mng.GetPlayerLevelInfo(mng.GetPlayerLevelCount()));
+        Assert.Null(mng.GetCharacter(-1));
+    }
+
+    [Fact]
+    public void ExpMapsToPlayerLevelThroughTheLevelTable()
+    {
+        CreateManager();
+
+        Assert.Equal(2, DefineRank.GetExpToLevel(150));
+        Assert.Equal(3, DefineRank.GetExpToLevel(599));
+        Assert.Equal(5, DefineRank.GetExpToLevel(5000));
+    }
+}
