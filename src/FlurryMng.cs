@@ -205,7 +205,6 @@ public class FlurryMng : SingletonMonoBehaviour<FlurryMng>
 
     private void EndSession()
     {
-        // FlurryAgent is null off Android: nothing to send.
         if (FlurryAgent == null) return;
         // Terminate the Flurry Session in onStop
         // http://developer.android.com/reference/com/flurry/android/FlurryAgent.html#onEndSession(android.content.Context)
@@ -239,21 +238,18 @@ public class FlurryMng : SingletonMonoBehaviour<FlurryMng>
 
     private void LogEvent(string eventName)
     {
-        // FlurryAgent is null off Android: nothing to send.
         if (FlurryAgent == null) return;
         EventRecordStatus status = JavaObjectToEventRecordStatus(FlurryAgent.CallStatic<AndroidJavaObject>("logEvent", eventName));
     }
 
     private void LogEventWithParameters(string eventName, Hashtable parameters)
     {
-        // FlurryAgent is null off Android: nothing to send.
         if (FlurryAgent == null) return;
         EventRecordStatus status = JavaObjectToEventRecordStatus(FlurryAgent.CallStatic<AndroidJavaObject>("logEvent", eventName, parameters, false));
     }
 
     private void LogError(string errorId, string msg)
     {
-        // FlurryAgent is null off Android: nothing to send.
         if (FlurryAgent == null) return;
         // The third argument is always an empty string.
         FlurryAgent.CallStatic("onError", errorId, msg, string.Empty);

@@ -6,19 +6,9 @@ using Xunit;
 [Collection("Engine")]
 public class PoolTests
 {
-	// A world reset does not destroy the last test's managers, and their singletons refuse a second
-	// instance, so the references are cleared first.
 	static void Managers()
 	{
 		EngineHost.Reset();
-		foreach (System.Type t in new System.Type[] { typeof(TestServerMng), typeof(PoolManager), typeof(CharacterSourceMng), typeof(DataTableManager) })
-		{
-			for (System.Type b = t; b != null; b = b.BaseType)
-			{
-				System.Reflection.FieldInfo f = b.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-				if (f != null) { f.SetValue(null, null); break; }
-			}
-		}
 		new GameObject("TestServerMng").AddComponent<TestServerMng>();
 		new GameObject("PoolManager").AddComponent<PoolManager>();
 	}

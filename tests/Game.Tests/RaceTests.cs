@@ -7,15 +7,8 @@ using Xunit;
 // the game's prefabs hold them: a heroine and two replay racers with different top speeds, a map with
 // MapMng and CameraMove loaded through the pool.
 [Collection("Engine")]
-public class RaceTests : System.IDisposable
+public class RaceTests
 {
-	// The race's objects are destroyed after each test, which clears the singletons they hold.
-	public void Dispose()
-	{
-		foreach (GameObject go in EngineHost.RootObjects())
-			Object.DestroyImmediate(go);
-	}
-
 	static CharacterData Stats(float maxSpeed)
 	{
 		return new CharacterData { maxSpeed = maxSpeed, acceleration = 200f, riseMaxSpeed = 10f, riseAcceleration = 20f, fallMaxSpeed = 10f, fallAcceleration = 20f, upSet = 1f, downSet = 1f };
@@ -63,20 +56,6 @@ public class RaceTests : System.IDisposable
 		});
 	}
 
-	// The game's singletons keep a reference to the last instance, which a world reset does not
-	// destroy, so a new race would be refused; each is cleared before the race is built.
-	static void ClearSingletons()
-	{
-		foreach (System.Type t in new[] { typeof(PlayMng), typeof(MapMng), typeof(SoundMng), typeof(TestServerMng), typeof(PoolManager), typeof(CharacterSourceMng) })
-		{
-			for (System.Type b = t; b != null; b = b.BaseType)
-			{
-				var f = b.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-				if (f != null) { f.SetValue(null, null); break; }
-			}
-		}
-	}
-
 	class Race
 	{
 		public PlayMng mng;
@@ -90,7 +69,6 @@ public class RaceTests : System.IDisposable
 	static Race StartRace(int retireTime, float heroineSpeed)
 	{
 		EngineHost.Reset();
-		ClearSingletons();
 		var race = new Race();
 
 		new GameObject("TestServerMng").AddComponent<TestServerMng>();
