@@ -1,6 +1,7 @@
 /// <summary>
-/// Character animations; each name is the clip name played through ToString. A later member has a
-/// higher priority under the default animation order. Size is the count and stays last.
+/// Character animations; each name is the clip name played through ToString. PlayMng.animationOrder
+/// gives each its priority; the PlayMng prefab keeps AniType order, so a later member plays over an
+/// earlier one. Size is the count and stays last.
 /// </summary>
 public enum AniType {
 	None,

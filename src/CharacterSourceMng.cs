@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -38,9 +39,16 @@ public class CharacterSourceMng : SingletonMonoBehaviour<CharacterSourceMng>
 
 	public bool initiated = false;
 
+	protected override IEnumerator Start()
+	{
+		yield return base.Start();
+		Initiate();
+	}
+
 	/// <summary>
 	/// Loads the character sources, then registers every character of the data table that has
 	/// parts data and a source. initiated turns true when that is done (at once with local loading).
+	/// Start calls it; scenes that need the sources again call it once more.
 	/// </summary>
 	public void Initiate()
 	{

@@ -146,7 +146,8 @@ public class EventBinaryRecorder : Recorder
 
         recordData.player = playerData;
 
-        // equipedParts maps slot index to parts, so slot i holds equipedParts[i].
+        // equipedParts maps slot index to parts, so slot i holds equipedParts[i]; the record keeps
+        // the id of slot i, which EquipParts looks slots up by.
         CharacterSource source = controller.character.source;
         int[] parts = source.equipedParts;
         int partsNum = parts != null ? parts.Length : 0;
@@ -154,7 +155,7 @@ public class EventBinaryRecorder : Recorder
         recordData.arParts = new int[partsNum];
         for (int i = 0; i < partsNum; i++)
         {
-            recordData.arSlot[i] = i;
+            recordData.arSlot[i] = CharacterSourceMng.Instance.partsDatas[source.characterId].arSlot[i].id;
             recordData.arParts[i] = parts[i];
         }
 

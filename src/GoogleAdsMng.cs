@@ -15,6 +15,14 @@ public class GoogleAdsMng : SingletonMonoBehaviour<GoogleAdsMng>
     /// </summary>
     public bool bOnlyHide = false;
 
+    protected override void Awake()
+    {
+        base.Awake();
+
+        // Kept across scenes, as the menu and the race's retry button use it.
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void AdShow()
     {
     }

@@ -183,6 +183,7 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 		curRetireTime = 0f;
 		nCurRetireTime = 0;
 		lstGoalInPlayer.Clear();
+		heroineMoveUpSoundIdx = -1;
 
 		getMissionObject = null;
 		missionText = game.missionInfo != null ? game.missionInfo.missionText : string.Empty;
@@ -230,6 +231,8 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 			return false;
 		if( game.arStar != null )
 			heroinePlayerObj.SetStar( game.arStar );
+		// Lanes follow the creation order here already, since subclasses may skip ArrangeLane.
+		heroinePlayerObj.laneIdx = lstPlayers.Count;
 		lstPlayers.Add( heroinePlayerObj );
 
 		int replayNum = game.recordEventBinaryData != null ? game.recordEventBinaryData.Length : 0;
@@ -257,6 +260,7 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 			Character player = CreateRecordedPlayer( eventBinaryRecordData, character, i + 1, ukey, snsId );
 			if( player == null )
 				return false;
+			player.laneIdx = lstPlayers.Count;
 			lstPlayers.Add( player );
 		}
 
@@ -339,6 +343,9 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 		startController.isHeroine = false;
 		startController.turnControl = RECORD_TYPE.RISE;
 		startController.firstPos = new Vector2( 0f, 0f );
+		// turnPos is where the next press or release after firstPos was recorded; without one it
+		// equals firstPos, which makes the start run tap straight towards firstPos.
+		int firstKey = -1;
 		if( recordData.lstKey != null )
 		{
 			for( int i = 0; i < recordData.lstKey.Count; ++i )
@@ -347,18 +354,28 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 				if( key.key is EventBinaryRiseExtKey )
 				{
 					startController.firstPos = ( (EventBinaryRiseExtKey)key.key ).pos;
-					startController.turnControl = key.recordType;
+					startController.turnControl = key.recordType == RECORD_TYPE.RISE_EXT ? RECORD_TYPE.RISE : RECORD_TYPE.FALL;
+					firstKey = i;
 					break;
 				}
 				if( key.key is EventBinaryPosKey )
 				{
 					startController.firstPos = ( (EventBinaryPosKey)key.key ).pos;
+					firstKey = i;
 					break;
 				}
 			}
 		}
-		// Equal turn and first positions make the start run tap straight towards firstPos.
 		startController.turnPos = startController.firstPos;
+		for( int i = firstKey + 1; firstKey >= 0 && i < recordData.lstKey.Count; ++i )
+		{
+			EventBinaryKey key = recordData.lstKey[i];
+			if( key.key is EventBinaryRiseExtKey )
+			{
+				startController.turnPos = ( (EventBinaryRiseExtKey)key.key ).pos;
+				break;
+			}
+		}
 		startController.Initiate( player, CD, startController.firstSpeed );
 		lstAIController.Add( startController );
 
@@ -380,12 +397,20 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 
 	/// <summary>
 	/// Each racer gets the lane of its slot and is put at the start of the start run, aiDistance
-	/// before x = 0. Calling it again puts them back.
+	/// before x = 0. Runs before the race starts, while players is still in creation order, so
+	/// the creation order, the player count and the distances are taken from players here: a
+	/// subclass whose own InitiateGame sets only players (TestPlayMng with replays only) gets them
+	/// too.
 	/// </summary>
 	public virtual void ArrangeLane()
 	{
-		if( nonSortPlayers == null )
+		if( players == null )
 			return;
+
+		nonSortPlayers = new Character[players.Length];
+		System.Array.Copy( players, nonSortPlayers, players.Length );
+		playerNum = players.Length;
+		arFlightDist = new float[playerNum];
 
 		for( int i = 0; i < nonSortPlayers.Length; ++i )
 		{
@@ -903,7 +928,6 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 	public void Pause( bool pause )
 	{
 		isPause = pause;
-		Time.timeScale = pause ? 0f : 1f;
 	}
 
 	void OnApplicationPause( bool pause )

@@ -1,8 +1,10 @@
 using UnityEngine;
+using DefineBuddy;
 
 /// <summary>
 /// One item of the slot item shop list (SetupSlotItem): icon, name, description, owned count and
-/// price, and the button that fits the item's state.
+/// price, and the button that fits the item's state. Equip and UnEquip change the equipped slots on
+/// the server and then refresh the slots and every item's button.
 /// </summary>
 public class StateSlotItem : MonoBehaviour
 {
@@ -30,8 +32,11 @@ public class StateSlotItem : MonoBehaviour
 
     public int itemID;
 
+    private SetupSlotItem m_setupSlotItem;
+
     public void Create(SetupSlotItem setupSlotItem, int id, Vector3 pos, string iconFileName, string name, string desc, int count, int price, SlotItemState state)
     {
+        m_setupSlotItem = setupSlotItem;
         itemID = id;
         transform.localPosition = pos;
 
@@ -53,5 +58,44 @@ public class StateSlotItem : MonoBehaviour
         {
             arButton[i].SetActive(i == (int)state);
         }
+    }
+
+    // The Equip button calls OnEquip, the UnEquip button OnUnEquip.
+    public void OnEquip()
+    {
+        StartCoroutine(DefineNetwork.RequestChangeSlotMessage(new int[0], new int[] { itemID }, ConnectedChangeSlot, CancelledChangeSlot));
+    }
+
+    public void OnUnEquip()
+    {
+        StartCoroutine(DefineNetwork.RequestChangeSlotMessage(new int[] { itemID }, new int[0], ConnectedChangeSlot, CancelledChangeSlot));
+    }
+
+    /// <summary>
+    /// The reply has rebuilt the equipped slot arrays: the shop's and the lobby's slots show them,
+    /// and every item's button follows.
+    /// </summary>
+    private void ConnectedChangeSlot(BuddyRunPacket.Response.CResponeCommon respone)
+    {
+        for (int i = 0; i < DefineNetwork.m_arrSlotIDs.Length; i++)
+        {
+            if (DefineNetwork.m_arrSlotIDs[i] != 0)
+            {
+                m_setupSlotItem.SetSlotItems(i, DefineNetwork.m_arrSlotIDs[i], DefineNetwork.m_arrSlotCounts[i].ToString());
+                m_setupSlotItem.m_setupRank.SetSlotItems(i, DefineNetwork.m_arrSlotIDs[i], DefineNetwork.m_arrSlotCounts[i].ToString());
+            }
+            else
+            {
+                m_setupSlotItem.SetEmptySlotItems(i);
+                m_setupSlotItem.m_setupRank.SetEmptySlotItems(i);
+            }
+        }
+
+        m_setupSlotItem.ResetButtonState();
+    }
+
+    private void CancelledChangeSlot()
+    {
+        DebugLog.w("Cancelled Change Slot");
     }
 }

@@ -14,7 +14,11 @@ public static class Prefabs
     static GameObject PlayMngPrefab()
     {
         GameObject go = new GameObject("PlayMng");
-        go.AddComponent<PlayMng>();
+        PlayMng mng = go.AddComponent<PlayMng>();
+        // The animation priorities in AniType order (a later member plays over an earlier one).
+        mng.animationOrder = new int[(int)AniType.Size];
+        for (int i = 0; i < mng.animationOrder.Length; i++)
+            mng.animationOrder[i] = i;
         return go;
     }
 }

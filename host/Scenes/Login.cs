@@ -4,9 +4,10 @@
 //
 // The managers are the game's persistent set: a manager still alive from an earlier load of this
 // scene is not made again (GameSceneMng.Logout destroys most of them before it reloads the scene,
-// and GameSceneMng survives it). GameSceneMng, FlurryMng, GoogleAnalyticsMng, SNSMng, PrefabsPoolMng
-// and BgmUIPlayer keep themselves across scenes; DataTableManager, TestServerMng, PoolManager and
-// CharacterSourceMng are kept here, as the scene does (the code that keeps them is not in src).
+// and GameSceneMng survives it). GameSceneMng, FlurryMng, GoogleAnalyticsMng, SNSMng, GoogleAdsMng,
+// PrefabsPoolMng and BgmUIPlayer keep themselves across scenes; DataTableManager, TestServerMng,
+// PoolManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
+// not in src).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,6 +41,10 @@ public static class LoginScene
             roots.Add(Manager("SNSMng", typeof(SNSMng)));
         if (RequestLocalizePriceInApp.Instance == null)
             roots.Add(Manager("RequestLocalizePriceInApp", typeof(RequestLocalizePriceInApp)));
+        if (GoogleAdsMng.Instance == null)
+            roots.Add(Manager("GoogleAdsMng", typeof(GoogleAdsMng)));
+        // Its Start ends the menu's wait for the cloud load (a static state, so it need not be kept).
+        roots.Add(Manager("GoogleplayGameServiceCloudMng", typeof(GoogleplayGameServiceCloudMng)));
 
         // A second PrefabsPoolMng or BgmUIPlayer destroys itself in Start.
         roots.Add(Manager("PrefabsPoolMng", typeof(PrefabsPoolMng)));
@@ -55,9 +60,6 @@ public static class LoginScene
             GameObject go = Kept(Make.Root("CharacterSourceMng"), typeof(CharacterSourceMng));
             go.GetComponent<CharacterSourceMng>().partsDatas = CharacterSources.PartsDatas();
             Make.Activate(go);
-            // Nothing in src calls Initiate on the login or menu path (the absent scene graph
-            // would); the menu reads the registered characters.
-            CharacterSourceMng.Instance.Initiate();
         }
     }
 

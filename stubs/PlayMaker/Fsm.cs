@@ -1,8 +1,8 @@
 // Stand-in for PlayMaker's runtime (HutongGames.PlayMaker): FsmEvent, Fsm (the state machine an
 // action runs in) and FsmStateAction (the base of the actions in src/HutongGames/PlayMaker/Actions).
 // There are no states or transitions here (the FSM graphs are assets): PlayMakerFSM.RunAction runs
-// one action at a time the way a state would, and Fsm.Event only records the event.
-using System.Collections.Generic;
+// one action at a time the way a state would; Fsm.Event records the event and ends the running actions,
+// as the transition it fires would leave the state.
 using UnityEngine;
 
 namespace HutongGames.PlayMaker
@@ -26,14 +26,12 @@ namespace HutongGames.PlayMaker
         /// <summary>Set by actions (in Awake) that work in OnFixedUpdate.</summary>
         public bool HandleFixedUpdate { get; set; }
 
-        /// <summary>Every event fired through Event, oldest first, and the last one.</summary>
-        public List<FsmEvent> EventsFired { get; private set; }
+        /// <summary>The last event fired through Event.</summary>
         public FsmEvent LastEvent { get; private set; }
 
         public Fsm(PlayMakerFSM fsmComponent)
         {
             FsmComponent = fsmComponent;
-            EventsFired = new List<FsmEvent>();
         }
 
         /// <summary>The owner when the option is UseOwner, else the GameObject variable's value.</summary>
@@ -47,17 +45,19 @@ namespace HutongGames.PlayMaker
         }
 
         /// <summary>
-        /// Records the event (a null event is ignored, as in PlayMaker) and passes it on to the
-        /// owning PlayMakerFSM's log of events sent. No transition is taken.
+        /// Records the event (a null event is ignored, as in PlayMaker), passes it on to the owning
+        /// PlayMakerFSM's log of events sent and ends the state's running actions.
         /// </summary>
         public void Event(FsmEvent fsmEvent)
         {
             if (fsmEvent == null)
                 return;
-            EventsFired.Add(fsmEvent);
             LastEvent = fsmEvent;
             if (FsmComponent != null)
+            {
                 FsmComponent.SendEvent(fsmEvent.Name);
+                FsmComponent.ExitState();
+            }
         }
     }
 

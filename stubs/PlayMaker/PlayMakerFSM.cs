@@ -4,7 +4,8 @@
 //   it); no graph runs, since the FSM graphs are assets that are not here.
 // - RunAction(action) runs one action as a PlayMaker state would: Fsm/Owner set, Awake, OnEnter;
 //   then OnUpdate every Update (and OnFixedUpdate every FixedUpdate when Fsm.HandleFixedUpdate) while
-//   it is not finished; OnExit once it finishes. Several actions may run at once.
+//   it is not finished; OnExit once it finishes or an event it fires leaves the state (Fsm.Event).
+//   Several actions may run at once.
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -49,12 +50,17 @@ public class PlayMakerFSM : MonoBehaviour
         action.Fsm = Fsm;
         action.Owner = gameObject;
         action.Finished = false;
+        runningActions.Add(action);
         action.Awake();
         action.OnEnter();
-        if (action.Finished)
-            action.OnExit();
-        else
-            runningActions.Add(action);
+        EndIfFinished(action);
+    }
+
+    /// <summary>Ends every running action, as leaving the state does.</summary>
+    public void ExitState()
+    {
+        foreach (FsmStateAction action in runningActions)
+            action.Finished = true;
     }
 
     void Update()
@@ -63,7 +69,8 @@ public class PlayMakerFSM : MonoBehaviour
         {
             if (!runningActions.Contains(action))
                 continue;
-            action.OnUpdate();
+            if (!action.Finished)
+                action.OnUpdate();
             EndIfFinished(action);
         }
     }
@@ -76,7 +83,8 @@ public class PlayMakerFSM : MonoBehaviour
         {
             if (!runningActions.Contains(action))
                 continue;
-            action.OnFixedUpdate();
+            if (!action.Finished)
+                action.OnFixedUpdate();
             EndIfFinished(action);
         }
     }

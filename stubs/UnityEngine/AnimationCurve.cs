@@ -59,8 +59,6 @@ namespace UnityEngine
 
         public int length { get { return m_Keys.Count; } }
 
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
         private void Sort()
         {
             // Stable sort by time.
@@ -85,8 +83,6 @@ namespace UnityEngine
             m_Keys.Insert(i, key);
             return i;
         }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
         public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 

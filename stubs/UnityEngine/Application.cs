@@ -74,8 +74,13 @@ namespace UnityEngine
 
     public sealed class Debug
     {
-        public static void Log(object message) { EngineHost.Write("Log", message); }
-        public static void LogWarning(object message) { EngineHost.Write("Warning", message); }
-        public static void LogError(object message) { EngineHost.Write("Error", message); }
+        public static void Log(object message) { Write("Log", message); }
+        public static void LogWarning(object message) { Write("Warning", message); }
+        public static void LogError(object message) { Write("Error", message); }
+
+        private static void Write(string level, object message)
+        {
+            Console.Out.WriteLine("[" + level + "] " + (message == null ? "Null" : message.ToString()));
+        }
     }
 }

@@ -150,10 +150,10 @@ namespace UnityEngine
             }
         }
 
-        // Sends a message to every behaviour of the object (also disabled ones), as physics does.
+        // Sends a message to every behaviour of an active object (also disabled ones), as physics does.
         internal static void SendToBehaviours(GameObject go, string methodName, object value)
         {
-            if (go == null || go.m_Destroyed) return;
+            if (go == null || !go.activeInHierarchy) return;
             foreach (Component c in go.m_Components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
@@ -512,46 +512,30 @@ namespace UnityEngine
             string name = s_PendingLevelName;
             int index = s_PendingLevelIndex;
             EngineHost.SceneEntry entry = EngineHost.FindScene(name, index);
+            if (entry == null)
+            {
+                Debug.LogError("Level '" + (name ?? index.ToString()) + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
             foreach (GameObject go in s_GameObjects.ToArray())
             {
                 if (go.m_Destroyed || go.m_Transform.m_Parent != null || go.m_Kept) continue;
                 DestroyGameObject(go);
             }
-            if (entry == null)
+            Application.s_LoadedLevelName = entry.name;
+            Application.s_LoadedLevel = entry.buildIndex;
+            try
             {
-                Debug.LogError("Level '" + (name ?? index.ToString()) + "' (-1) couldn't be loaded because it has not been added to the build settings.");
-                Application.s_LoadedLevelName = name ?? "";
-                Application.s_LoadedLevel = index;
+                entry.build();
             }
-            else
+            catch (Exception e)
             {
-                Application.s_LoadedLevelName = entry.name;
-                Application.s_LoadedLevel = entry.buildIndex;
-                try
-                {
-                    entry.build();
-                }
-                catch (Exception e)
-                {
-                    LogException(e);
-                }
+                LogException(e);
             }
             EngineHost.RaiseSceneLoaded(Application.s_LoadedLevelName);
-            foreach (GameObject go in s_GameObjects.ToArray())
-            {
-                if (!go.m_Kept || go.m_Destroyed) continue;
-                foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>())
-                {
-                    if (CanRun(mb)) Invoke(mb, "OnLevelWasLoaded", Application.s_LoadedLevel);
-                }
-            }
-        }
-
-        internal static void Broadcast(string message, object arg)
-        {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
-                if (!mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Invoke(mb, message, arg);
+                if (!mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Invoke(mb, "OnLevelWasLoaded", Application.s_LoadedLevel);
             }
         }
     }

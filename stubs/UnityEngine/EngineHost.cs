@@ -3,18 +3,18 @@
 //
 //   Reset(resourcesPath = null, persistentDataPath = null)
 //       A fresh world. Every live object is destroyed as by DestroyImmediate (OnDisable, then OnDestroy, so
-//       the game's singletons let go; their log lines go to the old LogHandler) and prefab assets are
-//       dropped. Cleared: clock, frame count, timeScale, targetFrameRate, pending Destroy/LoadLevel,
-//       coroutines, input, Random seed (0), registered scenes and prefabs, LogHandler and SceneLoaded,
-//       Screen (1280x720), systemLanguage (English), the Quit flag; loadedLevelName "" (loadedLevel -1).
-//       ResourcesPath = resourcesPath ?? the folder "Resources" beside this assembly. persistentDataPath =
+//       the game's singletons let go) and prefab assets are dropped. Cleared: clock, frame count, timeScale,
+//       targetFrameRate, pending Destroy/LoadLevel, coroutines, input, Random seed (0), registered scenes
+//       and prefabs, SceneLoaded, the Quit flag; loadedLevelName "" (loadedLevel -1). Resources.Load reads
+//       TextAssets from resourcesPath ?? the folder "Resources" beside this assembly. persistentDataPath =
 //       the given folder or a fresh temp folder (the previous fresh one is deleted unless passed again);
 //       dataPath = the same. PlayerPrefs are read back from
 //       persistentDataPath/PlayerPrefs.json (so a second Reset on the same folder is a "restart").
-//   ResourcesPath                  the folder Resources.Load reads TextAssets from (settable).
 //   RegisterScene(name, buildIndex, build)
 //                                  Application.LoadLevel(name or index) runs build() at the end of the
-//                                  frame, after destroying every root not kept by DontDestroyOnLoad.
+//                                  frame, after destroying every root not kept by DontDestroyOnLoad, then
+//                                  sends OnLevelWasLoaded(level) to every behaviour on an active object.
+//                                  An unregistered level only logs an error; nothing changes.
 //   RegisterPrefab(name, build)    Resources.Load(name) returns build()'s GameObject, built once as an
 //                                  asset (no lifecycle, not in the scene); Instantiate makes live copies.
 //   BuildPrefab(build)             builds a GameObject in asset mode without registering it.
@@ -26,14 +26,10 @@
 //                                  LateUpdate, pending Destroy, input edges cleared, then a pending LoadLevel.
 //   RunFrames(n), RunSeconds(seconds) (frames until that much unscaled time passed),
 //   RunUntil(cond, maxFrames) -> whether cond became true (checked before each frame).
-//   TouchBegin(x, y, fingerId = 0), TouchMove(x, y, fingerId = 0), TouchEnd(fingerId = 0)
+//   TouchBegin(x, y, fingerId = 0), TouchEnd(fingerId = 0)
 //   KeyDown(key), KeyUp(key)       input seen by the next frame(s), see Input.cs.
-//   SetScreen(w, h), SystemLanguage, DeviceUniqueIdentifier, DataPath (settable)
-//   Broadcast(message, arg = null) sends a message (e.g. "OnApplicationPause", true) to every behaviour on an
-//                                  active object.
 //   QuitRequested                  true once the game called Application.Quit().
-//   LogHandler                     Action<string level, string message>; level is "Log", "Warning" or
-//                                  "Error". Default (null): Console.Out with "[Log] " / "[Warning] " / "[Error] ".
+//   Debug.Log/LogWarning/LogError write to Console.Out with "[Log] " / "[Warning] " / "[Error] ".
 //                                  Exceptions thrown by game messages and coroutines are logged as errors
 //                                  (like Unity) and do not stop the frame.
 //   SceneLoaded                    Action<string name>, called after a level's builder ran.
@@ -58,8 +54,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
         private static string s_TempDir;
 
-        public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public static Action<string, string> LogHandler;
+        internal static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static Action<string> SceneLoaded;
 
         public static void Reset(string resourcesPath = null, string persistentDataPath = null)
@@ -72,7 +67,6 @@ namespace UnityEngine
             s_Scenes.Clear();
             s_PrefabBuilders.Clear();
             s_Prefabs.Clear();
-            LogHandler = null;
             SceneLoaded = null;
             ResourcesPath = resourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources");
             if (persistentDataPath == null)
@@ -90,11 +84,8 @@ namespace UnityEngine
             Application.s_DataPath = persistentDataPath;
             Application.s_LoadedLevelName = "";
             Application.s_LoadedLevel = -1;
-            Application.s_SystemLanguage = UnityEngine.SystemLanguage.English;
             Application.s_QuitRequested = false;
             Application.targetFrameRate = 0;
-            Screen.s_Width = 1280;
-            Screen.s_Height = 720;
             PlayerPrefs.Load();
         }
 
@@ -159,38 +150,11 @@ namespace UnityEngine
         }
 
         public static void TouchBegin(float x, float y, int fingerId = 0) { Input.SetTouch(fingerId, new Vector2(x, y), TouchPhase.Began); }
-        public static void TouchMove(float x, float y, int fingerId = 0) { Input.SetTouch(fingerId, new Vector2(x, y), TouchPhase.Moved); }
         public static void TouchEnd(int fingerId = 0) { Input.EndTouch(fingerId); }
         public static void KeyDown(KeyCode key) { Input.KeyDown(key); }
         public static void KeyUp(KeyCode key) { Input.KeyUp(key); }
 
-        public static void SetScreen(int width, int height)
-        {
-            Screen.s_Width = width;
-            Screen.s_Height = height;
-        }
-
-        public static SystemLanguage SystemLanguage
-        {
-            get { return Application.s_SystemLanguage; }
-            set { Application.s_SystemLanguage = value; }
-        }
-
-        public static string DeviceUniqueIdentifier
-        {
-            get { return SystemInfo.s_DeviceUniqueIdentifier; }
-            set { SystemInfo.s_DeviceUniqueIdentifier = value; }
-        }
-
-        public static string DataPath
-        {
-            get { return Application.s_DataPath; }
-            set { Application.s_DataPath = value; }
-        }
-
         public static bool QuitRequested { get { return Application.s_QuitRequested; } }
-
-        public static void Broadcast(string message, object arg = null) { Engine.Broadcast(message, arg); }
 
         public static GameObject[] RootObjects()
         {
@@ -205,14 +169,6 @@ namespace UnityEngine
         public static GameObject[] AllObjects() { return Engine.s_GameObjects.ToArray(); }
 
         // ---------------------------------------------------------------- used by the stand-in
-
-        internal static void Write(string level, object message)
-        {
-            string text = message == null ? "Null" : message.ToString();
-            Action<string, string> h = LogHandler;
-            if (h != null) h(level, text);
-            else Console.Out.WriteLine("[" + level + "] " + text);
-        }
 
         internal static SceneEntry FindScene(string name, int index)
         {

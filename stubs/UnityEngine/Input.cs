@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): Input. Nothing is read from a device;
-// the host sets touches and keys through EngineHost (TouchBegin/TouchMove/TouchEnd, KeyDown/KeyUp).
-// A began touch reads Began for one frame, then Stationary (or Moved after TouchMove) until it ends;
+// the host sets touches and keys through EngineHost (TouchBegin/TouchEnd, KeyDown/KeyUp).
+// A began touch reads Began for one frame, then Stationary until it ends;
 // an ended touch reads Ended for one frame. GetKeyDown/GetKeyUp are true for the one frame after the call.
 using System.Collections.Generic;
 
@@ -47,7 +47,6 @@ namespace UnityEngine
         internal Vector2 m_Position;
         internal TouchPhase m_Phase;
 
-        public int fingerId { get { return m_FingerId; } }
         public Vector2 position { get { return m_Position; } }
         public TouchPhase phase { get { return m_Phase; } }
     }
@@ -55,7 +54,6 @@ namespace UnityEngine
     public sealed class Input
     {
         private static readonly List<Touch> s_Touches = new List<Touch>();
-        private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
 
@@ -63,7 +61,6 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
-        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 
@@ -98,17 +95,15 @@ namespace UnityEngine
 
         internal static void KeyDown(KeyCode key)
         {
-            s_Held.Add(key);
             s_Down.Add(key);
         }
 
         internal static void KeyUp(KeyCode key)
         {
-            s_Held.Remove(key);
             s_Up.Add(key);
         }
 
-        // After each frame: began/moved touches become stationary, ended ones go; key edges clear.
+        // After each frame: began touches become stationary, ended ones go; key edges clear.
         internal static void EndFrame()
         {
             for (int i = s_Touches.Count - 1; i >= 0; i--)
@@ -129,7 +124,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Touches.Clear();
-            s_Held.Clear();
             s_Down.Clear();
             s_Up.Clear();
         }

@@ -57,20 +57,21 @@ namespace UnityEngine
             set { m_HideFlags = value; }
         }
 
-        public int GetInstanceID() { return m_InstanceID; }
-
         internal static bool IsAlive(Object o)
         {
             return !ReferenceEquals(o, null) && !o.m_Destroyed;
         }
 
+        // Unity's rule: two null references are equal; a null reference equals a destroyed object; two
+        // objects are equal only if they are the same one (same instance id), destroyed or not.
         public static bool operator ==(Object x, Object y)
         {
-            bool xNull = !IsAlive(x);
-            bool yNull = !IsAlive(y);
+            bool xNull = ReferenceEquals(x, null);
+            bool yNull = ReferenceEquals(y, null);
             if (xNull && yNull) return true;
-            if (xNull || yNull) return false;
-            return ReferenceEquals(x, y);
+            if (yNull) return !IsAlive(x);
+            if (xNull) return !IsAlive(y);
+            return x.m_InstanceID == y.m_InstanceID;
         }
 
         public static bool operator !=(Object x, Object y) { return !(x == y); }
@@ -188,37 +189,33 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T[] GetComponentsInChildren<T>()
         {
             List<T> list = new List<T>();
-            CollectInChildren(this, typeof(T), includeInactive, list);
+            CollectInChildren(this, typeof(T), list);
             return list.ToArray();
         }
 
-        private static void CollectInChildren<T>(GameObject go, Type type, bool includeInactive, List<T> list)
+        private static void CollectInChildren<T>(GameObject go, Type type, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             foreach (Component c in go.m_Components)
             {
                 if (type.IsInstanceOfType(c) && !c.m_Destroyed) list.Add((T)(object)c);
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
             {
-                CollectInChildren(child.m_GameObject, type, includeInactive, list);
+                CollectInChildren(child.m_GameObject, type, list);
             }
         }
 
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
+        public T[] GetComponentsInParent<T>()
         {
             List<T> list = new List<T>();
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
             {
                 GameObject go = t.m_GameObject;
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.m_Components)
                 {
                     if (c is T && !c.m_Destroyed) list.Add((T)(object)c);
@@ -268,10 +265,8 @@ namespace UnityEngine
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(); }
 
         public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
@@ -311,8 +306,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value) { return Scheduler.StartByName(this, methodName, value); }
 
         public void StopCoroutine(string methodName) { Scheduler.StopByName(this, methodName); }
-
-        public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): PlayerPrefs, kept in the JSON file
 // PlayerPrefs.json under Application.persistentDataPath and written on every change. Missing keys give
-// 0, 0f and "".
+// 0 and "".
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -64,13 +64,6 @@ namespace UnityEngine
         {
             object v;
             return s_Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
 
         public static string GetString(string key) { return GetString(key, ""); }

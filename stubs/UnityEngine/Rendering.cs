@@ -124,7 +124,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; }
 
         public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
@@ -212,8 +211,6 @@ namespace UnityEngine
 
         public bool enableEmission { get { return m_Emission; } set { m_Emission = value; } }
         public void Play() { }
-        public void Play(bool withChildren) { }
         public void Stop() { }
-        public void Stop(bool withChildren) { }
     }
 }

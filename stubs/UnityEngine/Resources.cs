@@ -21,7 +21,6 @@ namespace UnityEngine
 
     public sealed class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
     }
 
     public sealed class Resources

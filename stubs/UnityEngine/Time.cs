@@ -24,8 +24,6 @@ namespace UnityEngine
         public static float fixedTime { get { return (float)s_FixedTime; } }
         public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = value; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
-        public static int frameCount { get { return s_FrameCount; } }
-        public static float realtimeSinceStartup { get { return (float)s_Realtime; } }
 
         internal static void Reset()
         {

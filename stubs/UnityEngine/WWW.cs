@@ -112,7 +112,6 @@ namespace UnityEngine
             if (m_Task != null) m_Task.Wait();
         }
 
-        public bool isDone { get { WaitUntilDone(); return true; } }
         public string error { get { WaitUntilDone(); return m_Error; } }
         public byte[] bytes { get { WaitUntilDone(); return m_Bytes; } }
         public string text { get { WaitUntilDone(); return new UTF8Encoding(false).GetString(m_Bytes); } }

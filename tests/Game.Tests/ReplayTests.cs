@@ -56,11 +56,16 @@ public class ReplayTests
         MapMng map = new GameObject("MapMng").AddComponent<MapMng>();
         ObstacleObject obstacle = new GameObject("obstacle").AddComponent<ObstacleObject>();
         map.arObstacle = new ObstacleObject[] { obstacle };
+        // Character 0 has three part slots, with ids apart from their positions.
+        CharacterParts parts = new CharacterParts(10000);
+        parts.arSlot = new PartsSlot[] { new PartsSlot(11, "a"), new PartsSlot(12, "b"), new PartsSlot(13, "c") };
+        new GameObject("CharacterSourceMng").AddComponent<CharacterSourceMng>().partsDatas = new CharacterParts[] { parts };
 
         // Record: the recorder's own event calls, one step per frame, as HeroineController and the
         // obstacles make them.
         Controller rec;
         Character heroine = MakeRacer("heroine", MakeData(), out rec);
+        heroine.source.characterId = 0;
         heroine.source.equipedParts = new int[] { 101, 102, 103 };
         EventBinaryRecorder recorder = new EventBinaryRecorder();
         recorder.Initiate(rec, 0, heroine.playerData);
@@ -96,7 +101,8 @@ public class ReplayTests
         EventBinaryRecorderData data = imported.recordData;
         Assert.Equal("heroine", data.player.name);
         Assert.Equal(3, data.player.characterId);
-        Assert.Equal(new int[] { 0, 1, 2 }, data.arSlot);
+        // Slots are stored by id, as EquipParts looks them up.
+        Assert.Equal(new int[] { 11, 12, 13 }, data.arSlot);
         Assert.Equal(new int[] { 101, 102, 103 }, data.arParts);
         Assert.Equal(1.5f, data.characterData.downSet);
         Assert.Equal(25f, data.characterData.boosterChargeAmount);

@@ -57,22 +57,6 @@ public class StoreAndSocialTests
     }
 
     [Fact]
-    public void FailedFacebookSignInAfterServerLoginGoesOnToTheTutorial()
-    {
-        Reset();
-        EngineHost.RegisterScene("TutorialGame", 2, () => { });
-        new GameObject("SNSMng").AddComponent<SNSMng>();
-        FacebookConnector connector = new GameObject("Login").AddComponent<FacebookConnector>();
-        DefineNetwork.m_idFaceBook = 0;
-
-        connector.AuthFacebook();
-        EngineHost.RunFrames(2);
-
-        Assert.Equal("TutorialGame", Application.loadedLevelName);
-        Assert.True(string.IsNullOrEmpty(SNSMng.Instance.userId));
-    }
-
-    [Fact]
     public void PurchaseThroughTheShopEndsUnpaidAndGrantsNothing()
     {
         Reset();

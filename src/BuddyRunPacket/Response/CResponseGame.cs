@@ -27,8 +27,8 @@ namespace BuddyRunPacket.Response
     }
 
     /// <summary>
-    /// RoundEndTime, MapID, MapRecordTime, OuterAccountType and OuterAccountID are lists joined
-    /// with ',' (one entry per stage of the round).
+    /// MapID, MapRecordTime, OuterAccountType and OuterAccountID are lists joined with ',' (one
+    /// entry per stage of the round); RoundEndTime is a time whose fraction after '.' is cut off.
     /// </summary>
     public class CResponseRoundMapInfo : CResponeCommon
     {
