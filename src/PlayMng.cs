@@ -668,6 +668,10 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 	{
 		SingletonSubjectMonoBehaviour<SoundMng, SoundMng.Event>.Instance.PlayGameSound( SoundMng.GamePlaySound.Ready );
 
+		// The HUD is switched on right after StartGame and its observers register in their Start,
+		// so the first count goes out a frame later.
+		yield return null;
+
 		int counter = -1;
 		while( curReadyTime > 0f )
 		{
