@@ -16,6 +16,7 @@
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
+//   load NAME                      load a scene by name, as an FSM's Load Level action would
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
 // Arguments and values may be "quoted".
@@ -97,6 +98,9 @@ public static class Commands
                 break;
             case "prefs":
                 Prefs(words, o);
+                break;
+            case "load":
+                EngineHost.LoadLevel(words[1]);
                 break;
             case "quit":
                 return false;

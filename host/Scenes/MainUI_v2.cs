@@ -147,7 +147,7 @@ public static class MainScene
 
     // comPartsBoxState's box: labels, the part sprite, the two widths and the owned / not owned
     // (coin or mission) looks.
-    static GameObject PartsBox()
+    public static GameObject PartsBox()
     {
         GameObject go = new GameObject("PartsBox");
         comPartsBoxState box = go.AddComponent<comPartsBoxState>();

@@ -7,5 +7,9 @@ public static class Scenes
     {
         EngineHost.RegisterScene(LoginScene.NAME, 0, LoginScene.Build);
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
+        // The server-mode screens that no code loads by name get plain names (`load NAME`).
+        EngineHost.RegisterScene(RoundRecordScene.NAME, 9, RoundRecordScene.Build);
+        EngineHost.RegisterScene(LeagueScene.NAME, 10, LeagueScene.Build);
+        EngineHost.RegisterScene(RoundScene.NAME, 11, RoundScene.Build);
     }
 }
