@@ -8,14 +8,15 @@ public class SetupUIBG : MonoBehaviour
 	public string[] strAtlasTheme;
 	
 	/// <summary>
-	/// Chooses the background atlas and sprite from the stage's theme file. Any theme name not
-	/// listed below falls back to the theme A background and logs a warning.
+	/// Chooses the background atlas and sprite from the stage's theme file. No stage, or any theme
+	/// name not listed below, falls back to the theme A background and logs a warning.
 	/// </summary>
 	public void SetupBackgroundMain(string stageID = null)
 	{
 		int iIdxTheme = 0;
 		string strThemeFile = string.Empty;
-		strThemeFile = SingletonMonoBehaviour<DataTableManager>.Instance.GetMapData(stageID).m_ThemeFile;
+		if (stageID != null)
+			strThemeFile = SingletonMonoBehaviour<DataTableManager>.Instance.GetMapData(stageID).m_ThemeFile;
 		switch(strThemeFile)
 		{
 		case "Theme001":

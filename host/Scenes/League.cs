@@ -5,7 +5,8 @@
 //     (SetupRank on RankList under the scroll view RankScroll, whose collider the intro blocks, with
 //     its league labels, Me button, slots, the dialog and effect FSMs and the profile dialog with its
 //     toy box list), the toy cards (SetupCharacter) with the toy shop dialog holding the three parts
-//     rows (SetupParts, shown when the shop opens) and the slot item shop (SetupSlotItem).
+//     rows (SetupParts, shown when the shop opens) and the slot item shop (SetupSlotItem, shown once
+//     the ranking is in).
 //   StartRoot: the race start panel (SetupStart, parked and hidden by its Start until the FSM shows
 //     it); RaceStart keeps this root across the load of "Game" and destroys League.
 // The cards, parts cards and slot shop items are prefabs built here.
@@ -278,6 +279,8 @@ public static class LeagueScene
         slot.arSlots = Slots(slot.m_fsm.gameObject);
         slot.slotScrollView = Make.Child<UIScrollView>(slot.m_fsm.gameObject, "SlotShopScroll");
         slot.resSlotItemShop = EngineHost.BuildPrefab(SlotShopItem);
+        // Its Start reads the player's level, known once the ranking is in: the camera FSM shows it.
+        slot.gameObject.SetActive(false);
         return slot;
     }
 
