@@ -2,9 +2,10 @@
 // PlayerPrefs file, invariant culture), registers the scene and prefab builders, loads build scene 0
 // (the login scene) and then runs the player's commands (Commands.cs) from stdin or a file.
 //
-//   dotnet run --project host -- [--data DIR] [--script FILE]
+//   dotnet run --project host -- [--data DIR] [--script FILE] [--server-map FROM=TO,...]
 //     --data DIR     persistentDataPath and PlayerPrefs.json (default: ./save, or $GAME_DATA)
 //     --script FILE  read the commands from FILE instead of stdin
+//     --server-map   WWW sends what the code addresses to host[:port] FROM to host:port TO
 using System;
 using System.Globalization;
 using System.IO;
@@ -17,13 +18,15 @@ public static class Program
     {
         string data = Environment.GetEnvironmentVariable("GAME_DATA") ?? "save";
         string script = null;
+        string serverMap = null;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
             else if (args[i] == "--script" && i + 1 < args.Length) script = args[++i];
+            else if (args[i] == "--server-map" && i + 1 < args.Length) serverMap = args[++i];
             else
             {
-                Console.Error.WriteLine("usage: Host [--data DIR] [--script FILE]");
+                Console.Error.WriteLine("usage: Host [--data DIR] [--script FILE] [--server-map FROM=TO,...]");
                 return 2;
             }
         }
@@ -33,7 +36,7 @@ public static class Program
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
 
-        Start(Path.GetFullPath(data));
+        Start(Path.GetFullPath(data), serverMap);
 
         TextReader input = script != null ? new StreamReader(script) : Console.In;
         Commands.Run(input, Console.Out);
@@ -43,9 +46,13 @@ public static class Program
     /// <summary>
     /// A fresh engine on the data folder, the printing hooks, the builders, then level 0.
     /// </summary>
-    public static void Start(string dataFolder)
+    public static void Start(string dataFolder, string serverMap = null)
     {
         EngineHost.Reset(persistentDataPath: dataFolder);
+        foreach (string pair in (serverMap ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+        {
+            EngineHost.MapServer(pair.Split('=')[0], pair.Split('=')[1]);
+        }
         EngineHost.SceneLoaded = name => Console.Out.WriteLine("[Scene] " + name + " (level " + Application.loadedLevel + ")");
         PlayMakerFSM.EventSent = (fsm, name) => Console.Out.WriteLine("[Event] " + fsm.gameObject.name + " " + fsm.FsmName + ": " + name);
 

@@ -17,7 +17,13 @@ public static class HttpEncryptor
 
     public static void SetKey(string ukey)
     {
-        m_key = "BuddyRunHttp:" + ukey;
+        m_key = KeyOf(ukey);
+    }
+
+    /// <summary>The key text SetKey takes for a UKey; the default key for null.</summary>
+    public static string KeyOf(string ukey)
+    {
+        return ukey == null ? m_keyDefault : "BuddyRunHttp:" + ukey;
     }
 
     public static string DataEncoding(string data)

@@ -68,6 +68,7 @@ namespace UnityEngine
             s_PrefabBuilders.Clear();
             s_Prefabs.Clear();
             SceneLoaded = null;
+            WWW.s_ServerMap.Clear();
             ResourcesPath = resourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources");
             if (persistentDataPath == null)
             {
@@ -87,6 +88,12 @@ namespace UnityEngine
             Application.s_QuitRequested = false;
             Application.targetFrameRate = 0;
             PlayerPrefs.Load();
+        }
+
+        /// <summary>WWW sends what the code addresses to FROM (a host, or host:port) to TO (host:port).</summary>
+        public static void MapServer(string from, string to)
+        {
+            WWW.s_ServerMap[from] = to;
         }
 
         public static void RegisterScene(string name, int buildIndex, Action build)

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): WWW over real HTTP (HttpClient), WWWForm,
 // Caching. The request starts in the constructor; reading a result (or a coroutine yielding the WWW) blocks
 // until it completes, so runs are deterministic. error is null on success and set on a transport failure or
-// an HTTP status >= 400. Asset bundles are never available: LoadFromCacheOrDownload fails cleanly.
+// an HTTP status >= 400. EngineHost.MapServer sends a named host to another (a server on this machine).
+// Asset bundles are never available: LoadFromCacheOrDownload fails cleanly.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +15,7 @@ namespace UnityEngine
     public sealed class WWW : IDisposable
     {
         private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        internal static readonly Dictionary<string, string> s_ServerMap = new Dictionary<string, string>();
 
         private readonly string m_Url;
         private Task m_Task;
@@ -57,7 +59,7 @@ namespace UnityEngine
             HttpRequestMessage request;
             try
             {
-                request = new HttpRequestMessage(body == null ? System.Net.Http.HttpMethod.Get : System.Net.Http.HttpMethod.Post, m_Url);
+                request = new HttpRequestMessage(body == null ? System.Net.Http.HttpMethod.Get : System.Net.Http.HttpMethod.Post, Mapped(m_Url));
             }
             catch (Exception e)
             {
@@ -87,6 +89,15 @@ namespace UnityEngine
                 }
             }
             m_Task = Task.Run(() => Run(request));
+        }
+
+        // The URL with its host:port (or host) replaced as EngineHost.MapServer says.
+        private static string Mapped(string url)
+        {
+            Uri uri = new Uri(url);
+            string to;
+            if (!s_ServerMap.TryGetValue(uri.Host + ":" + uri.Port, out to) && !s_ServerMap.TryGetValue(uri.Host, out to)) return url;
+            return uri.Scheme + "://" + to + uri.PathAndQuery;
         }
 
         private void Run(HttpRequestMessage request)
