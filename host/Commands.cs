@@ -10,7 +10,8 @@
 //                                  Component "GameObject" is the object itself
 //   call OBJ.Component.Method [ARG ...]
 //                                  call a method (public or not) by name; one that returns IEnumerator
-//                                  runs as a coroutine on that component, as an FSM action would
+//                                  runs as a coroutine on that component, as an FSM action would; a
+//                                  GameObject argument is given as OBJ, a Vector3 as x,y,z
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
@@ -211,6 +212,12 @@ public static class Commands
         if (type == typeof(string)) return text;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
+        if (type == typeof(GameObject)) return Find(text);
+        if (type == typeof(Vector3))
+        {
+            string[] xyz = text.Split(',');
+            return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
+        }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
