@@ -4,6 +4,7 @@
 /// </summary>
 public class DT_CharacterLevel_Info
 {
+    public int m_CharacterID;
     public int m_Level;
     public int m_LevelUpCostValue;
 }

@@ -8,9 +8,10 @@
 // code names, reached through the host's --server-map: the check-IP page, and the replay upload,
 // download and random-list endpoints (TestServerMng, NetworkBuddy.Networking, RandomReplayDown).
 //
-//   dotnet run --project stubs/GameServer -- [--port N] [--maintenance TEXT]
+//   dotnet run --project stubs/GameServer -- [--port N] [--maintenance TEXT] [--notice ID]
 //     --port N            default: the port of DT_ServerPatchURL row 0 (the login's patch-mode server)
 //     --maintenance TEXT  every login answers 100 (maintenance) with TEXT
+//     --notice ID         the notice GetNotice/ names (each player's last seen one comes with it)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,10 +42,12 @@ public partial class GameServer : IDisposable
         public Dictionary<int, int> StageRewards = new Dictionary<int, int>();
         public Dictionary<int, CRecordData> Records = new Dictionary<int, CRecordData>();
         public Dictionary<int, byte[]> Replays = new Dictionary<int, byte[]>();
+        public Dictionary<int, int> StarFlags = new Dictionary<int, int>();
         public int[] Grades = new int[5];
-        public DateTime NextAdTime = DateTime.MinValue;
+        public int Score, Streak;
+        public DateTime NextAdTime = DateTime.MinValue, FeedDay;
         public List<MailData> Mail = new List<MailData>();
-        public List<int> Paid = new List<int>();
+        public string ReadNotice;
     }
 
     private readonly HttpListener listener = new HttpListener();
@@ -53,7 +56,7 @@ public partial class GameServer : IDisposable
     private readonly Random random = new Random();
     private readonly Dictionary<string, Func<Account, Dictionary<string, object>, object>> handlers;
     public readonly int port;
-    public string maintenance;
+    public string maintenance, notice;
 
     public readonly CDT_Shop_CharacterManager characters = new CDT_Shop_CharacterManager();
     public readonly CDT_Shop_CharacterPartsManager parts = new CDT_Shop_CharacterPartsManager();
@@ -67,20 +70,23 @@ public partial class GameServer : IDisposable
     public readonly CDT_PlayerLevelManager playerLevels = new CDT_PlayerLevelManager();
     public readonly CDT_FacebookFeedManager feeds = new CDT_FacebookFeedManager();
     public readonly CDT_ServerPatchURLManager serverUrls = new CDT_ServerPatchURLManager();
+    public readonly CDT_Ranking_LevelManager leagues = new CDT_Ranking_LevelManager();
 
     public static int Main(string[] args)
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         int port = 0;
-        string maintenance = null;
+        string maintenance = null, notice = null;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--port") port = int.Parse(args[i + 1]);
             else if (args[i] == "--maintenance") maintenance = args[i + 1];
+            else if (args[i] == "--notice") notice = args[i + 1];
         }
         using (GameServer server = new GameServer(port))
         {
             server.maintenance = maintenance;
+            server.notice = notice;
             server.Start();
             Console.WriteLine("Game server on http://127.0.0.1:" + server.port + "/ (Ctrl+C stops it)");
             Thread.Sleep(Timeout.Infinite);
@@ -91,7 +97,7 @@ public partial class GameServer : IDisposable
     /// <summary>A server on 127.0.0.1:port; port 0 takes the port of DT_ServerPatchURL row 0.</summary>
     public GameServer(int port)
     {
-        foreach (object table in new object[] { characters, parts, maps, heartToCoin, iap, rewardEtc, rewardStar, slotItems, charLevels, playerLevels, feeds, serverUrls })
+        foreach (object table in new object[] { characters, parts, maps, heartToCoin, iap, rewardEtc, rewardStar, slotItems, charLevels, playerLevels, feeds, serverUrls, leagues })
             table.GetType().GetMethod("Load").Invoke(table, null);
         this.port = port != 0 ? port : new Uri(serverUrls.GetInfoByIndex(0).m_ServerURL).Port;
         listener.Prefixes.Add("http://127.0.0.1:" + this.port + "/");
@@ -163,7 +169,10 @@ public partial class GameServer : IDisposable
         }
         byte[] other = Outside(path, request, body);
         if (other != null)
+        {
+            Console.WriteLine("> " + request.HttpMethod + " /" + path);
             return other;
+        }
 
         string text = Encoding.UTF8.GetString(body);
         string key = null;
@@ -300,6 +309,7 @@ public partial class GameServer : IDisposable
     {
         CharInfo c = new CharInfo { CharKey = info.m_ID, ItemKey = new int[] { info.m_DefaultPartsID1, info.m_DefaultPartsID2, info.m_DefaultPartsID3 } };
         account.Chars[c.CharKey] = c;
+        account.Items.Add(c.CharKey);
         account.CharLevels[c.CharKey] = 1;
         foreach (int part in c.ItemKey)
             if (!account.Items.Contains(part))
@@ -347,6 +357,69 @@ public partial class GameServer : IDisposable
     /// </summary>
     private byte[] Outside(string path, HttpListenerRequest request, byte[] body)
     {
-        return null;
+        if (path == "" && request.HttpMethod == "GET")
+            return Encoding.UTF8.GetBytes("<html><body>IP Address: " + request.RemoteEndPoint.Address + "</body></html>");
+        // A missing replay falls through to the unknown request answer (400).
+        if (path.StartsWith("Replay/") && request.HttpMethod == "GET")
+        {
+            byte[] file;
+            return files.TryGetValue(path.Substring("Replay/".Length), out file) ? file : null;
+        }
+        if (!path.EndsWith("upload.php") && !path.EndsWith("random.php"))
+            return null;
+        Dictionary<string, byte[]> form = Form(request.ContentType ?? "", body);
+        string folder = form.ContainsKey("folder") ? Encoding.UTF8.GetString(form["folder"]).Trim('/') : "";
+        if (path.EndsWith("upload.php"))
+        {
+            files[folder + "/" + Encoding.UTF8.GetString(form["file.name"])] = form["file"];
+            return Encoding.UTF8.GetBytes("ok");
+        }
+        // random.php: up to rndCnt stored replays of the folder, by name under Replay/, in random order.
+        List<string> names = new List<string>();
+        foreach (string name in files.Keys)
+            if (name.StartsWith(folder + "/"))
+                names.Insert(random.Next(names.Count + 1), name);
+        int count = form.ContainsKey("rndCnt") ? int.Parse(Encoding.UTF8.GetString(form["rndCnt"])) : 1;
+        List<object> list = new List<object>();
+        for (int i = 0; i < names.Count && i < count; i++)
+            list.Add(new Dictionary<string, object> { { "name", names[i] } });
+        return Encoding.UTF8.GetBytes(Prime31.Json.encode(new Dictionary<string, object> { { "files", list } }));
+    }
+
+    /// <summary>
+    /// A WWWForm body: url-encoded fields, or multipart parts (a file part's name also gives
+    /// "NAME.name", its file name).
+    /// </summary>
+    private static Dictionary<string, byte[]> Form(string contentType, byte[] body)
+    {
+        Dictionary<string, byte[]> form = new Dictionary<string, byte[]>();
+        Encoding raw = Encoding.Latin1;
+        int b = contentType.IndexOf("boundary=", StringComparison.Ordinal);
+        if (b < 0)
+        {
+            foreach (string pair in Encoding.UTF8.GetString(body).Split('&', StringSplitOptions.RemoveEmptyEntries))
+                form[Uri.UnescapeDataString(pair.Split('=')[0])] = Encoding.UTF8.GetBytes(Uri.UnescapeDataString(pair.Substring(pair.IndexOf('=') + 1)));
+            return form;
+        }
+        string boundary = "--" + contentType.Substring(b + "boundary=".Length).Trim('"');
+        foreach (string part in raw.GetString(body).Split(boundary))
+        {
+            int head = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+            if (head < 0)
+                continue;
+            string headers = part.Substring(0, head);
+            string name = Between(headers, "name=\"");
+            string content = part.Substring(head + 4, part.Length - head - 4 - 2);
+            form[name] = raw.GetBytes(content);
+            if (headers.Contains("filename=\""))
+                form[name + ".name"] = Encoding.UTF8.GetBytes(Between(headers, "filename=\""));
+        }
+        return form;
+    }
+
+    private static string Between(string text, string start)
+    {
+        int i = text.IndexOf(start, StringComparison.Ordinal) + start.Length;
+        return text.Substring(i, text.IndexOf('"', i) - i);
     }
 }
