@@ -8,9 +8,10 @@
 //                                  name repeats, (inactive), components, label/input texts, sprites
 //   set OBJ.Component.field VALUE  set a field or property (e.g. InputNickName.UIInput.value Tommy);
 //                                  Component "GameObject" is the object itself
-//   call OBJ.Component.Method [ARG ...]
+//   call OBJ.Component.Method [ARG ...] [> FILE]
 //                                  call a method (public or not) by name; one that returns IEnumerator
-//                                  runs as a coroutine on that component, as an FSM action would
+//                                  runs as a coroutine on that component, as an FSM action would; with
+//                                  "> FILE" a byte[] result is written to FILE (e.g. a race's replay)
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
@@ -234,6 +235,12 @@ public static class Commands
 
     static void Call(string spec, List<string> args, TextWriter o)
     {
+        string file = null;
+        if (args.Count >= 2 && args[args.Count - 2] == ">")
+        {
+            file = args[args.Count - 1];
+            args = args.GetRange(0, args.Count - 2);
+        }
         string member;
         object c = Target(spec, out member);
         for (Type t = c.GetType(); t != null; t = t.BaseType)
@@ -252,6 +259,8 @@ public static class Commands
                 object result = m.Invoke(c, values);
                 if (result is IEnumerator)
                     ((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
+                else if (file != null && result is byte[])
+                    File.WriteAllBytes(file, (byte[])result);
                 else if (m.ReturnType != typeof(void))
                     o.WriteLine("= " + (result ?? "null"));
                 return;

@@ -46,11 +46,13 @@ public static class CharacterSources
         for (int i = 0; i < tables.GetCharacterCount(); i++)
         {
             string name = CharacterSourceMng.PREFIX + tables.GetCharacterID(i);
-            EngineHost.RegisterPrefab(CharacterSourceMng.PATH_SOURCES + "/" + name, () => Source(name));
+            int index = i;
+            EngineHost.RegisterPrefab(CharacterSourceMng.PATH_SOURCES + "/" + name, () => Source(name, index));
         }
     }
 
-    static GameObject Source(string name)
+    // The stats in the inspector are the toy's level 1 row of DT_CharacterLevel.
+    static GameObject Source(string name, int index)
     {
         GameObject go = new GameObject(name);
         CharacterSource source = go.AddComponent<CharacterSource>();
@@ -58,6 +60,7 @@ public static class CharacterSources
         source.rotateDummy = Make.Child(go, "rotate").transform;
         source.itemGaugeDummy = Make.Child<CharItemGaugeObject>(go, "itemGauge");
         source.uiRootDummy = Make.Child(go, "uiRoot").transform;
+        source.data = TestPlayMng.ParsingCharacterLevelData(index, 1);
         return go;
     }
 }

@@ -7,5 +7,7 @@ public static class Scenes
     {
         EngineHost.RegisterScene(LoginScene.NAME, 0, LoginScene.Build);
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
+        EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
+        EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
     }
 }

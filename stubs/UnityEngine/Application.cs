@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): Application, Screen, SystemInfo, Debug.
 // A desktop player (RuntimePlatform.LinuxPlayer), so the game's Android/iOS branches stay off.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -42,7 +43,7 @@ namespace UnityEngine
         public static int loadedLevel { get { return s_LoadedLevel; } }
         public static string dataPath { get { return s_DataPath; } }
         public static string persistentDataPath { get { return s_PersistentDataPath; } }
-        public static string streamingAssetsPath { get { return s_DataPath + "/StreamingAssets"; } }
+        public static string streamingAssetsPath { get { return Path.Combine(Path.GetDirectoryName(EngineHost.ResourcesPath), "StreamingAssets"); } }
         public static int targetFrameRate { get; set; }
         public static SystemLanguage systemLanguage { get { return s_SystemLanguage; } }
 

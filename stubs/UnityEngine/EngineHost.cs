@@ -6,7 +6,8 @@
 //       the game's singletons let go) and prefab assets are dropped. Cleared: clock, frame count, timeScale,
 //       targetFrameRate, pending Destroy/LoadLevel, coroutines, input, Random seed (0), registered scenes
 //       and prefabs, SceneLoaded, the Quit flag; loadedLevelName "" (loadedLevel -1). Resources.Load reads
-//       TextAssets from resourcesPath ?? the folder "Resources" beside this assembly. persistentDataPath =
+//       TextAssets from resourcesPath ?? the folder "Resources" beside this assembly;
+//       Application.streamingAssetsPath is the folder "StreamingAssets" beside that one. persistentDataPath =
 //       the given folder or a fresh temp folder (the previous fresh one is deleted unless passed again);
 //       dataPath = the same. PlayerPrefs are read back from
 //       persistentDataPath/PlayerPrefs.json (so a second Reset on the same folder is a "restart").

@@ -3,8 +3,13 @@
 // the prefab is built once, as an asset, and cached), then for a file in EngineHost.ResourcesPath named
 // path + .xml/.txt/.json/.bytes/.html (a TextAsset), then, when a type is asked for, makes a blank asset of
 // that type (Texture2D, Sprite, AudioClip, Material, GameObject, ...; not a TextAsset or a component); else null.
+// An AssetBundle is held in its plainest form: a folder of files (StreamingAssets), or a zip of one sent over
+// HTTP. Each file is an asset named by the file name without its extension: a TextAsset of its bytes, or,
+// when a component type is asked for (an atlas), a blank GameObject carrying that component.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Text;
 
 namespace UnityEngine
@@ -96,9 +101,70 @@ namespace UnityEngine
 
     public sealed class AssetBundle : Object
     {
-        public Object[] LoadAll(Type type) { return new Object[0]; }
-        public Object[] LoadAll() { return new Object[0]; }
-        public Object Load(string name) { return null; }
+        private readonly Dictionary<string, byte[]> m_Entries = new Dictionary<string, byte[]>();
+
+        internal static AssetBundle FromFolder(string folder)
+        {
+            AssetBundle ab = new AssetBundle();
+            foreach (string file in Directory.GetFiles(folder))
+            {
+                ab.m_Entries[Path.GetFileNameWithoutExtension(file)] = File.ReadAllBytes(file);
+            }
+            return ab;
+        }
+
+        internal static AssetBundle FromZip(byte[] bytes)
+        {
+            AssetBundle ab = new AssetBundle();
+            try
+            {
+                using (ZipArchive zip = new ZipArchive(new MemoryStream(bytes), ZipArchiveMode.Read))
+                {
+                    foreach (ZipArchiveEntry e in zip.Entries)
+                    {
+                        MemoryStream ms = new MemoryStream();
+                        using (Stream s = e.Open()) s.CopyTo(ms);
+                        ab.m_Entries[Path.GetFileNameWithoutExtension(e.Name)] = ms.ToArray();
+                    }
+                }
+            }
+            catch (InvalidDataException)
+            {
+                return null;
+            }
+            return ab;
+        }
+
+        public Object[] LoadAll(Type type)
+        {
+            List<Object> list = new List<Object>();
+            foreach (string name in m_Entries.Keys) list.Add(Make(name, type));
+            return list.ToArray();
+        }
+
+        public Object[] LoadAll() { return LoadAll(typeof(TextAsset)); }
+
+        public Object Load(string name)
+        {
+            return m_Entries.ContainsKey(name) ? Make(name, typeof(TextAsset)) : null;
+        }
+
         public void Unload(bool unloadAllLoadedObjects) { }
+
+        private Object Make(string name, Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type))
+            {
+                TextAsset asset = new TextAsset();
+                asset.m_Bytes = m_Entries[name];
+                asset.name = name;
+                return asset;
+            }
+            GameObject go;
+            Engine.s_AssetMode++;
+            try { go = new GameObject(name); }
+            finally { Engine.s_AssetMode--; }
+            return go.AddComponent(type);
+        }
     }
 }

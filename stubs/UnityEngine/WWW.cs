@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): WWW over real HTTP (HttpClient), WWWForm,
 // Caching. The request starts in the constructor; reading a result (or a coroutine yielding the WWW) blocks
 // until it completes, so runs are deterministic. error is null on success and set on a transport failure or
-// an HTTP status >= 400. Asset bundles are never available: LoadFromCacheOrDownload fails cleanly.
+// an HTTP status >= 400. LoadFromCacheOrDownload opens a bundle folder on this machine (a path or file:// URL), or
+// downloads a zipped one over HTTP (see AssetBundle).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace UnityEngine
         private Task m_Task;
         private byte[] m_Bytes = new byte[0];
         private string m_Error;
+        private AssetBundle m_Bundle;
 
         public WWW(string url)
         {
@@ -117,7 +119,15 @@ namespace UnityEngine
         public string text { get { WaitUntilDone(); return new UTF8Encoding(false).GetString(m_Bytes); } }
         public string data { get { return text; } }
         public Texture2D texture { get { WaitUntilDone(); return new Texture2D(2, 2); } }
-        public AssetBundle assetBundle { get { WaitUntilDone(); return null; } }
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                WaitUntilDone();
+                if (m_Bundle == null && m_Error == null) m_Bundle = AssetBundle.FromZip(m_Bytes);
+                return m_Bundle;
+            }
+        }
 
         public void LoadImageIntoTexture(Texture2D tex) { WaitUntilDone(); }
 
@@ -125,7 +135,12 @@ namespace UnityEngine
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
-            return new WWW(url, "Asset bundles are not available here: " + url);
+            if (url.StartsWith("http://", StringComparison.Ordinal) || url.StartsWith("https://", StringComparison.Ordinal)) return new WWW(url);
+            string folder = url.StartsWith("file://", StringComparison.Ordinal) ? url.Substring(7) : url;
+            if (!System.IO.Directory.Exists(folder)) return new WWW(url, "No asset bundle at " + url);
+            WWW www = new WWW(url, (string)null);
+            www.m_Bundle = AssetBundle.FromFolder(folder);
+            return www;
         }
     }
 
