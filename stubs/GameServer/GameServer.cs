@@ -33,7 +33,7 @@ public partial class GameServer : IDisposable
         public string UKey, NickName, SKey = string.Empty;
         public long SessionUID;
         public int Money, Heart, Exp, EquipChar, OuterAccountType;
-        public string OuterAccountID = string.Empty;
+        public string OuterAccountID = "0";
         public Dictionary<int, CharInfo> Chars = new Dictionary<int, CharInfo>();
         public Dictionary<int, int> CharLevels = new Dictionary<int, int>();
         public List<int> Items = new List<int>();
