@@ -7,6 +7,8 @@ public static class Scenes
     {
         EngineHost.RegisterScene(LoginScene.NAME, 0, LoginScene.Build);
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
+        EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
+        EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
         // The server-mode screens that no code loads by name get plain names (`load NAME`).
         EngineHost.RegisterScene(RoundRecordScene.NAME, 9, RoundRecordScene.Build);
         EngineHost.RegisterScene(LeagueScene.NAME, 10, LeagueScene.Build);
