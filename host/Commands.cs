@@ -12,7 +12,8 @@
 //                                  call a method (public or not) by name; one that returns IEnumerator
 //                                  runs as a coroutine on that component, as an FSM action would; with
 //                                  "> FILE" a byte[] result is written to FILE (e.g. a race's replay);
-//                                  a GameObject argument is given as OBJ, a Vector3 as x,y,z
+//                                  a GameObject argument is given as OBJ, a Vector3 as x,y,z, a string
+//                                  held in an FSM variable as fsm:OBJ.var
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
@@ -210,6 +211,12 @@ public static class Commands
 
     static object Convert(string text, Type type)
     {
+        // fsm:OBJ.var passes the string variable var of OBJ's FSM, as an FSM's Send Message does.
+        if (type == typeof(string) && text.StartsWith("fsm:"))
+        {
+            int dot = text.LastIndexOf('.');
+            return Find(text.Substring(4, dot - 4)).GetComponent<PlayMakerFSM>().FsmVariables.GetFsmString(text.Substring(dot + 1)).Value;
+        }
         if (type == typeof(string)) return text;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);

@@ -172,6 +172,13 @@ public class comGetCharacterList : MonoBehaviour
     {
         try
         {
+            // The owned figures' FSMs are marked; SetCheckHaveFigure reads the mark.
+            foreach (int key in DefineNetwork.m_dicCharacters.Keys)
+            {
+                comFigureState state;
+                if (dicCharacter.TryGetValue(key, out state))
+                    state.fsm.FsmVariables.GetFsmBool("bHave").Value = true;
+            }
         }
         catch (System.Exception exception)
         {
