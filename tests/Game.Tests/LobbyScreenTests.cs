@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using DefineBuddy;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The server-mode screens (the host's scenes League, Round and RoundRecord) against the game server
+/// stand-in: the host's start on a data folder, a login by the game's request, then the scene loaded
+/// by name and its scripts called as their FSMs would.
+/// </summary>
+[Collection("Engine")]
+public class LobbyScreenTests
+{
+    public class NetRunner : MonoBehaviour
+    {
+    }
+
+    static GameServer server;
+
+    // The host's start on folder, pointed at a server of its own (kept for the test's restarts).
+    static void Start(string folder)
+    {
+        Program.Start(folder);
+        if (server == null)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server = new GameServer(port);
+            server.Start();
+        }
+        DefineNetwork.m_urlServer = "http://127.0.0.1:" + server.port + "/";
+        DefineNetwork.m_bServerMode = true;
+        DefineNetwork.m_listMail.Clear();
+        DefineNetwork.m_responeSlotInfo = null;
+        DefineRank.m_listCurrRanking.Clear();
+    }
+
+    static void Stop()
+    {
+        server.Dispose();
+        server = null;
+        DefineNetwork.m_bServerMode = false;
+    }
+
+    static string Folder()
+    {
+        return Path.Combine(Path.GetTempPath(), "lobby-" + Guid.NewGuid().ToString("N"));
+    }
+
+    static void Run(IEnumerator request)
+    {
+        bool done = false;
+        new GameObject("net").AddComponent<NetRunner>().StartCoroutine(Then(request, () => done = true));
+        Assert.True(EngineHost.RunUntil(() => done, 300));
+    }
+
+    static IEnumerator Then(IEnumerator routine, Action done)
+    {
+        yield return routine;
+        done();
+    }
+
+    // A new device logs in with the nickname; one with a stored key (nick null) as that account.
+    static void Login(string nick)
+    {
+        if (nick != null) PlayerPrefs.DeleteKey("ToyRaceMyKey");
+        DefineNetwork.m_ukey = string.Empty;
+        Run(DefineNetwork.RequestLoginMessage(nick, "pw"));
+        Assert.NotEqual(string.Empty, DefineNetwork.m_ukey);
+    }
+
+    // Races on stage 60000 finished first, as the race's end reports them.
+    static void Races(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Run(DefineNetwork.RequestRaceStartMessage("60000"));
+            Run(DefineNetwork.RequestRaceEndMessage(0, 60000, 10, null, 1, new[] { 1, 1, 0 }, 30f, 30f));
+        }
+    }
+
+    static T Find<T>(string name) where T : Component
+    {
+        foreach (GameObject go in EngineHost.AllObjects())
+        {
+            if (go.name == name && go.GetComponent<T>() != null) return go.GetComponent<T>();
+        }
+        throw new ArgumentException("no " + name);
+    }
+
+    static object Call(object target, string method, params object[] args)
+    {
+        object result = target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+            null, Array.ConvertAll(args, a => a.GetType()), null).Invoke(target, args);
+        if (result is IEnumerator) ((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
+        return result;
+    }
+
+    // The league lobby loaded and its ranking in (SetupRank.Start sends Event_Start at its end).
+    static SetupRank League()
+    {
+        EngineHost.LoadLevel("League");
+        SetupRank rank = Find<SetupRank>("RankList");
+        Assert.True(EngineHost.RunUntil(() => rank.m_fsmCam.EventsSent.Contains("Event_Start"), 300));
+        return rank;
+    }
+
+    [Fact]
+    public void League_RankingShowsThePlayersThatRacedByScore()
+    {
+        Start(Folder());
+        Login("racer");
+        Races(1);
+        Login("slowpoke");
+
+        SetupRank rank = League();
+
+        Assert.Equal(new[] { "racer", "slowpoke" }, rank.m_listRankCards.ConvertAll(c => c.state.m_userName.text).ToArray());
+        Assert.Equal("30", rank.m_listRankCards[0].state.m_point.text);
+        Assert.Equal(2, rank.m_userRanking);
+        Assert.Equal("BRONZE", rank.m_labelLeague.text);
+        Stop();
+    }
+
+    [Fact]
+    public void League_BoughtToyAndPartStayEquippedAfterARestart()
+    {
+        string folder = Folder();
+        Start(folder);
+        Login("buyer");
+        DefineNetwork.m_coins = 0;
+        Run(DefineNetwork.RequestHeartToCoinMessage(80000));
+        SetupRank rank = League();
+        SetupCharacter character = Find<SetupCharacter>("CharacterList");
+        GameObject card = character.m_listCharacterCard[1].state.gameObject;
+        foreach (SetupCharacter.CardInfo c in character.m_listCharacterCard) c.state.LoadCharacter();
+
+        Call(character, "BuyCharacter", card);
+        Assert.True(EngineHost.RunUntil(() => character.m_listCharacterCard[1].state.m_earnCard.gameObject.activeSelf, 300));
+        Call(character, "SelectCharacter", card);
+        Call(character, "ShopButton", card.transform.Find("BtShop").gameObject);
+        SetupParts head = character.m_arrSetParts[0];
+        foreach (SetupParts parts in character.m_arrSetParts) parts.gameObject.SetActive(true);
+        EngineHost.RunSeconds(1);
+        GameObject star = head.m_listParts[1].state.gameObject;
+        Call(head, "EquipParts", star);
+        EngineHost.RunSeconds(1);
+        Call(head, "BuyParts", star);
+        Assert.True(EngineHost.RunUntil(() => head.m_listParts[1].state.m_spriteEquipCard.gameObject.activeSelf, 300));
+        foreach (SetupParts parts in character.m_arrSetParts) parts.gameObject.SetActive(false);
+        Call(character, "FadeInCard", card);
+        EngineHost.RunSeconds(2);
+
+        Start(folder);
+        Login(null);
+        rank = League();
+        RankCardState mine = rank.m_listRankCards[rank.m_userRanking - 1].state;
+        Assert.Equal("10001", mine.m_characterId);
+        Assert.Equal(50009, mine.parts1);
+        Stop();
+    }
+}
