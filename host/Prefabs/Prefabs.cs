@@ -11,6 +11,18 @@ public static class Prefabs
         EngineHost.RegisterPrefab("PlayMng/PlayMng", PlayMngPrefab);
     }
 
+    /// <summary>
+    /// What the race loads by name: the character sources, themes and maps, mission objects and
+    /// managers. Built from the data tables, so it runs once DataTableManager has loaded them.
+    /// </summary>
+    public static void RegisterRace()
+    {
+        CharacterSources.Register();
+        RaceMaps.Register();
+        Missions.Register();
+        RaceManagers.Register();
+    }
+
     static GameObject PlayMngPrefab()
     {
         GameObject go = new GameObject("PlayMng");

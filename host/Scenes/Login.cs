@@ -56,7 +56,7 @@ public static class LoginScene
 
         if (CharacterSourceMng.Instance == null)
         {
-            CharacterSources.Register();
+            Prefabs.RegisterRace();
             GameObject go = Kept(Make.Root("CharacterSourceMng"), typeof(CharacterSourceMng));
             go.GetComponent<CharacterSourceMng>().partsDatas = CharacterSources.PartsDatas();
             Make.Activate(go);

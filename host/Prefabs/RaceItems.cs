@@ -1,0 +1,110 @@
+// The random items that RandomItemMng holds (one per index of the rate tables, NUM_ITEM of them),
+// the special items and the spawn pools, all blank art. A held item fills its gauge for waitTime
+// seconds, then its attribute groups go to its owner (ItemObject.UseItem):
+//   0 coin (nothing), 1 speed-up (CurrentMoveSpeed +), 2 jump (CurrentRiseSpeed +), 3 shield
+//   (Shield + and Shielding for a while), 4 slow-down of the owner's fall (FallMaxSpeed *), 5 booster
+//   (FrameSpeed *), 6..10 like 1, 2, 1, 2, 5.
+// Item 7 is the mine layer: its FSM answers "UseItem" as its graph would, with the game's map grid
+// actions (GetMapGridIndex, ClearMapGridSelection, SelectMapGrid, GenerateRandomMapGridPos) and
+// CreateSpawnObjectByPositions, which drops spawn pool 0's mines on the grid ahead of the owner.
+// A mine (ObstacleObject in item mode, NotMe) stuns the racer that hits it and reports the hit
+// with SendItemCollidedCharList.
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+
+public static class RaceItems
+{
+    public const int ITEM_MINE = 7;
+
+    static AttrData Attr(Controller.AttrType type, int calcType, float value, float time)
+    {
+        AttrData a = new AttrData();
+        a.attrType = type;
+        a.calcType = calcType;
+        a.fValue = value;
+        a.nValue = (int)value;
+        a.bValue = true;
+        a.permanence = false;
+        a.time = time;
+        a.applyTenacity = false;
+        a.attrName = type.ToString();
+        return a;
+    }
+
+    public static AttrGroup Group(AniType ani, params AttrData[] attrs)
+    {
+        AttrGroup g = new AttrGroup();
+        g.animationType = ani;
+        g.attrs = attrs;
+        return g;
+    }
+
+    static AttrGroup[] ItemEffect(int idx)
+    {
+        switch (idx % 6)
+        {
+            case 1: return new[] { Group(AniType.None, Attr(Controller.AttrType.CurrentMoveSpeed, 1, 5f, 2f)) };
+            case 2: return new[] { Group(AniType.MoveUp, Attr(Controller.AttrType.CurrentRiseSpeed, 1, 5f, 0.5f)) };
+            case 3: return new[] { Group(AniType.None, Attr(Controller.AttrType.Shield, 1, 1f, 5f), Attr(Controller.AttrType.Shielding, 5, 1f, 5f)) };
+            case 4: return new[] { Group(AniType.None, Attr(Controller.AttrType.FallMaxSpeed, 3, 0.5f, 2f)) };
+            case 5: return new[] { Group(AniType.None, Attr(Controller.AttrType.FrameSpeed, 3, 1.5f, 2f)) };
+        }
+        return null;
+    }
+
+    public static ItemObject[] Items(GameObject parent)
+    {
+        ItemObject[] items = new ItemObject[DefineUtils.ToyRaceUtil.NUM_ITEM];
+        for (int i = 0; i < items.Length; i++)
+        {
+            items[i] = Item(parent, "Item" + i, ItemEffect(i));
+            items[i].targetType = TargetType.Me;
+        }
+        return items;
+    }
+
+    public static ItemObject[] SpecialItems(GameObject parent)
+    {
+        ItemObject special = Item(parent, "ItemSpecial0", new[] { Group(AniType.None, Attr(Controller.AttrType.FrameSpeed, 3, 2f, 2f)) });
+        return new[] { special };
+    }
+
+    static ItemObject Item(GameObject parent, string name, AttrGroup[] groups)
+    {
+        GameObject go = Make.Child(parent, name);
+        ItemObject item = go.AddComponent<ItemObject>();
+        item.spriteRenderer = go.AddComponent<SpriteRenderer>();
+        item.waitTime = 1.5f;
+        item.soundIndex = 0;
+        item.otherPlayerSoundIndex = 1;
+        item.waitEffectIndex = RaceManagers.EFFECT_WAIT;
+        item.attrGroups = groups;
+        Make.Child<SpriteRenderer>(go, "gauge");
+        Make.Fsm(go, "Item");
+        go.SetActive(false);
+        return item;
+    }
+
+    public static RandomItemMng.SpawnObj[] SpawnObjects(GameObject parent)
+    {
+        GameObject go = Make.Child(parent, "Mine");
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<CircleCollider2D>().radius = 2f;
+        go.GetComponent<CircleCollider2D>().isTrigger = true;
+        ObstacleObject mine = go.AddComponent<ObstacleObject>();
+        mine.collisionType = CollisionType.Obstruction;
+        mine.targetType = TargetType.NotMe;
+        mine.destroyWhenCollision = true;
+        mine.impactEffectIdx = RaceManagers.EFFECT_IMPACT;
+        mine.attrGroups = new[] { Group(AniType.Stun, Attr(Controller.AttrType.Stun, 5, 1f, 1f)) };
+        Make.Fsm(go, "Mine");
+        go.SetActive(false);
+
+        RandomItemMng.SpawnObj pool = new RandomItemMng.SpawnObj(8);
+        pool.obj = go;
+        pool.checkEnable = true;
+        pool.objName = go.name;
+        return new[] { pool };
+    }
+}
