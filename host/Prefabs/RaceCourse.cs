@@ -2,7 +2,13 @@
 // art: every object has the trigger collider the racers' colliders meet, and the obstacles are
 // listed in MapMng.arObstacle (their ids) and, sorted by x, in arSortObstacle (culling).
 // Every map: three stars (MapMng.stars), random item boxes (ObstacleObject RandomItem, respawning),
-// coins, and a slowing obstacle (Obstruction, blocked by a shield) on the heroine's lane.
+// coins, and a slowing obstacle (Obstruction, blocked by a shield) across the middle of the course.
+// A map of the first theme adds a wall of crash obstacles (CrashObstruction) with a PlayMakerTrigger2D
+// relay (PlayMakerTriggerEnter2D, Stay, Exit) in front; one of the second theme instead a pipe
+// (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
+// environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
+// collider), an ink blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
+// that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -69,19 +75,103 @@ public static class RaceCourse
         slow.attrs = new[] { new AttrData { attrType = Controller.AttrType.MaxSpeed, calcType = 3, fValue = 0.5f, permanence = false, time = 1f, applyTenacity = true, attrName = "slow" } };
         block.attrGroups = new[] { slow };
 
+        if (RaceMaps.IsHilly(row))
+            FillHilly(c);
+        else
+            FillFlat(c);
+
         map.arObstacle = c.obstacles.ToArray();
         c.sorted.Sort((a, b) => a.transform.localPosition.x.CompareTo(b.transform.localPosition.x));
         map.arSortObstacle = c.sorted.ToArray();
     }
 
+    static AttrGroup Stun(float time)
+    {
+        return RaceItems.Group(AniType.Stun, new AttrData { attrType = Controller.AttrType.Stun, calcType = 5, bValue = true, permanence = false, time = time, applyTenacity = true, attrName = "stun" });
+    }
+
+    static void FillFlat(Course c)
+    {
+        GameObject relay = c.Place("Relay", 185f, 0f);
+        relay.AddComponent<BoxCollider2D>().size = new Vector2(2f, 50f);
+        relay.GetComponent<BoxCollider2D>().isTrigger = true;
+        relay.AddComponent<PlayMakerTriggerEnter2D>();
+        relay.AddComponent<PlayMakerTriggerStay2D>();
+        relay.AddComponent<PlayMakerTriggerExit2D>();
+        Make.Fsm(relay, "Relay");
+
+        foreach (float dy in new[] { 15f, -15f })
+        {
+            ObstacleObject wall = Obstacle(c, "Wall", 200f, dy, CollisionType.CrashObstruction, 5f);
+            wall.aniObj = wall.gameObject.AddComponent<Animation>();
+            wall.soundIndex = 5;
+            wall.impactEffectIdx = RaceManagers.EFFECT_IMPACT;
+            Make.Fsm(wall.gameObject, "Wall");
+        }
+    }
+
+    static void FillHilly(Course c)
+    {
+        // The pipe: enter at x 160, a bezier path of three points over 30 units.
+        GameObject pipeGo = c.Place("Pipe", 160f, 0f);
+        pipeGo.AddComponent<BoxCollider2D>().size = new Vector2(2f, 50f);
+        pipeGo.GetComponent<BoxCollider2D>().isTrigger = true;
+        PipeObstacle pipe = pipeGo.AddComponent<PipeObstacle>();
+        pipe.collisionType = CollisionType.Environment;
+        pipe.speed = 1.5f;
+        pipe.curve.lstBezierPoint.Add(new BezierCurve.BezierPoint(0f, 0f));
+        pipe.curve.lstBezierPoint.Add(new BezierCurve.BezierPoint(15f, 5f));
+        pipe.curve.lstBezierPoint.Add(new BezierCurve.BezierPoint(30f, 0f));
+        pipe.curve.tangentScale = 1f;
+        pipe.pathDist = new[] { 16f, 16f };
+        Make.Fsm(pipeGo, "Pipe");
+        c.obstacles.Add(pipe);
+
+        // The puddle and its environment sound.
+        ObstacleObject puddle = Obstacle(c, "Puddle", 70f, -15f, CollisionType.Environment, 8f);
+        puddle.detachAttrWhenTriggerExit = true;
+        AttrGroup slow = RaceItems.Group(AniType.None);
+        slow.attrs = new[] { new AttrData { attrType = Controller.AttrType.MaxSpeed, calcType = 3, fValue = 0.7f, permanence = false, time = 0f, applyTenacity = false, attrName = "puddle" } };
+        puddle.attrGroups = new[] { slow };
+        c.map.envObstacles = new[] { new MapMng.EnvObstacle { soundIndex = 0, arEnvObstacle = new[] { puddle }, arLeft = new[] { 62f }, arRight = new[] { 78f } } };
+
+        BirdObstacle bird = Obstacle<BirdObstacle>(c, "Bird", 120f, 12f, CollisionType.Obstruction, 3f);
+        bird.attrGroups = new[] { Stun(0.5f) };
+        bird.applyTenacityToCollisionMoving = false;
+        GameObject area = Make.Child(bird.gameObject, "area");
+        area.AddComponent<CircleCollider2D>().radius = 10f;
+        area.GetComponent<CircleCollider2D>().isTrigger = true;
+        bird.areaTriggerExit = area.AddComponent<PlayMakerTriggerExit2D>();
+        Make.Fsm(area, "BirdArea");
+        bird.missileColliderObj = Make.Child<ObstacleObject>(bird.gameObject, "missile");
+        Make.Fsm(bird.gameObject, "Bird");
+
+        ObstacleObject ink = Obstacle(c, "Ink", 140f, 0f, CollisionType.Obstruction, 3f);
+        ink.targetType = TargetType.NotMe;
+        ink.gameObject.AddComponent<PaintObstacle>();
+        ink.attrGroups = new[] { RaceItems.Group(AniType.None, new AttrData { attrType = Controller.AttrType.ReverseControlTime, calcType = 5, bValue = true, permanence = false, time = 1f, applyTenacity = true, attrName = "ink" }) };
+
+        SpreadItemObject spread = Obstacle<SpreadItemObject>(c, "Spread", 90f, 0f, CollisionType.Coin, 3f);
+        spread.aniObj = spread.gameObject.AddComponent<Animation>();
+        spread.obstacleRenderer = spread.GetComponent<SpriteRenderer>();
+        spread.markTime = 0.2f;
+        spread.idleTime = 30f;
+        spread.hitObjIndex = 0;
+    }
+
     static ObstacleObject Obstacle(Course c, string name, float x, float dy, CollisionType type, float radius)
+    {
+        return Obstacle<ObstacleObject>(c, name, x, dy, type, radius);
+    }
+
+    static T Obstacle<T>(Course c, string name, float x, float dy, CollisionType type, float radius) where T : ObstacleObject
     {
         GameObject go = c.Place(name, x, dy);
         go.AddComponent<SpriteRenderer>();
         CircleCollider2D coll = go.AddComponent<CircleCollider2D>();
         coll.radius = radius;
         coll.isTrigger = true;
-        ObstacleObject ob = go.AddComponent<ObstacleObject>();
+        T ob = go.AddComponent<T>();
         ob.collisionType = type;
         c.obstacles.Add(ob);
         return ob;

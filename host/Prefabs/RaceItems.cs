@@ -3,7 +3,7 @@
 // seconds, then its attribute groups go to its owner (ItemObject.UseItem):
 //   0 coin (nothing), 1 speed-up (CurrentMoveSpeed +), 2 jump (CurrentRiseSpeed +), 3 shield
 //   (Shield + and Shielding for a while), 4 slow-down of the owner's fall (FallMaxSpeed *), 5 booster
-//   (FrameSpeed *), 6..10 like 1, 2, 1, 2, 5.
+//   (FrameSpeed *), 6..10 as 0..4 (7 without attributes).
 // Item 7 is the mine layer: its FSM answers "UseItem" as its graph would, with the game's map grid
 // actions (GetMapGridIndex, ClearMapGridSelection, SelectMapGrid, GenerateRandomMapGridPos) and
 // CreateSpawnObjectByPositions, which drops spawn pool 0's mines on the grid ahead of the owner.
@@ -61,7 +61,36 @@ public static class RaceItems
             items[i] = Item(parent, "Item" + i, ItemEffect(i));
             items[i].targetType = TargetType.Me;
         }
+        items[ITEM_MINE].attrGroups = null;
+        MineLayer(items[ITEM_MINE].GetComponent<PlayMakerFSM>());
         return items;
+    }
+
+    /// <summary>
+    /// The mine layer's answer to "UseItem": the owner's grid column (the graph's GetPosition of the
+    /// owner into "ownerX"), the two columns after it selected, positions made in them and a mine
+    /// spawned on each.
+    /// </summary>
+    static void MineLayer(PlayMakerFSM fsm)
+    {
+        fsm.OnEvent("UseItem", f =>
+        {
+            f.FsmVariables.GetFsmFloat("ownerX").Value = f.GetComponent<ItemObject>().ownerCharacter.trs.position.x;
+            return new GetMapGridIndex { xPosition = f.FsmVariables.GetFsmFloat("ownerX"), index = f.FsmVariables.GetFsmInt("casterIdx") };
+        });
+        fsm.OnEvent("UseItem", f => new IntAddSet { intVariable = f.FsmVariables.GetFsmInt("casterIdx"), add = new FsmInt { Value = 1 }, intSetVariable = f.FsmVariables.GetFsmInt("areaLeft") });
+        fsm.OnEvent("UseItem", f => new ClearMapGridSelection());
+        fsm.OnEvent("UseItem", f => new SelectMapGrid
+        {
+            selectionAreaLeft = f.FsmVariables.GetFsmInt("areaLeft"),
+            selectionAreaWidth = new FsmInt { Value = 1 },
+            minimumRate = new FsmFloat { Value = 0.5f },
+            abledProtectCaster = new FsmBool { Value = true },
+            casterLeft = f.FsmVariables.GetFsmInt("casterIdx"),
+            casterRight = f.FsmVariables.GetFsmInt("casterIdx"),
+        });
+        fsm.OnEvent("UseItem", f => new GenerateRandomMapGridPos { xPadding = new FsmFloat { Value = 5f }, yPadding = new FsmFloat { Value = 3f } });
+        fsm.OnEvent("UseItem", f => new CreateSpawnObjectByPositions { spawnObjectIndex = new FsmInt { Value = 0 }, itemObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner } });
     }
 
     public static ItemObject[] SpecialItems(GameObject parent)
@@ -98,7 +127,12 @@ public static class RaceItems
         mine.destroyWhenCollision = true;
         mine.impactEffectIdx = RaceManagers.EFFECT_IMPACT;
         mine.attrGroups = new[] { Group(AniType.Stun, Attr(Controller.AttrType.Stun, 5, 1f, 1f)) };
-        Make.Fsm(go, "Mine");
+        // The graph reports whom the mine hit to the item missions.
+        Make.Fsm(go, "Mine").OnEvent("OnCollision", f => new SendItemCollidedCharList
+        {
+            obstacle = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner },
+            itemType = SuccessItemMissionObject.SUCCESS_ITEM_TYPE.MISSILE,
+        });
         go.SetActive(false);
 
         RandomItemMng.SpawnObj pool = new RandomItemMng.SpawnObj(8);

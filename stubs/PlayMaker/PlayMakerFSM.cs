@@ -6,6 +6,8 @@
 //   then OnUpdate every Update (and OnFixedUpdate every FixedUpdate when Fsm.HandleFixedUpdate) while
 //   it is not finished; OnExit once it finishes or an event it fires leaves the state (Fsm.Event).
 //   Several actions may run at once.
+// - OnEvent(name, action) stands for the graph's answer to an event: each SendEvent(name) then runs a
+//   new action that action makes for this FSM (RunAction), as the state the event leads to would.
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -20,6 +22,7 @@ public class PlayMakerFSM : MonoBehaviour
     private readonly List<string> eventsSent = new List<string>();
     private readonly List<FsmStateAction> runningActions = new List<FsmStateAction>();
     private Fsm fsm;
+    private readonly Dictionary<string, List<System.Func<PlayMakerFSM, FsmStateAction>>> eventActions = new Dictionary<string, List<System.Func<PlayMakerFSM, FsmStateAction>>>();
 
     public string FsmName { get { return fsmName; } set { fsmName = value; } }
 
@@ -43,6 +46,19 @@ public class PlayMakerFSM : MonoBehaviour
         eventsSent.Add(eventName);
         if (EventSent != null)
             EventSent(this, eventName);
+        List<System.Func<PlayMakerFSM, FsmStateAction>> actions;
+        if (eventActions.TryGetValue(eventName, out actions))
+        {
+            foreach (System.Func<PlayMakerFSM, FsmStateAction> action in actions)
+                RunAction(action(this));
+        }
+    }
+
+    public void OnEvent(string eventName, System.Func<PlayMakerFSM, FsmStateAction> action)
+    {
+        if (!eventActions.ContainsKey(eventName))
+            eventActions[eventName] = new List<System.Func<PlayMakerFSM, FsmStateAction>>();
+        eventActions[eventName].Add(action);
     }
 
     public void RunAction(FsmStateAction action)

@@ -57,19 +57,24 @@ public class RaceCourseTests
 		return race;
 	}
 
-	[Fact]
-	public void RaceOnTheFirstThemeRunsToTheGoal()
+	[Theory]
+	[InlineData(0)]
+	[InlineData(3)]
+	public void RaceOnTheFirstThemeRunsToTheGoal(int map)
 	{
-		Race race = StartRace(0);
+		Race race = StartRace(map);
 		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
 		for (int i = 0; i < 60 && !race.mng.isHeroineGoalin; i++)
 		{
 			EngineHost.TouchBegin(100, 100);
-			EngineHost.RunSeconds(0.3f);
-			EngineHost.TouchEnd();
 			EngineHost.RunSeconds(0.5f);
+			EngineHost.TouchEnd();
+			EngineHost.RunSeconds(0.3f);
 			System.Console.WriteLine("t=" + race.mng.playTime + " x=" + race.mng.heroinePlayer.GetFlightDistance() + " y=" + race.mng.heroinePlayer.trs.position.y + " rank=" + race.mng.heroinePlayer.ranking);
 		}
 		Assert.True(race.mng.isHeroineGoalin);
+		EngineHost.RunSeconds(3f);
+		foreach (var p in race.events) if (p.Key != PlayMng.Event.FixedUpdated) System.Console.WriteLine(p.Key + " " + p.Value);
+		System.Console.WriteLine("mission " + race.mng.curMissionNum + "/" + race.mng.maxMissionNum + " " + race.mng.missionPersent + " " + race.mng.getMissionObject);
 	}
 }
