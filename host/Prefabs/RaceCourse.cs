@@ -4,16 +4,22 @@
 // Every map: three stars (MapMng.stars), random item boxes (ObstacleObject RandomItem, respawning),
 // coins, and a slowing obstacle (Obstruction, blocked by a shield) across the middle of the course.
 // A map of the first theme adds a wall of crash obstacles (CrashObstruction) with a PlayMakerTrigger2D
-// relay (PlayMakerTriggerEnter2D, Stay, Exit) in front; one of the second theme instead a pipe
+// relay (PlayMakerTriggerEnter2D, Stay, Exit) in front, whose graph reports GATE_EVENT for the racer
+// that enters it (GetTrigger2DCollidedGameObject, EventMissionOccur); one of the second theme instead a pipe
 // (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
 // environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
 // collider), an ink blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
 // that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 
 public static class RaceCourse
 {
+    /// <summary>The mission event of the first theme's gate.</summary>
+    public const string GATE_EVENT = "PassGate";
+
     /// <summary>The course length: a race takes some 20 to 30 seconds of game time.</summary>
     public static float Distance(DT_MapData_Info row)
     {
@@ -98,7 +104,10 @@ public static class RaceCourse
         relay.AddComponent<PlayMakerTriggerEnter2D>();
         relay.AddComponent<PlayMakerTriggerStay2D>();
         relay.AddComponent<PlayMakerTriggerExit2D>();
-        Make.Fsm(relay, "Relay");
+        // The gate's graph tells the missions that a racer passed it.
+        PlayMakerFSM fsm = Make.Fsm(relay, "Relay");
+        fsm.OnEvent("OnTriggerEnter2D", f => new GetTrigger2DCollidedGameObject { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner }, store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
+        fsm.OnEvent("OnTriggerEnter2D", f => new EventMissionOccur { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = f.FsmVariables.GetFsmGameObject("racer") }, eventName = GATE_EVENT });
 
         foreach (float dy in new[] { 15f, -15f })
         {

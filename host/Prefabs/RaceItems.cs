@@ -115,9 +115,19 @@ public static class RaceItems
         return item;
     }
 
+    /// <summary>The pools' templates are prefab assets of their own, which the pools copy.</summary>
     public static RandomItemMng.SpawnObj[] SpawnObjects(GameObject parent)
     {
-        GameObject go = Make.Child(parent, "Mine");
+        RandomItemMng.SpawnObj pool = new RandomItemMng.SpawnObj(8);
+        pool.obj = EngineHost.BuildPrefab(Mine);
+        pool.checkEnable = true;
+        pool.objName = pool.obj.name;
+        return new[] { pool };
+    }
+
+    static GameObject Mine()
+    {
+        GameObject go = new GameObject("Mine");
         go.AddComponent<SpriteRenderer>();
         go.AddComponent<CircleCollider2D>().radius = 2f;
         go.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -133,12 +143,6 @@ public static class RaceItems
             obstacle = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner },
             itemType = SuccessItemMissionObject.SUCCESS_ITEM_TYPE.MISSILE,
         });
-        go.SetActive(false);
-
-        RandomItemMng.SpawnObj pool = new RandomItemMng.SpawnObj(8);
-        pool.obj = go;
-        pool.checkEnable = true;
-        pool.objName = go.name;
-        return new[] { pool };
+        return go;
     }
 }

@@ -16,7 +16,7 @@ public class RaceCourseTests
 		public List<object> Of(PlayMng.Event e) { return events.Where(p => p.Key == e).Select(p => p.Value).ToList(); }
 	}
 
-	static Race StartRace(int mapIdx)
+	static Race StartRace(int mapIdx, int missionId)
 	{
 		Program.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "race-course-test"));
 		DefineBuddy.DefineNetwork.m_bServerMode = false;
@@ -39,7 +39,7 @@ public class RaceCourseTests
 		info.mapfile = row.m_MapFile.ToString();
 		info.mapId = row.m_ID;
 		info.heroineData = new PlayerData(0, "heroine");
-		info.missionInfo = new GameMissionInfo(row.m_StageMissionID, "mission");
+		info.missionInfo = new GameMissionInfo(missionId, "mission");
 		info.arStar = new bool[3];
 		info.recordEventBinaryData = new EventBinaryRecorderData[]
 		{
@@ -57,24 +57,37 @@ public class RaceCourseTests
 		return race;
 	}
 
+	// The heroine runs to the goal on a map of each theme, steered by touch; the race's mission
+	// (7: pass the first theme's gate; 5: take three coins) is counted from what she met, she used
+	// an item from a box and ran into the slowing obstacle; on the second theme the pipe took her in.
 	[Theory]
-	[InlineData(0)]
-	[InlineData(3)]
-	public void RaceOnTheFirstThemeRunsToTheGoal(int map)
+	[InlineData(0, 7)]
+	[InlineData(3, 5)]
+	public void HeroineRacesAShippedMapToTheGoal(int map, int mission)
 	{
-		Race race = StartRace(map);
+		Race race = StartRace(map, mission);
 		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
-		for (int i = 0; i < 60 && !race.mng.isHeroineGoalin; i++)
+		// The player keeps the heroine 4 below the middle of the course: pressed while under it.
+		bool pressed = false;
+		for (int i = 0; i < 600 && !race.mng.isHeroineGoalin; i++)
 		{
-			EngineHost.TouchBegin(100, 100);
-			EngineHost.RunSeconds(0.5f);
-			EngineHost.TouchEnd();
-			EngineHost.RunSeconds(0.3f);
-			System.Console.WriteLine("t=" + race.mng.playTime + " x=" + race.mng.heroinePlayer.GetFlightDistance() + " y=" + race.mng.heroinePlayer.trs.position.y + " rank=" + race.mng.heroinePlayer.ranking);
+			Transform trs = race.mng.heroinePlayer.trs;
+			bool below = trs.position.y < (MapMng.Instance.GetTopY(trs.position.x) + MapMng.Instance.GetBottomY(trs.position.x)) / 2f - 4f;
+			if (below && !pressed)
+				EngineHost.TouchBegin(100, 100);
+			else if (!below && pressed)
+				EngineHost.TouchEnd();
+			pressed = below;
+			EngineHost.RunSeconds(0.1f);
 		}
 		Assert.True(race.mng.isHeroineGoalin);
-		EngineHost.RunSeconds(3f);
-		foreach (var p in race.events) if (p.Key != PlayMng.Event.FixedUpdated) System.Console.WriteLine(p.Key + " " + p.Value);
-		System.Console.WriteLine("mission " + race.mng.curMissionNum + "/" + race.mng.maxMissionNum + " " + race.mng.missionPersent + " " + race.mng.getMissionObject);
+		Assert.InRange(race.mng.heroinePlayer.goalTime, 15f, 40f);
+
+		Assert.True(race.mng.getMissionObject.complete);
+		Assert.True(race.mng.curMissionNum >= race.mng.maxMissionNum);
+		Assert.NotEmpty(race.Of(PlayMng.Event.HeroineUsedItem));
+		Assert.Contains((int)CollisionType.Obstruction, race.Of(PlayMng.Event.HeroineCollision));
+		if (map == 3)
+			Assert.Contains("OnCollision", GameObject.Find("Pipe").GetComponent<PlayMakerFSM>().EventsSent);
 	}
 }
