@@ -4,8 +4,9 @@
 // marked). Blank art: the UI image bundles are empty.
 // A source: its name (the table's English name, which the minimap icons carry), its level-1 stats
 // (DT_CharacterLevel, read by TestPlayMng.ParsingCharacterLevelData), under "rotate" the box collider
-// the race moves and hits with (CharacterCollider), the part dummies "head", "body", "back" (a
-// CharacterRocketDummy the rocket parts look for), the fire/effect/tail/name dummies, the shield and
+// the race moves and hits with (CharacterCollider), the part dummies "head", "body", "back" (without a
+// CharacterRocketDummy, which CharacterSource says is attached only where it is used: the menus' copies
+// wear the rocket too and have no racer for it), the fire/effect/tail/name dummies, the shield and
 // the booster (BoosterObject, FrameSpeed x1.5 for 2 s), and under "uiRoot" the dummy "ui" for the UI
 // parts. Each part hangs two objects by name from the same bundle ("CharacterSources/<part>" and
 // "CharacterSources/<part>_UI"): a CharacterPartsObject (slot 3: a CharacterRocket with a
@@ -101,7 +102,7 @@ public static class CharacterSources
         Make.Child<SpriteRenderer>(rotate, "body_sprite");
         Make.Child(rotate, DUMMIES[0]);
         Make.Child(rotate, DUMMIES[1]);
-        source.rocketDummy = Make.Child<CharacterRocketDummy>(rotate, DUMMIES[2]);
+        Make.Child(rotate, DUMMIES[2]);
         source.fireDummy = Make.Child(rotate, "fire").transform;
         source.rocketFireDummy = Make.Child(rotate, "rocketFire").transform;
         source.effectDummy = Make.Child(rotate, "effect").transform;

@@ -312,14 +312,20 @@ namespace UnityEngine
             }
             else
             {
-                SendTo(p.a, "OnCollision" + phase + "2D", MakeCollision(p.a, p.b));
-                SendTo(p.b, "OnCollision" + phase + "2D", MakeCollision(p.b, p.a));
+                // A callback may destroy either side at once (DestroyImmediate): the other is then not told.
+                if (!Gone(p.a) && !Gone(p.b)) SendTo(p.a, "OnCollision" + phase + "2D", MakeCollision(p.a, p.b));
+                if (!Gone(p.a) && !Gone(p.b)) SendTo(p.b, "OnCollision" + phase + "2D", MakeCollision(p.b, p.a));
             }
+        }
+
+        private static bool Gone(Collider2D c)
+        {
+            return c.m_Destroyed || c.m_GameObject == null || c.m_GameObject.m_Destroyed;
         }
 
         private static void SendTo(Collider2D self, string message, object arg)
         {
-            if (self.m_Destroyed || self.m_GameObject == null || self.m_GameObject.m_Destroyed) return;
+            if (Gone(self)) return;
             Engine.SendToBehaviours(self.m_GameObject, message, arg);
             Rigidbody2D rb = self.attachedRigidbody;
             if (rb != null && !ReferenceEquals(rb.m_GameObject, self.m_GameObject)) Engine.SendToBehaviours(rb.m_GameObject, message, arg);
