@@ -14,11 +14,16 @@ public static class Prefabs
     static GameObject PlayMngPrefab()
     {
         GameObject go = new GameObject("PlayMng");
-        PlayMng mng = go.AddComponent<PlayMng>();
+        PlayMngSettings(go.AddComponent<PlayMng>());
+        return go;
+    }
+
+    /// <summary>The PlayMng prefab's inspector values (also those of the tutorial scene's TutorialPlayMng).</summary>
+    public static void PlayMngSettings(PlayMng mng)
+    {
         // The animation priorities in AniType order (a later member plays over an earlier one).
         mng.animationOrder = new int[(int)AniType.Size];
         for (int i = 0; i < mng.animationOrder.Length; i++)
             mng.animationOrder[i] = i;
-        return go;
     }
 }

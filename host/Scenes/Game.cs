@@ -8,7 +8,7 @@
 //     its back and give-up buttons) and the reward window with its step FSMs, retry and exit buttons.
 //   HUD (off until GameScene.ActiveUI): time, coins, booster gauge and label, rank, mission labels and
 //     icon, pause button.
-// The tutorial's scene (TutorialGame) has the same UI with isTutorial set where the scripts have it.
+// The tutorial's scene (TutorialGame, TutorialGame.cs) has the same UI with isTutorial set where the scripts have it.
 using UnityEngine;
 
 public static class GameSceneBuilder
