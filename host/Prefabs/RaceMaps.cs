@@ -9,7 +9,7 @@
 //   "Camera_6_TileSide" (the player camera holds the view), "Group_1_Obstacle" with what is placed
 //   along the course (RaceCourse), "Group_2_Background" with one BackgroundRepeatObject layer (and a
 //   BackgroundRepeatVertObject one on maps that follow the heroine vertically), the tile mask
-//   (TileMaskObject), the tiles and "OBJ_5_GOAL" at the map distance.
+//   (TileMaskObject), the tiles, "OBJ_5_GOAL" at the map distance and "start_pos_dummy" at the start.
 // A map of the first theme is a flat corridor; the second theme's maps climb and fall (vertical
 // follow on) and hold other objects (see RaceCourse).
 using System.Collections.Generic;
@@ -122,6 +122,7 @@ public static class RaceMaps
         };
         map.maskObj = Make.Child<TileMaskObject>(go, MapMng.OBJ_NAME_MASK);
         Make.Child(go, MapMng.OBJ_NAME_GOAL).transform.localPosition = new Vector3(map.mapDistance, 0f, 0f);
+        Make.Child(go, "start_pos_dummy"); // where TutorialPlayMng puts the heroine: the course's start, between the edges
 
         GameObject background = Make.Child(go, MapMng.GROUP_NAME_BACKGROUND);
         List<MapMng.BackgroundObjInfo> layers = new List<MapMng.BackgroundObjInfo>();

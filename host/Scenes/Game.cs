@@ -26,6 +26,8 @@ public static class GameSceneBuilder
     public static GameObject[] UI(GameScene scene, bool tutorial)
     {
         GameObject ui = Make.Root("UI");
+        // NGUI's root scale, 2 / the screen height (GameResultWindow.uirootPixel): the result slots stand past the goal.
+        ui.transform.localScale = Vector3.one * 2f / 1080f;
         GameObject hud = Make.Child(ui, "HUD");
         hud.SetActive(false);
 
