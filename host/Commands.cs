@@ -15,6 +15,7 @@
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
+//   pause true|false               the app goes to the background / comes back (OnApplicationPause)
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
 //   quit                           stop (also when the game calls Application.Quit)
@@ -95,6 +96,9 @@ public static class Commands
                 EngineHost.Frame();
                 EngineHost.KeyUp(key);
                 EngineHost.Frame();
+                break;
+            case "pause":
+                EngineHost.ApplicationPause(bool.Parse(words[1]));
                 break;
             case "prefs":
                 Prefs(words, o);

@@ -465,11 +465,11 @@ namespace UnityEngine
             }
         }
 
-        private static void CallAll(string message)
+        internal static void CallAll(string message, object arg = null)
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
-                if (mb.m_Started && CanRun(mb)) Invoke(mb, message);
+                if (mb.m_Started && CanRun(mb)) Invoke(mb, message, arg);
             }
         }
 

@@ -29,6 +29,8 @@
 //   RunUntil(cond, maxFrames) -> whether cond became true (checked before each frame).
 //   TouchBegin(x, y, fingerId = 0), TouchEnd(fingerId = 0)
 //   KeyDown(key), KeyUp(key)       input seen by the next frame(s), see Input.cs.
+//   ApplicationPause(pause)        the app goes to the background (true) or comes back (false):
+//                                  OnApplicationPause(pause) to every running behaviour.
 //   QuitRequested                  true once the game called Application.Quit().
 //   Debug.Log/LogWarning/LogError write to Console.Out with "[Log] " / "[Warning] " / "[Error] ".
 //                                  Exceptions thrown by game messages and coroutines are logged as errors
@@ -154,6 +156,8 @@ namespace UnityEngine
         public static void TouchEnd(int fingerId = 0) { Input.EndTouch(fingerId); }
         public static void KeyDown(KeyCode key) { Input.KeyDown(key); }
         public static void KeyUp(KeyCode key) { Input.KeyUp(key); }
+
+        public static void ApplicationPause(bool pause) { Engine.CallAll("OnApplicationPause", pause); }
 
         public static bool QuitRequested { get { return Application.s_QuitRequested; } }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): the platform services. Inert: the Android
 // bridge does nothing and returns defaults, there are no crash reports, the social user is never signed in
-// (ReportProgress calls back false), and no ad is ever ready. UnityEngine.Networking only needs to exist.
+// (ReportProgress calls back false), and a rewarded video is shown as no video at all that counts as
+// watched (Show answers Finished at once). UnityEngine.Networking only needs to exist.
 using System;
 
 namespace UnityEngine
@@ -85,8 +86,11 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool IsReady() { return false; }
+        public static bool IsReady() { return true; }
 
-        public static void Show(string zoneId, ShowOptions options) { }
+        public static void Show(string zoneId, ShowOptions options)
+        {
+            if (options != null && options.resultCallback != null) options.resultCallback(ShowResult.Finished);
+        }
     }
 }
