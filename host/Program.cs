@@ -2,10 +2,11 @@
 // PlayerPrefs file, invariant culture), registers the scene and prefab builders, loads build scene 0
 // (the login scene) and then runs the player's commands (Commands.cs) from stdin or a file.
 //
-//   dotnet run --project host -- [--data DIR] [--script FILE] [--server-map FROM=TO,...]
+//   dotnet run --project host -- [--data DIR] [--script FILE] [--server-map FROM=TO,...] [--facebook-user ID]
 //     --data DIR     persistentDataPath and PlayerPrefs.json (default: ./save, or $GAME_DATA)
 //     --script FILE  read the commands from FILE instead of stdin
 //     --server-map   WWW sends what the code addresses to host[:port] FROM to host:port TO
+//     --facebook-user ID   the Facebook stand-in signs in as the user ID
 using System;
 using System.Globalization;
 using System.IO;
@@ -24,9 +25,10 @@ public static class Program
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
             else if (args[i] == "--script" && i + 1 < args.Length) script = args[++i];
             else if (args[i] == "--server-map" && i + 1 < args.Length) serverMap = args[++i];
+            else if (args[i] == "--facebook-user" && i + 1 < args.Length) FB.signInUser = args[++i];
             else
             {
-                Console.Error.WriteLine("usage: Host [--data DIR] [--script FILE] [--server-map FROM=TO,...]");
+                Console.Error.WriteLine("usage: Host [--data DIR] [--script FILE] [--server-map FROM=TO,...] [--facebook-user ID]");
                 return 2;
             }
         }

@@ -8,9 +8,8 @@
 //     sends that once the saved data is loaded, which the character list and the stage map read in
 //     their Start): comGetCharacter with the figure list and the toy shop dialog (parts lists),
 //     comStageScroller with a theme of stage pads per theme of the map table, and the stage dialog
-//     with comGetStageInfo.
-// Dialogs start hidden, as the open-dialog FSM shows them. The friend records and photos of the
-// server and Facebook paths are left out.
+//     with comGetStageInfo and its friends' records (a comFriendRecordState row per friend).
+// Dialogs start hidden, as the open-dialog FSM shows them.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -188,6 +187,23 @@ public static class MainScene
         info.arDeactiveStars = Make.Objects(go, "StarOff", 3);
         info.goDisconnected = Make.Child(go, "Disconnected");
         info.goConnected = Make.Child(go, "Connected");
+        info.scrollViewFriends = Make.Child<UIScrollView>(info.goConnected, "Friends");
+        info.gridFriendRoot = Make.Child<UIGrid>(info.scrollViewFriends.gameObject, "FriendGrid");
+        info.resFriendRecord = EngineHost.BuildPrefab(FriendRecord);
+    }
+
+    // comFriendRecordState's row: the crowns, the photo or its placeholder, the best time.
+    static GameObject FriendRecord()
+    {
+        GameObject go = new GameObject("FriendRecord");
+        comFriendRecordState state = go.AddComponent<comFriendRecordState>();
+        state.goCrownGold = Make.Child(go, "CrownGold");
+        state.goCrownSilver = Make.Child(go, "CrownSilver");
+        state.goCrownBronze = Make.Child(go, "CrownBronze");
+        state.goEmptyPhoto = Make.Child(go, "EmptyPhoto");
+        state.texPhoto = Make.Child<UITexture>(go, "Photo");
+        state.labelRecordTime = Make.Label(go, "LabelRecordTime");
+        return go;
     }
 
     // One theme per theme of the map table, three cells wide, with a stage pad per map row.

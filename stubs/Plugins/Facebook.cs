@@ -1,6 +1,7 @@
 // Stand-in for the Facebook Unity SDK 6.x (FB, FBResult, HttpMethod, the Facebook delegates).
-// Nobody can sign in here: Init succeeds and calls back; the user is never logged in; Login, Feed
-// and API answer at once through their callback with an FBResult that carries an Error.
+// Init succeeds and calls back. Nobody can sign in unless the host names a user (signInUser, its
+// --facebook-user option): Login then signs in as that user at once; else Login, like Feed and API
+// always, answers at once through its callback with an FBResult that carries an Error.
 using System.Collections.Generic;
 
 namespace Facebook
@@ -32,9 +33,12 @@ public class FBResult
 public static class FB
 {
     public static bool IsInitialized { get; private set; }
-    public static bool IsLoggedIn { get { return false; } }
-    public static string UserId { get { return ""; } }
-    public static string AccessToken { get { return ""; } }
+    /// <summary>The user a Login signs in as (a host setting); null: nobody can sign in.</summary>
+    public static string signInUser;
+    private static bool loggedIn;
+    public static bool IsLoggedIn { get { return loggedIn; } }
+    public static string UserId { get { return loggedIn ? signInUser : ""; } }
+    public static string AccessToken { get { return loggedIn ? "token-" + signInUser : ""; } }
 
     public static void Init(Facebook.InitDelegate onInitComplete, Facebook.HideUnityDelegate onHideUnity = null, string authResponse = null)
     {
@@ -45,11 +49,14 @@ public static class FB
 
     public static void Login(string scope = "", Facebook.FacebookDelegate callback = null)
     {
-        if (callback != null)
+        loggedIn = signInUser != null;
+        if (loggedIn && callback != null)
+            callback(new FBResult("{\"is_logged_in\":true}"));
+        else if (callback != null)
             callback(new FBResult("{\"is_logged_in\":false}", "Not logged in: Facebook sign-in was cancelled (not available here)"));
     }
 
-    public static void Logout() { }
+    public static void Logout() { loggedIn = false; }
 
     public static void Feed(
         string toId = "",
