@@ -5,6 +5,8 @@
 //     for N racers holding N comCellRacerState cells. comRaceStarter keeps it across the load of "Game"
 //     (arDontDestroyObject), where it drives the gauge until the race starts, then destroys it.
 //   Background: what the loading screen drops before it loads "Game" (arDestoryObject).
+//   PrefabsPoolMng: the pool drops itself in "Game", so each race loading brings one (it skips the
+//     atlases on this level, 2; the login scene's one, kept until then, makes it drop itself).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,6 +19,8 @@ public static class RaceLoadingScene
     {
         GameObject ui = Make.Root("LoadingUI");
         GameObject background = Make.Root("Background");
+        GameObject pool = Make.Root("PrefabsPoolMng");
+        pool.AddComponent<PrefabsPoolMng>();
         Make.Child<Camera>(background, "BackgroundCamera");
 
         comRaceStarter starter = ui.AddComponent<comRaceStarter>();
@@ -50,6 +54,6 @@ public static class RaceLoadingScene
         }
         starter.myRaceState = starter.listSetRacer[0].listRacerState[0];
 
-        Make.Activate(ui, background);
+        Make.Activate(ui, background, pool);
     }
 }
