@@ -232,6 +232,7 @@ public partial class GameServer
         if (stage == null)
             return new CResponseGameEnd { ReturnCode = Refused, Gold = a.Money, Heart = a.Heart, TotalAccountExp = a.Exp };
         int grade = Math.Max(0, Math.Min(r.Grade, 3));
+        Console.WriteLine("  place " + (grade + 1) + ", stage " + r.MapID + (r.StagePurpose == 1 ? " cleared" : "") + ", " + r.ReplayDataSize + " replay bytes");
         a.Money += Math.Max(0, r.Gold);
         int score = 10 * (3 - grade);
         a.Streak = grade == 0 ? a.Streak + 1 : 0;
