@@ -75,13 +75,13 @@ public class LobbyScreenTests
         Assert.NotEqual(string.Empty, DefineNetwork.m_ukey);
     }
 
-    // Races on stage 60000 finished first, as the race's end reports them.
+    // Races on stage 60000 finished first with two stars and a replay, as the race's end reports them.
     static void Races(int count)
     {
         for (int i = 0; i < count; i++)
         {
             Run(DefineNetwork.RequestRaceStartMessage("60000"));
-            Run(DefineNetwork.RequestRaceEndMessage(0, 60000, 10, null, 1, new[] { 1, 1, 0 }, 30f, 30f));
+            Run(DefineNetwork.RequestRaceEndMessage(0, 60000, 10, new byte[] { 1, 2 }, 1, new[] { 1, 1, 0 }, 30f, 30f, null, 3000));
         }
     }
 
@@ -125,6 +125,119 @@ public class LobbyScreenTests
         Assert.Equal("30", rank.m_listRankCards[0].state.m_point.text);
         Assert.Equal(2, rank.m_userRanking);
         Assert.Equal("BRONZE", rank.m_labelLeague.text);
+
+        // The racer's profile (the card's FSM hands its user key over).
+        Call(rank, "SetUserKey", rank.m_listRankCards[0].state.m_fsm.FsmVariables.GetFsmString("userKey").Value);
+        Call(rank, "OpenProfile", Vector3.zero);
+        Assert.True(EngineHost.RunUntil(() => rank.m_fsmCam.EventsSent.Contains("Event_ViewDialogProfile"), 300));
+        Assert.Equal("racer", rank.m_fsmDialogProfile.FsmVariables.GetFsmString("profile_nickname").Value);
+        Assert.Equal("1", rank.m_fsmDialogProfile.FsmVariables.GetFsmString("profile_record1st").Value.Trim());
+        Stop();
+    }
+
+    [Fact]
+    public void League_LevelUpMailsGiveHeartsAndSlotItemsThatStayEquippedAfterARestart()
+    {
+        string folder = Folder();
+        Start(folder);
+        Login("mailer");
+        Races(10);
+        PlayerPrefs.SetInt("ToyRaceTutorialFingerStart", 1);
+        SetupRank rank = League();
+        int hearts = DefineNetwork.m_hearts;
+
+        // Level 2 brings hearts, level 3 a slot: each mail's dialog, then the FSM reads it.
+        Call(rank, "ActiveUIControl");
+        Assert.True(EngineHost.RunUntil(() => rank.m_fsmCam.EventsSent.Contains("Event_ViewDialogLevelReward"), 300));
+        Call(rank, "ReadMail");
+        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_listMail.Count == 1, 300));
+        Assert.Equal(hearts + 2, DefineNetwork.m_hearts);
+        Assert.True(rank.m_fsmEffectHeart.gameObject.activeSelf);
+        rank.EnableStarted();
+        EngineHost.Frame();
+        Assert.Equal(2, rank.m_fsmCam.FsmVariables.GetFsmInt("toType").Value);
+        Call(rank, "ReadMail");
+        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_listMail.Count == 0, 300));
+
+        rank = League();
+        SetupSlotItem slots = Find<SetupSlotItem>("SlotItem");
+        slots.gameObject.SetActive(true);
+        EngineHost.Frame();
+        StateSlotItem rocket = slots.m_listSlotShop[0];
+        Assert.True(rocket.arButton[(int)StateSlotItem.SlotItemState.Equip].activeSelf);
+        rocket.OnEquip();
+        Assert.True(EngineHost.RunUntil(() => rocket.arButton[(int)StateSlotItem.SlotItemState.UnEquip].activeSelf, 300));
+        Assert.Equal("icon_slot_rocket", rank.m_arSlots[0].item.spriteName);
+
+        Start(folder);
+        Login(null);
+        rank = League();
+        Assert.True(rank.m_arSlots[0].item.gameObject.activeSelf);
+        Assert.Equal("icon_slot_rocket", rank.m_arSlots[0].item.spriteName);
+        Stop();
+    }
+
+    [Fact]
+    public void Round_ListsStagesRecordsAndTheDivisionAndShowsTheEmptyStates()
+    {
+        Start(Folder());
+        Login("rounder");
+        Races(1);
+        EngineHost.LoadLevel("Round");
+        EngineHost.Frame();
+
+        GetStageList stages = Find<GetStageList>("StageList");
+        Call(stages, "Init");
+        Assert.True(EngineHost.RunUntil(() => stages.rootList.GetChildList().Count == 2, 300));
+        Assert.Equal("5 / 5", stages.labelFuel.text);
+
+        comGetCharacterList toys = Find<comGetCharacterList>("CharacterList");
+        Call(toys, "SetCharacterInfo", 10000);
+        Assert.Contains("Event_Have", toys.fsmDialogToyInfo.EventsSent);
+
+        comGetStageRecord records = Find<comGetStageRecord>("StageRecord");
+        records.Request(60000);
+        Assert.True(EngineHost.RunUntil(() => records.labelLeadName.text == "rounder", 300));
+        Assert.True(records.goRootLead.activeSelf);
+        records.DestroyStageRecord();
+        records.Request(60001);
+        Assert.True(EngineHost.RunUntil(() => !records.goRootLead.activeSelf, 300));
+
+        comGetRoundRecord division = Find<comGetRoundRecord>("RoundRecord");
+        division.Request();
+        Assert.True(EngineHost.RunUntil(() => division.rootRoundRankList.transform.childCount == 1, 300));
+        Assert.Equal("1", division.labelYourRank.text);
+
+        comGetMailList mail = Find<comGetMailList>("MailList");
+        mail.Request();
+        PlayMakerFSM blur = Array.Find(Find<PlayMakerFSM>("RoundLobby").GetComponents<PlayMakerFSM>(), f => f.FsmName == "FSM_Blur");
+        Assert.True(EngineHost.RunUntil(() => blur.EventsSent.Contains("Event_UnBlur"), 300));
+        Assert.Equal(0, mail.rootCell.transform.childCount);
+
+        // A stage list that can't be had logs out.
+        Stop();
+        Call(stages, "Init");
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 0, 3000));
+    }
+
+    [Fact]
+    public void RoundRecord_ShowsEachStagesStarsAndGoesBackToTheMenu()
+    {
+        Start(Folder());
+        Login("starry");
+        Races(1);
+        EngineHost.LoadLevel("RoundRecord");
+        SetupRecord record = Find<SetupRecord>("SetupRecord");
+        Assert.True(EngineHost.RunUntil(() => record.listStageRecord.Count == DataTableManager.Instance.GetMapDataCount(), 300));
+
+        Call(record, "AnimationStarFadeIn");
+        Assert.True(EngineHost.RunUntil(() => record.fsmAniManager.EventsSent.Contains("Event_RecordStateAni"), 300));
+        Assert.Equal(2, record.listStageRecord[0].FsmVariables.GetFsmInt("StarNum").Value);
+        Assert.Equal("2", record.labelTotalStar.text);
+
+        Call(record, "LoadScene");
+        EngineHost.Frame();
+        Assert.Equal("MainUI_v2", Application.loadedLevelName);
         Stop();
     }
 
