@@ -78,6 +78,8 @@ public class LobbyScreenTests
     // Races on stage 60000 finished first with two stars and a replay, as the race's end reports them.
     static void Races(int count)
     {
+        DefineNetwork.m_listStageRecordData.Clear();
+        DefineNetwork.m_listStageRecordData.Add(new CStageData { id = 60000 });
         for (int i = 0; i < count; i++)
         {
             Run(DefineNetwork.RequestRaceStartMessage("60000"));
@@ -192,6 +194,7 @@ public class LobbyScreenTests
         Assert.Equal("5 / 5", stages.labelFuel.text);
 
         comGetCharacterList toys = Find<comGetCharacterList>("CharacterList");
+        Assert.True(EngineHost.RunUntil(() => toys.fsmCharacterList[0].fsm.FsmVariables.GetFsmBool("bHave").Value, 300));
         Call(toys, "SetCharacterInfo", 10000);
         Assert.Contains("Event_Have", toys.fsmDialogToyInfo.EventsSent);
 
