@@ -89,6 +89,8 @@ public static class CharacterSources
     {
         DT_Shop_Character_Info info = DataTableManager.Instance.GetCharacter(index);
         GameObject go = new GameObject(name);
+        // The character's own Animation, which its Awake takes as aniObj (the rank cards set its culling).
+        go.AddComponent<Animation>();
         CharacterSource source = go.AddComponent<CharacterSource>();
         source.characterName = info.m_Name_ENG;
         source.data = TestPlayMng.ParsingCharacterLevelData(info.m_ID - 10000, 1);
