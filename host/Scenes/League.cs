@@ -9,6 +9,8 @@
 //     the ranking is in).
 //   StartRoot: the race start panel (SetupStart, parked and hidden by its Start until the FSM shows
 //     it); RaceStart keeps this root across the load of "Game" and destroys League.
+//   PrefabsPoolMng: the atlases of the background and the parts (the pool drops itself in a race, so
+//     the lobby brings one; a second one drops itself).
 // The cards, parts cards and slot shop items are prefabs built here.
 using UnityEngine;
 
@@ -20,6 +22,8 @@ public static class LeagueScene
     public static void Build()
     {
         GameObject ui = Make.Root(NAME);
+        GameObject pool = Make.Root("PrefabsPoolMng");
+        pool.AddComponent<PrefabsPoolMng>();
         UICamera cam = Make.Child<UICamera>(ui, "Camera");
         PlayMakerFSM fsmCam = Make.Fsm(ui, "CamControl", "FSM");
         PlayMakerFSM fsmHeart = Make.Fsm(ui, "EffectHeart", "FSM");
@@ -67,7 +71,7 @@ public static class LeagueScene
         start.arDestroyObjects = new GameObject[] { ui };
         start.m_sprLoadingGauge = Make.Child<UISprite>(start.gameObject, "LoadingGauge");
 
-        Make.Activate(ui, startRoot);
+        Make.Activate(pool, ui, startRoot);
     }
 
     static SetupRank Rank(GameObject ui, UICamera cam, PlayMakerFSM fsmCam, SetupUIBG bg)

@@ -10,7 +10,7 @@
 //     rank and the play buttons.
 //   RoundRecord (comGetRoundRecord): the round dialog with a row per player of the division.
 //   MailList (comGetMailList): the mail dialog with a cell per mail.
-// Dialogs start hidden, as the dialog FSM shows them.
+// Dialogs start hidden, as the dialog FSM shows them. A PrefabsPoolMng comes along, as in "League".
 using UnityEngine;
 
 public static class RoundScene
@@ -20,6 +20,8 @@ public static class RoundScene
     public static void Build()
     {
         GameObject root = Make.Root("RoundLobby");
+        GameObject pool = Make.Root("PrefabsPoolMng");
+        pool.AddComponent<PrefabsPoolMng>();
         Make.Fsm(root, "FSM_Starter");
         Make.Fsm(root, "FSM_Blur");
         Make.Fsm(root, "FSM_Dialog");
@@ -40,7 +42,7 @@ public static class RoundScene
         mail.rootCell = Make.Child<UIGrid>(mail.scrollViewMail.gameObject, "MailGrid");
         mail.resCellMessage = EngineHost.BuildPrefab(() => new GameObject("CellMessage"));
 
-        Make.Activate(root);
+        Make.Activate(pool, root);
     }
 
     static GameObject Dialog(GameObject parent, string name)
