@@ -12,6 +12,16 @@
 //                                  call a method (public or not) by name; one that returns IEnumerator
 //                                  runs as a coroutine on that component, as an FSM action would
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
+//   action OBJ ACTION [field=VALUE ...]
+//                                  run the game's PlayMaker action ACTION (src/HutongGames/PlayMaker/
+//                                  Actions) on OBJ's FSM as a state would: Reset's defaults, then the
+//                                  fields given, OnEnter, then frames (OnUpdate/OnFixedUpdate) until it
+//                                  finishes or sends an event, at most seconds=S (default 10; 0: OnEnter
+//                                  only); fsm=NAME picks the FSM (else the first, or a new "FSM"). VALUE:
+//                                  $var (the FSM's variable), @OBJ (an object, or its component of the
+//                                  field's type; @A,@B for an array), owner, x,y,z / r,g,b,a, or a literal
+//                                  (an FsmEvent field takes the event's name). Prints the variables it
+//                                  set and the events it sent.
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
@@ -27,6 +37,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Text.Json;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 public static class Commands
@@ -81,6 +92,9 @@ public static class Commands
                 break;
             case "event":
                 Event(words, o);
+                break;
+            case "action":
+                RunAction(words, o);
                 break;
             case "touch":
                 EngineHost.TouchBegin(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
@@ -270,6 +284,123 @@ public static class Commands
             return;
         }
         throw new ArgumentException("no FSM on " + go.name);
+    }
+
+    // ---------------------------------------------------------------- FSM actions
+
+    static void RunAction(List<string> words, TextWriter o)
+    {
+        GameObject go = Find(words[1]);
+        Type type = typeof(SetupLogin).Assembly.GetType("HutongGames.PlayMaker.Actions." + words[2]);
+        if (type == null || !type.IsSubclassOf(typeof(FsmStateAction))) throw new ArgumentException("no action " + words[2]);
+        Dictionary<string, string> values = new Dictionary<string, string>();
+        foreach (string word in words.GetRange(3, words.Count - 3))
+        {
+            int eq = word.IndexOf('=');
+            if (eq <= 0) throw new ArgumentException("expected field=VALUE: " + word);
+            values[word.Substring(0, eq)] = word.Substring(eq + 1);
+        }
+        string fsmName = Option(values, type, "fsm");
+        string seconds = Option(values, type, "seconds");
+        PlayMakerFSM fsm = null;
+        foreach (PlayMakerFSM f in go.GetComponents<PlayMakerFSM>())
+        {
+            if (fsm == null && (fsmName == null || f.FsmName == fsmName)) fsm = f;
+        }
+        if (fsm == null) fsm = Make.Fsm(go, fsmName ?? "FSM");
+
+        // The action as the FSM's asset holds it: Reset's defaults, variables PlayMaker's loader
+        // never leaves null, then the fields given.
+        FsmStateAction action = (FsmStateAction)Activator.CreateInstance(type);
+        action.Reset();
+        FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+        Dictionary<FieldInfo, string> before = new Dictionary<FieldInfo, string>();
+        foreach (FieldInfo f in fields)
+        {
+            string text;
+            if (values.TryGetValue(f.Name, out text)) f.SetValue(action, FieldValue(text, f.FieldType, fsm));
+            else if (f.GetValue(action) == null && (f.FieldType.IsSubclassOf(typeof(NamedVariable)) || f.FieldType == typeof(FsmOwnerDefault)))
+                f.SetValue(action, Activator.CreateInstance(f.FieldType));
+            values.Remove(f.Name);
+            if (f.GetValue(action) is NamedVariable) before[f] = VariableText((NamedVariable)f.GetValue(action));
+        }
+        if (values.Count > 0) throw new ArgumentException("no field " + string.Join(", ", values.Keys) + " on " + type.Name);
+
+        int sent = fsm.EventsSent.Count, frames = 0;
+        int max = (int)Math.Ceiling(float.Parse(seconds ?? "10", CultureInfo.InvariantCulture) * 60);
+        fsm.RunAction(action);
+        for (; !action.Finished && frames < max && fsm != null; frames++) EngineHost.Frame();
+
+        foreach (FieldInfo f in before.Keys)
+        {
+            NamedVariable v = (NamedVariable)f.GetValue(action);
+            string text = VariableText(v);
+            if (v.UseVariable || text != before[f] || f.IsDefined(typeof(UIHintAttribute)))
+                o.WriteLine("= " + f.Name + (v.UseVariable ? " $" + v.Name : "") + " " + text);
+        }
+        string events = string.Join(", ", fsm.EventsSent.GetRange(sent, fsm.EventsSent.Count - sent));
+        o.WriteLine("= " + (action.Finished ? "finished" : "running") + " after " + frames + " frames" + (events.Length > 0 ? ", events: " + events : ""));
+    }
+
+    // fsm= and seconds= are the command's own unless the action has a field of that name.
+    static string Option(Dictionary<string, string> values, Type type, string key)
+    {
+        string value;
+        if (type.GetField(key) != null || !values.TryGetValue(key, out value)) return null;
+        values.Remove(key);
+        return value;
+    }
+
+    static object FieldValue(string text, Type type, PlayMakerFSM fsm)
+    {
+        if (type == typeof(FsmOwnerDefault))
+        {
+            FsmOwnerDefault owner = new FsmOwnerDefault();
+            if (text == "owner") return owner;
+            owner.OwnerOption = OwnerDefaultOption.SpecifyGameObject;
+            owner.GameObject = (FsmGameObject)FieldValue(text, typeof(FsmGameObject), fsm);
+            return owner;
+        }
+        if (type.IsSubclassOf(typeof(NamedVariable)))
+        {
+            if (text.StartsWith("$"))
+            {
+                MethodInfo get = typeof(FsmVariables).GetMethod("Get" + type.Name);
+                if (get == null) throw new ArgumentException("no FSM variables of type " + type.Name);
+                return get.Invoke(fsm.FsmVariables, new object[] { text.Substring(1) });
+            }
+            object variable = Activator.CreateInstance(type);
+            PropertyInfo value = type.GetProperty("Value");
+            value.SetValue(variable, FieldValue(text, value.PropertyType, fsm));
+            return variable;
+        }
+        if (type == typeof(FsmEvent)) return new FsmEvent(text);
+        if (type.IsArray)
+        {
+            string[] parts = text.Split(',');
+            Array array = Array.CreateInstance(type.GetElementType(), parts.Length);
+            for (int i = 0; i < parts.Length; i++) array.SetValue(FieldValue(parts[i], type.GetElementType(), fsm), i);
+            return array;
+        }
+        if (text.StartsWith("@"))
+        {
+            GameObject go = Find(text.Substring(1));
+            return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
+        }
+        if (type == typeof(Vector3) || type == typeof(Color))
+        {
+            float[] f = Array.ConvertAll(text.Split(','), x => float.Parse(x, CultureInfo.InvariantCulture));
+            return type == typeof(Vector3) ? (object)new Vector3(f[0], f[1], f[2]) : new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
+        }
+        return Convert(text, type);
+    }
+
+    static string VariableText(NamedVariable v)
+    {
+        object value = v.GetType().GetProperty("Value").GetValue(v);
+        if (value is GameObject) return PathOf((GameObject)value);
+        if (value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null)) return "null";
+        return string.Format(CultureInfo.InvariantCulture, "{0}", value);
     }
 
     // ---------------------------------------------------------------- prefs
