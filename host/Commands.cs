@@ -10,7 +10,8 @@
 //                                  Component "GameObject" is the object itself
 //   call OBJ.Component.Method [ARG ...]
 //                                  call a method (public or not) by name; one that returns IEnumerator
-//                                  runs as a coroutine on that component, as an FSM action would
+//                                  runs as a coroutine on that component, as an FSM action would; a
+//                                  field or property without ARG shows its value
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   action OBJ ACTION [field=VALUE ...]
 //                                  run the game's PlayMaker action ACTION (src/HutongGames/PlayMaker/
@@ -26,6 +27,7 @@
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
+//   load NAME                      load a scene by name, as an FSM's Load Level action would
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
 // Arguments and values may be "quoted".
@@ -111,6 +113,9 @@ public static class Commands
                 break;
             case "prefs":
                 Prefs(words, o);
+                break;
+            case "load":
+                EngineHost.LoadLevel(words[1]);
                 break;
             case "quit":
                 return false;
@@ -219,6 +224,7 @@ public static class Commands
     static object Convert(string text, Type type)
     {
         if (type == typeof(string)) return text;
+        if (text == "null" && !type.IsValueType) return null;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
@@ -228,20 +234,20 @@ public static class Commands
     {
         string member;
         object c = Target(spec, out member);
+        MemberInfo m = Field(c, member, true);
+        if (m is FieldInfo) ((FieldInfo)m).SetValue(c, Convert(value, ((FieldInfo)m).FieldType));
+        else ((PropertyInfo)m).SetValue(c, Convert(value, ((PropertyInfo)m).PropertyType));
+    }
+
+    // A field, or a property (writable when set), of c's type or a base type.
+    static MemberInfo Field(object c, string member, bool set)
+    {
         for (Type t = c.GetType(); t != null; t = t.BaseType)
         {
             FieldInfo f = t.GetField(member, MEMBERS | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(c, Convert(value, f.FieldType));
-                return;
-            }
+            if (f != null) return f;
             PropertyInfo p = t.GetProperty(member, MEMBERS | BindingFlags.DeclaredOnly);
-            if (p != null && p.CanWrite)
-            {
-                p.SetValue(c, Convert(value, p.PropertyType));
-                return;
-            }
+            if (p != null && (p.CanWrite || !set)) return p;
         }
         throw new ArgumentException("no field " + member + " on " + c.GetType().Name);
     }
@@ -271,7 +277,10 @@ public static class Commands
                 return;
             }
         }
-        throw new ArgumentException("no method " + member + " with " + args.Count + " arguments on " + c.GetType().Name);
+        if (args.Count > 0) throw new ArgumentException("no method " + member + " with " + args.Count + " arguments on " + c.GetType().Name);
+        MemberInfo field = Field(c, member, false);
+        object value = field is FieldInfo ? ((FieldInfo)field).GetValue(c) : ((PropertyInfo)field).GetValue(c);
+        o.WriteLine("= " + (value ?? "null"));
     }
 
     static void Event(List<string> words, TextWriter o)

@@ -139,7 +139,7 @@ public class InAppPurchaseManager : SingletonMonoBehaviour<InAppPurchaseManager>
 		{
 			m_bPurchasing = true;
 			
-			DefinePlugins.BuyInApp(productId);
+			bool bStarted = DefinePlugins.BuyInApp(productId);
 			// Saves the product id so Start can resend the purchase if the app stops midway.
 			PlayerPrefs.SetInt("ProductIDStorage",id);
 		
@@ -154,11 +154,11 @@ public class InAppPurchaseManager : SingletonMonoBehaviour<InAppPurchaseManager>
 			m_dialogCam.eventReceiverMask = 1 << LayerMask.NameToLayer("Default");
 			
 			// Polls the plugin once a second until it leaves None and Purchaing. There is no time
-			// limit.
+			// limit. A purchase the store never took (off iOS) is not waited for.
 			yield return new WaitForSeconds(1);
 
 			DefinePlugins.IAPType _iapType = DefinePlugins.StateCurrentInApp();
-			while(_iapType == DefinePlugins.IAPType.Purchaing || _iapType == DefinePlugins.IAPType.None)
+			while(bStarted && (_iapType == DefinePlugins.IAPType.Purchaing || _iapType == DefinePlugins.IAPType.None))
 			{
 				yield return new WaitForSeconds(1);
 				

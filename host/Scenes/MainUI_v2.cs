@@ -131,7 +131,57 @@ public static class MainScene
         scroller.trsLeftMyFlag = Make.Child(lobby, "LeftMyFlag").transform;
         scroller.trsRightMyFlag = Make.Child(lobby, "RightMyFlag").transform;
 
+        Options(main);
+        // InAppPurchaseManager, the iOS shop: the cameras it blocks while buying, the shop dialog and
+        // the add-coin boards of the main board and of the toy shop.
+        InAppPurchaseManager iap = Make.Child<InAppPurchaseManager>(main, "InAppPurchaseManager");
+        iap.m_uiCam = Make.Child<UICamera>(main, "UICamera");
+        iap.m_dialogCam = camDialog;
+        iap.m_fsmDialogShop = fsmShop;
+        iap.m_fsmAddCoinMainBoard = Make.Fsm(goMyInfo, "AddCoinMainBoard", "FSM");
+        iap.m_fsmAddCoinToyBoxBoard = Make.Fsm(fsmToyShop.gameObject, "AddCoinToyBoxBoard", "FSM");
+        iap.m_fsmAddCoinMainBoard.gameObject.SetActive(false);
+        iap.m_fsmAddCoinToyBoxBoard.gameObject.SetActive(false);
+
         Make.Activate(main);
+    }
+
+    // The options dialog (opened by its FSM, which reads the sound toggles and the language list and
+    // runs ToyRaceUIBgmMode / ToyRaceUISoundMode or comGetMyInfo.SetLanguage), the credits it shows
+    // (GetCreditsList fills the grid of an AutoScrollingPanel with rows: job label, name label), and
+    // the web view that OpenHtmlWebView shows (UniWebViewInstance: the view and its close button).
+    static void Options(GameObject main)
+    {
+        GameObject options = Make.Fsm(main, "OptionDialog", "FSM").gameObject;
+        Make.Child<UIToggle>(options, "BgmToggle");
+        Make.Child<UIToggle>(options, "SoundToggle");
+        UIPopupList language = Make.Child<UIPopupList>(options, "LanguagePopup");
+        language.items.AddRange(System.Enum.GetNames(typeof(DefineBuddy.ToyRaceLanguage)));
+        language.value = DefineBuddy.DefineNetwork.m_Language.ToString();
+        Make.Child<UIButton>(options, "BtCredits");
+        GameObject credits = Make.Child(options, "Credits");
+        GameObject panel = Make.Child(credits, "CreditsPanel");
+        panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 1280, 600);
+        GetCreditsList list = credits.AddComponent<GetCreditsList>();
+        list.autoScollPanel = panel.AddComponent<AutoScrollingPanel>();
+        list.listRoot = Make.Child<UIGrid>(panel, "CreditsGrid");
+        list.resList = EngineHost.BuildPrefab(CreditRow);
+        credits.SetActive(false);
+        options.SetActive(false);
+
+        UniWebViewInstance web = Make.Child<UniWebViewInstance>(main, "WebView");
+        web.webView = Make.Child(web.gameObject, "View");
+        web.closeButton = Make.Child(web.gameObject, "BtCloseWebView");
+        web.webView.SetActive(false);
+        web.closeButton.SetActive(false);
+    }
+
+    static GameObject CreditRow()
+    {
+        GameObject go = new GameObject("CreditRow");
+        Make.Label(go, "LabelJob");
+        Make.Label(go, "LabelName");
+        return go;
     }
 
     // comStateFigure's card: its FSM, a name label and a figure sprite.

@@ -7,5 +7,6 @@ public static class Scenes
     {
         EngineHost.RegisterScene(LoginScene.NAME, 0, LoginScene.Build);
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
+        EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
     }
 }

@@ -124,6 +124,7 @@ namespace DefineUtils
             }
 
             m_bBgmPlay = false;
+            PlayerPrefs.SetInt(KEY_BGM_PLAYER, 0);
         }
 
         public static void UIBgmPlay()
@@ -140,6 +141,7 @@ namespace DefineUtils
             }
 
             m_bBgmPlay = true;
+            PlayerPrefs.SetInt(KEY_BGM_PLAYER, 1);
         }
 
 		/// <summary>
@@ -168,6 +170,7 @@ namespace DefineUtils
         {
             NGUITools.soundVolume = 0;
             m_bEfSoundPlay = false;
+            PlayerPrefs.SetInt(KEY_EFFECTSOUND_PLAYER, 0);
         }
 
         //효과음 ON
@@ -175,6 +178,7 @@ namespace DefineUtils
         {
             NGUITools.soundVolume = 1;
             m_bEfSoundPlay = true;
+            PlayerPrefs.SetInt(KEY_EFFECTSOUND_PLAYER, 1);
         }
         #endregion  BgmAndEffectSoundOption
     }

@@ -1,6 +1,7 @@
 // Stand-in for the UniWebView plugin (UniWebView component, UniWebViewMessage,
-// UniWebViewEdgeInsets, UniWebViewOrientation): no page is loaded or shown; the view keeps what it
-// was asked (the HTML, its base URL, shown or hidden) and never raises its events.
+// UniWebViewEdgeInsets, UniWebViewOrientation): no page is drawn; the view keeps what it was asked
+// (the HTML, its base URL, shown or hidden). Loading an HTML string completes at once (OnLoadComplete);
+// the page sends no messages.
 using UnityEngine;
 
 public enum UniWebViewOrientation
@@ -60,5 +61,6 @@ public class UniWebView : MonoBehaviour
     {
         this.htmlString = htmlString;
         this.baseUrl = baseUrl;
+        if (OnLoadComplete != null) OnLoadComplete(this, true, null);
     }
 }
