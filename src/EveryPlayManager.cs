@@ -26,7 +26,10 @@ public class EveryPlayManager : SingletonMonoBehaviour<EveryPlayManager>
 	/// </summary>
 	void StartCamRecording()
 	{
+		// Handlers are removed first so that a second start does not add them twice.
+		Everyplay.UploadDidComplete -= ReplayUploaded;
 		Everyplay.UploadDidComplete += ReplayUploaded;
+		Everyplay.FaceCamRecordingPermission -= CheckRecordingPermission;
 		Everyplay.FaceCamRecordingPermission += CheckRecordingPermission; 
 		
 		Everyplay.FaceCamSetPreviewVisible(true);
@@ -37,6 +40,7 @@ public class EveryPlayManager : SingletonMonoBehaviour<EveryPlayManager>
 
 	void StartRecording()
 	{
+		Everyplay.UploadDidComplete -= ReplayUploaded;
 		Everyplay.UploadDidComplete += ReplayUploaded;
 		
 		Everyplay.StartRecording();
@@ -77,6 +81,7 @@ public class EveryPlayManager : SingletonMonoBehaviour<EveryPlayManager>
 		if(granted)
 		{
 			Debug.Log("Microphone access was granted");
+			Everyplay.FaceCamSessionStarted -= FaceCamStarted;
 			Everyplay.FaceCamSessionStarted += FaceCamStarted;
 			Everyplay.FaceCamStartSession();
 		}

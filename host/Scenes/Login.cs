@@ -6,7 +6,7 @@
 // scene is not made again (GameSceneMng.Logout destroys most of them before it reloads the scene,
 // and GameSceneMng survives it). GameSceneMng, FlurryMng, GoogleAnalyticsMng, SNSMng, GoogleAdsMng,
 // PrefabsPoolMng and BgmUIPlayer keep themselves across scenes; DataTableManager, TestServerMng,
-// PoolManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
+// PoolManager, EveryPlayManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
 // not in src).
 using System.Collections.Generic;
 using UnityEngine;
@@ -39,6 +39,14 @@ public static class LoginScene
         }
         if (SNSMng.Instance == null)
             roots.Add(Manager("SNSMng", typeof(SNSMng)));
+        if (EveryPlayManager.Instance == null)
+        {
+            // Its thumbnail pool is on while a recording runs.
+            GameObject everyPlay = Kept(Make.Root("EveryPlayManager"), typeof(EveryPlayManager));
+            everyPlay.GetComponent<EveryPlayManager>().poolThumbnail = everyPlay.AddComponent<EveryplayThumbnailPool>();
+            everyPlay.GetComponent<EveryPlayManager>().poolThumbnail.enabled = false;
+            roots.Add(everyPlay);
+        }
         if (RequestLocalizePriceInApp.Instance == null)
             roots.Add(Manager("RequestLocalizePriceInApp", typeof(RequestLocalizePriceInApp)));
         if (GoogleAdsMng.Instance == null)
@@ -83,7 +91,7 @@ public static class LoginScene
         MultiSoundsComponent sound = go.AddComponent<MultiSoundsComponent>();
         sound.m_sounds = new AudioSource[] { Make.Child<AudioSource>(go, "Sound0") };
         sound.m_clip = go.AddComponent<AudioControlComponent>();
-        sound.m_clip.m_audios = new AudioControlComponent.AudioClipInfo[] { new AudioControlComponent.AudioClipInfo() };
+        sound.m_clip.m_audios = new AudioControlComponent.AudioClipInfo[] { new AudioControlComponent.AudioClipInfo { loop = true } };
         go.AddComponent<BgmUIPlayer>().multiSound = sound;
         return go;
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): audio and animation. Inert: nothing
-// plays (isPlaying is always false, so "wait for the clip" steps end at once); state is kept.
+// is heard or animated; a looping audio source plays until it is stopped, any other clip or animation
+// ends at once (isPlaying false, so "wait for the clip" steps end at once); state is kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,11 +20,14 @@ namespace UnityEngine
         public float time { get; set; }
         public float minDistance { get; set; }
         public float maxDistance { get; set; }
-        public bool isPlaying { get { return false; } }
+        private bool m_Playing;
 
-        public void Play() { }
-        public void Stop() { }
-        public void Pause() { }
+        /// <summary>A clip has no length here: a looping source plays until it is stopped, a one-shot ends at once.</summary>
+        public bool isPlaying { get { return m_Playing && loop; } }
+
+        public void Play() { m_Playing = true; }
+        public void Stop() { m_Playing = false; }
+        public void Pause() { m_Playing = false; }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
