@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using DefineBuddy;
+using DefineUtils;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -47,5 +51,117 @@ public class PlayMakerActionTests
         EngineHost.RunSeconds(0.5f);
         Assert.Equal(7, fsm.FsmVariables.GetFsmInt("coin").Value);
         Assert.Empty(fsm.EventsSent);
+    }
+
+    [Fact]
+    public void PopupListTextGivesTheChosenItemsIndexOrMinusOne()
+    {
+        EngineHost.Reset();
+        PlayMakerFSM fsm = new GameObject("Options").AddComponent<PlayMakerFSM>();
+        UIPopupList list = new GameObject("Language").AddComponent<UIPopupList>();
+        list.items.AddRange(new[] { "KOREA", "ENGLISH" });
+        GetUIPopupListText action = new GetUIPopupListText();
+        action.gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = list.gameObject };
+        action.text = fsm.FsmVariables.GetFsmString("lang");
+        action.idx = fsm.FsmVariables.GetFsmInt("idx");
+
+        list.value = "ENGLISH";
+        fsm.RunAction(action);
+        Assert.Equal(1, action.idx.Value);
+        Assert.Equal("ENGLISH", action.text.Value);
+
+        list.value = "French";
+        fsm.RunAction(action);
+        Assert.Equal(-1, action.idx.Value);
+    }
+
+    [Fact]
+    public void SoundSwitchedOffIsSavedAndKeptAtTheNextStart()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "sound-" + Guid.NewGuid().ToString("N"));
+        EngineHost.Reset(persistentDataPath: folder);
+        PlayMakerFSM fsm = new GameObject("Options").AddComponent<PlayMakerFSM>();
+        fsm.RunAction(new ToyRaceUISoundMode { playMode = ToyRaceUISoundMode.SoundPlayMode.Off });
+        try
+        {
+            // The next start: a fresh process has the sound on until the saved choice is read.
+            EngineHost.Reset(persistentDataPath: folder);
+            ToyRaceUtil.m_bEfSoundPlay = true;
+            NGUITools.soundVolume = 1f;
+            ToyRaceUtil.InitEffectSound();
+            Assert.False(ToyRaceUtil.m_bEfSoundPlay);
+            Assert.Equal(0f, NGUITools.soundVolume);
+        }
+        finally
+        {
+            ToyRaceUtil.UIEffectSoundPlay();
+        }
+    }
+
+    [Fact]
+    public void CreditsListTheTablesNamesInTheChosenLanguage()
+    {
+        EngineHost.Reset();
+        new GameObject("DataTableManager").AddComponent<DataTableManager>();
+        DefineNetwork.m_Language = ToyRaceLanguage.ENGLISH;
+        GameObject row = new GameObject("Row");
+        new GameObject("Job").transform.parent = row.transform;
+        new GameObject("Name").transform.parent = row.transform;
+        row.transform.GetChild(0).gameObject.AddComponent<UILabel>();
+        row.transform.GetChild(1).gameObject.AddComponent<UILabel>();
+        GameObject panel = new GameObject("Panel");
+        panel.SetActive(false);
+        GetCreditsList credits = panel.AddComponent<GetCreditsList>();
+        credits.resList = row;
+        credits.listRoot = new GameObject("Grid").AddComponent<UIGrid>();
+        panel.AddComponent<UIPanel>();
+        credits.autoScollPanel = panel.AddComponent<AutoScrollingPanel>();
+        panel.SetActive(true);
+        EngineHost.RunFrames(1);
+
+        Transform grid = credits.listRoot.transform;
+        Assert.Equal(3, grid.childCount);
+        Assert.Equal("Producer", grid.GetChild(0).GetChild(0).GetComponent<UILabel>().text);
+        Assert.Equal("Gildong Hong", grid.GetChild(0).GetChild(1).GetComponent<UILabel>().text);
+        Assert.Equal(3, credits.autoScollPanel.m_countCreditMembers);
+    }
+
+    [Fact]
+    public void IosPurchaseOffThePhoneEndsUnpaidAndFreesTheShop()
+    {
+        EngineHost.Reset();
+        new GameObject("DataTableManager").AddComponent<DataTableManager>();
+        InAppPurchaseManager shop = new GameObject("InAppPurchaseManager").AddComponent<InAppPurchaseManager>();
+        shop.m_uiCam = new GameObject("UICamera").AddComponent<UICamera>();
+        shop.m_dialogCam = new GameObject("UIDialogCamera").AddComponent<UICamera>();
+        DefineNetwork.m_hearts = 5;
+
+        shop.StartCoroutine("BuyItem", 70000);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(1, (int)shop.m_uiCam.eventReceiverMask);
+        EngineHost.RunSeconds(1f);
+        Assert.Equal(-1, (int)shop.m_uiCam.eventReceiverMask);
+        Assert.Equal(5, DefineNetwork.m_hearts);
+        Assert.Empty(PlayerPrefsX.GetStringArray("ToyRaceReceipts"));
+    }
+
+    [Fact]
+    public void FaceCamStartedTwiceStartsOneRecordingEachTime()
+    {
+        EngineHost.Reset();
+        EveryPlayManager everyPlay = new GameObject("EveryPlayManager").AddComponent<EveryPlayManager>();
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            everyPlay.EveryPlayRecodingFaceCamStart();
+            everyPlay.EveryPlayRecodingFaceCamStart();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Equal(2, log.ToString().Split("FaceCam Started").Length - 1);
     }
 }
