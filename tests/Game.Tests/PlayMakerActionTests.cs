@@ -164,4 +164,41 @@ public class PlayMakerActionTests
         }
         Assert.Equal(2, log.ToString().Split("FaceCam Started").Length - 1);
     }
+
+    [Fact]
+    public void FrontPlayersOfTheLastRacerAreTheRacersAheadNearestFirst()
+    {
+        RaceTests.Race race = RaceTests.StartRace(2, 30f);
+        EngineHost.RunSeconds(2.6f);
+        PlayMakerFSM fsm = race.slow.gameObject.AddComponent<PlayMakerFSM>();
+        FindFrontPlayers action = new FindFrontPlayers();
+        action.gameObject = race.slow.gameObject;
+        action.store0 = new FsmGameObject();
+        action.store1 = new FsmGameObject();
+        action.store2 = new FsmGameObject();
+
+        fsm.RunAction(action);
+        Assert.Same(race.heroine.gameObject, action.store0.Value);
+        Assert.Same(race.fast.gameObject, action.store1.Value);
+        Assert.Null(action.store2.Value);
+    }
+
+    [Fact]
+    public void CharacterUILayerReachesEveryObjectUnderTheUIRoot()
+    {
+        EngineHost.Reset();
+        GameObject go = new GameObject("CharacterSource");
+        CharacterSource source = go.AddComponent<CharacterSource>();
+        source.uiRootDummy = new GameObject("uiRoot").transform;
+        source.uiRootDummy.parent = go.transform;
+        GameObject label = new GameObject("Nick");
+        label.transform.parent = source.uiRootDummy;
+        SetCharacterUILayer action = new SetCharacterUILayer();
+        action.gameObject = new FsmOwnerDefault();
+        action.layer = "UI";
+
+        go.AddComponent<PlayMakerFSM>().RunAction(action);
+        Assert.Equal(LayerMask.NameToLayer("UI"), label.layer);
+        Assert.Equal(0, go.layer);
+    }
 }

@@ -56,7 +56,7 @@ public class RaceTests
 		});
 	}
 
-	class Race
+	internal class Race
 	{
 		public PlayMng mng;
 		public List<KeyValuePair<PlayMng.Event, object>> events = new List<KeyValuePair<PlayMng.Event, object>>();
@@ -66,7 +66,7 @@ public class RaceTests
 	}
 
 	// Replay "fast" has top speed 40 and "slow" 10; goal at x = 100, start run from x = -10.
-	static Race StartRace(int retireTime, float heroineSpeed)
+	internal static Race StartRace(int retireTime, float heroineSpeed)
 	{
 		EngineHost.Reset();
 		var race = new Race();
