@@ -201,4 +201,66 @@ public class PlayMakerActionTests
         Assert.Equal(LayerMask.NameToLayer("UI"), label.layer);
         Assert.Equal(0, go.layer);
     }
+
+    // A race on the first shipped map, started.
+    static PlayMng Race()
+    {
+        RaceCourseTests.Race race = RaceCourseTests.StartRace(0, 7);
+        Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+        return race.mng;
+    }
+
+    [Fact]
+    public void ItemSpawnLandsAtTheSpawnPointPlusOffsetOwnedByTheItemsOwner()
+    {
+        Character heroine = Race().heroinePlayer;
+        ItemObject item = RandomItemMng.Instance.items[0];
+        item.ownerCharacter = heroine;
+        CreateItemSpawnObject action = new CreateItemSpawnObject();
+        action.Reset();
+        action.spawnObjectIndex = 0;
+        action.itemObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = item.gameObject };
+        action.spawnPoint = heroine.gameObject;
+        action.position.UseVariable = false;
+        action.position.Value = new Vector3(10f, 0f, 0f);
+        action.storeObject = new FsmGameObject();
+
+        item.gameObject.AddComponent<PlayMakerFSM>().RunAction(action);
+        ObstacleObject mine = action.storeObject.Value.GetComponent<ObstacleObject>();
+        Assert.Equal(heroine.trs.position.x + 10f, mine.transform.localPosition.x, 3);
+        Assert.Same(heroine, mine.ownerCharacter);
+        Assert.Equal(item.id, mine.itemId);
+    }
+
+    [Fact]
+    public void MapGridPositionsLieInsideTheSelectedColumns()
+    {
+        Race();
+        PlayMakerFSM fsm = new GameObject("Item").AddComponent<PlayMakerFSM>();
+        fsm.RunAction(new ClearMapGridSelection());
+        fsm.RunAction(new SelectMapGrid { selectionAreaLeft = 2, selectionAreaWidth = 1, minimumRate = 1f, abledProtectCaster = true, casterLeft = 3, casterRight = 3 });
+        fsm.RunAction(new GenerateRandomMapGridPos { xPadding = 5f, yPadding = 3f });
+
+        Vector2[] positions = MapMng.Instance.GetSelectedGridGenPositions();
+        Assert.Equal(3, positions.Length);
+        foreach (Vector2 p in positions)
+            Assert.InRange(p.x, 2 * 40f + 5f, 3 * 40f - 5f);
+    }
+
+    [Fact]
+    public void FsmEffectHangsOnTheRacerWithTheGraphsTime()
+    {
+        Character heroine = Race().heroinePlayer;
+        EffectMngPlayWithFsmTime action = new EffectMngPlayWithFsmTime { gameObject = new FsmOwnerDefault(), index = 4, time = 2.5f };
+        heroine.gameObject.AddComponent<PlayMakerFSM>().RunAction(action);
+
+        PlayMakerFSM effect = null;
+        for (int i = 0; i < heroine.trs.childCount; i++)
+        {
+            PlayMakerFSM f = heroine.trs.GetChild(i).GetComponent<PlayMakerFSM>();
+            if (f != null && f.EventsSent.Contains("PLAY_EFFECT")) effect = f;
+        }
+        Assert.NotNull(effect);
+        Assert.Equal(2.5f, effect.FsmVariables.GetFsmFloat("fsmTime").Value);
+    }
 }

@@ -9,14 +9,14 @@ using Xunit;
 [Collection("Engine")]
 public class RaceCourseTests
 {
-	class Race
+	internal class Race
 	{
 		public PlayMng mng;
 		public List<KeyValuePair<PlayMng.Event, object>> events = new List<KeyValuePair<PlayMng.Event, object>>();
 		public List<object> Of(PlayMng.Event e) { return events.Where(p => p.Key == e).Select(p => p.Value).ToList(); }
 	}
 
-	static Race StartRace(int mapIdx, int missionId)
+	internal static Race StartRace(int mapIdx, int missionId)
 	{
 		Program.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "race-course-test"));
 		DefineBuddy.DefineNetwork.m_bServerMode = false;
