@@ -416,8 +416,8 @@ public static class Commands
     static string VariableText(NamedVariable v)
     {
         object value = v.GetType().GetProperty("Value").GetValue(v);
-        if (value is GameObject) return PathOf((GameObject)value);
         if (value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null)) return "null";
+        if (value is GameObject) return PathOf((GameObject)value);
         return string.Format(CultureInfo.InvariantCulture, "{0}", value);
     }
 
