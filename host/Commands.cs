@@ -357,8 +357,10 @@ public static class Commands
         {
             NamedVariable v = (NamedVariable)f.GetValue(action);
             string text = VariableText(v);
-            if (v.UseVariable || text != before[f] || f.IsDefined(typeof(UIHintAttribute)))
-                o.WriteLine("= " + f.Name + (v.UseVariable ? " $" + v.Name : "") + " " + text);
+            bool bound = v.UseVariable && !v.IsNone;
+            UIHintAttribute hint = (UIHintAttribute)f.GetCustomAttribute(typeof(UIHintAttribute));
+            if (bound || text != before[f] || (hint != null && hint.Hint == UIHint.Variable))
+                o.WriteLine("= " + f.Name + (bound ? " $" + v.Name : "") + " " + text);
         }
         string events = string.Join(", ", fsm.EventsSent.GetRange(sent, fsm.EventsSent.Count - sent));
         o.WriteLine("= " + (action.Finished ? "finished" : "running") + " after " + frames + " frames" + (events.Length > 0 ? ", events: " + events : ""));

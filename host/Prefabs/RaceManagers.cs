@@ -130,6 +130,7 @@ public static class RaceManagers
         SoundMng mng = go.AddComponent<SoundMng>();
         mng.bgmSound = Sounds(go, SoundMng.BGMNAME, 1);
         mng.bgmSound.m_clip.m_audios[0].clipName = SoundMng.BGMNAME;
+        mng.bgmSound.m_clip.m_audios[0].loop = true;
         mng.effectSound = Sounds(go, SoundMng.SOUNDNAME_EFFECT, 16);
         mng.characterSound = Sounds(go, SoundMng.SOUNDNAME_CHARACTER, 8);
         mng.itemSound = Sounds(go, SoundMng.SOUNDNAME_ITEM, 16);
