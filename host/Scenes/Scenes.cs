@@ -10,5 +10,6 @@ public static class Scenes
         EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
         EngineHost.RegisterScene(TutorialGameSceneBuilder.NAME, 5, TutorialGameSceneBuilder.Build);
+        EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
     }
 }
