@@ -8,8 +8,10 @@
 // CharacterRocketDummy the rocket parts look for), the fire/effect/tail/name dummies, the shield and
 // the booster (BoosterObject, FrameSpeed x1.5 for 2 s), and under "uiRoot" the dummy "ui" for the UI
 // parts. Each part hangs two objects by name from the same bundle ("CharacterSources/<part>" and
-// "CharacterSources/<part>_UI"): a CharacterPartsObject (slot 3: a CharacterRocket with a
-// RocketObject) on its race dummy and a CharacterUIPartsObject on "ui".
+// "CharacterSources/<part>_UI"): a CharacterPartsObject on its race dummy and a
+// CharacterUIPartsObject on "ui". The third slot's parts are rockets: a CharacterRocket (or a
+// BlastObject) whose flame UVAnimator plays while rising, a RocketObject with the rise sound and the
+// rocket's abilities (RocketAbilityAttrObject, RocketAbilityBoosterObject).
 using DefineBuddy;
 using UnityEngine;
 
@@ -20,6 +22,10 @@ public static class CharacterSources
     const string UI_ROOT = "uiRoot";
     const string UI_DUMMY = "ui";
     static readonly string[] DUMMIES = { "head", "body", "back" };
+    // The second character's rockets blast (BlastObject); the third may turn the thief into the
+    // special thief (specialItemRate) and shows it with LucySpecialEffect.
+    const int BLAST_CHARACTER = 1;
+    const int THIEF_CHARACTER = 2;
 
     static string PartObjectName(int partsId)
     {
@@ -77,7 +83,8 @@ public static class CharacterSources
                 {
                     string obj = PartObjectName(p.id);
                     bool rocket = k == DUMMIES.Length - 1;
-                    EngineHost.RegisterPrefab(CharacterSourceMng.PATH_SOURCES + "/" + obj, () => PartObject(obj, rocket));
+                    bool blast = rocket && i == BLAST_CHARACTER;
+                    EngineHost.RegisterPrefab(CharacterSourceMng.PATH_SOURCES + "/" + obj, () => PartObject(obj, rocket, blast));
                     EngineHost.RegisterPrefab(CharacterSourceMng.PATH_SOURCES + "/" + obj + "_UI", () => UIPartObject(obj + "_UI"));
                 }
             }
@@ -113,6 +120,15 @@ public static class CharacterSources
 
         source.shieldObject = Make.Child<ShieldObject>(go, "shield");
         source.shieldObject.aniObj = source.shieldObject.gameObject.AddComponent<Animation>();
+        ShieldSlotObject slot = Make.Child<ShieldSlotObject>(source.shieldObject.gameObject, "slot1");
+        slot.gameObject.AddComponent<SpriteRenderer>();
+        if (index == THIEF_CHARACTER)
+        {
+            source.specialItemRate = new[] { new SpecialItemRate(RaceItems.ITEM_THIEF, 0, 50) };
+            LucySpecialEffect effect = Make.Child<LucySpecialEffect>(go, "special");
+            effect.characterObject = go;
+            effect.particles = new[] { effect.gameObject.AddComponent<ParticleSystem>() };
+        }
 
         source.boosterObject = Make.Child<BoosterObject>(go, "booster");
         source.boosterObject.obj = Make.Child(source.boosterObject.gameObject, "booster_fx");
@@ -123,7 +139,7 @@ public static class CharacterSources
     }
 
     /// <summary>A part as the race wears it; the back part is the rocket.</summary>
-    static GameObject PartObject(string name, bool rocket)
+    static GameObject PartObject(string name, bool rocket, bool blast)
     {
         GameObject go = new GameObject(name);
         CharacterPartsObject parts = go.AddComponent<CharacterPartsObject>();
@@ -132,10 +148,24 @@ public static class CharacterSources
         parts.arSprite = new[] { new CharacterPartsObject.PartsSprite(sr) };
         if (rocket)
         {
-            CharacterRocket r = go.AddComponent<CharacterRocket>();
-            r.uvAnimators = new[] { RaceManagers.SpriteAnimator(Make.Child(go, "flame"), 2) };
-            parts.arUVA = new CharacterPartsObject.PartsUVAnimator[0];
+            UVAnimator flame = RaceManagers.SpriteAnimator(Make.Child(go, "flame"), 2);
+            for (int i = 0; i < flame.arSprite.Length; i++)
+                flame.arSprite[i] = (Sprite)Resources.Load(name + "_flame" + i, typeof(Sprite));
+            parts.arUVA = new[] { new CharacterPartsObject.PartsUVAnimator(flame) };
+            if (blast)
+            {
+                BlastObject b = go.AddComponent<BlastObject>();
+                go.AddComponent<Animation>();
+                b.objects = new[] { Make.Child(go, "blast") };
+                b.uvAnimators = new[] { flame };
+            }
+            else
+                go.AddComponent<CharacterRocket>().uvAnimators = new[] { flame };
             go.AddComponent<RocketObject>().moveupSoundIdx = 0;
+            go.AddComponent<RocketAbilityAttrObject>().attrs = new[] { new AttrData { attrType = Controller.AttrType.MaxSpeed, calcType = 0, fValue = 0.5f } };
+            RocketAbilityBoosterObject booster = go.AddComponent<RocketAbilityBoosterObject>();
+            booster.abilType = RocketAbilityBoosterObject.BoosterAbilityType.AddChargeAmount;
+            booster.fValue = 0.5f;
         }
         return go;
     }

@@ -8,7 +8,8 @@
 // that enters it (GetTrigger2DCollidedGameObject, EventMissionOccur); one of the second theme instead a pipe
 // (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
 // environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
-// collider), an ink blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
+// collider), a spider on its thread (SpiderGrapObstacle, which follows the racer it looks at), an ink
+// blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
 // that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
@@ -159,6 +160,20 @@ public static class RaceCourse
         ink.targetType = TargetType.NotMe;
         ink.gameObject.AddComponent<PaintObstacle>();
         ink.attrGroups = new[] { RaceItems.Group(AniType.None, new AttrData { attrType = Controller.AttrType.ReverseControlTime, calcType = 5, bValue = true, permanence = false, time = 1f, applyTenacity = true, attrName = "ink" }) };
+
+        // The spider hangs from the top edge on its thread and turns to the racer it looks at.
+        GameObject spiderGo = c.Place("Spider", 210f, 10f);
+        SpiderGrapObstacle spider = spiderGo.AddComponent<SpiderGrapObstacle>();
+        spider.fsm = Make.Fsm(spiderGo, "Spider");
+        spider.spider = spiderGo;
+        spider.spiderEye = Make.Child(spiderGo, "eye").transform;
+        spider.spiderPoint = Make.Child(spiderGo, "point").transform;
+        GameObject line = Make.Child(spiderGo, "line");
+        spider.spiderLine = line.transform;
+        line.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
+        line.GetComponent<BoxCollider2D>().isTrigger = true;
+        spider.spiderLineTrigger = line.AddComponent<PlayMakerTriggerEnter2D>();
+        Make.Fsm(line, "SpiderLine");
 
         SpreadItemObject spread = Obstacle<SpreadItemObject>(c, "Spread", 90f, 0f, CollisionType.Coin, 3f);
         spread.aniObj = spread.gameObject.AddComponent<Animation>();

@@ -9,6 +9,9 @@
 // CreateSpawnObjectByPositions, which drops spawn pool 0's mines on the grid ahead of the owner.
 // A mine (ObstacleObject in item mode, NotMe) stuns the racer that hits it and reports the hit
 // with SendItemCollidedCharList.
+// Item 9 and the special item 0 (which a character's specialItemRate may swap in for it) are the
+// thief: "UseItem" runs GetOwnerFromItem, FindFrontPlayer and SpawnItemThief, which sends spawn pool
+// 1's CharItemThief to the racer ahead to take its next item back to the owner.
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -16,6 +19,9 @@ using UnityEngine;
 public static class RaceItems
 {
     public const int ITEM_MINE = 7;
+    public const int ITEM_THIEF = 9;
+    public const int SPAWN_MINE = 0;
+    public const int SPAWN_THIEF = 1;
 
     static AttrData Attr(Controller.AttrType type, int calcType, float value, float time)
     {
@@ -63,6 +69,8 @@ public static class RaceItems
         }
         items[ITEM_MINE].attrGroups = null;
         MineLayer(items[ITEM_MINE].GetComponent<PlayMakerFSM>());
+        items[ITEM_THIEF].attrGroups = null;
+        Thief(items[ITEM_THIEF].GetComponent<PlayMakerFSM>());
         return items;
     }
 
@@ -93,9 +101,22 @@ public static class RaceItems
         fsm.OnEvent("UseItem", f => new CreateSpawnObjectByPositions { spawnObjectIndex = new FsmInt { Value = 0 }, itemObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner } });
     }
 
+    static void Thief(PlayMakerFSM fsm)
+    {
+        fsm.OnEvent("UseItem", f => new GetOwnerFromItem { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner }, store = f.FsmVariables.GetFsmGameObject("owner") });
+        fsm.OnEvent("UseItem", f => new FindFrontPlayer { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner }, store = f.FsmVariables.GetFsmGameObject("front") });
+        fsm.OnEvent("UseItem", f => new SpawnItemThief
+        {
+            ownerChar = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = f.FsmVariables.GetFsmGameObject("owner") },
+            targetChar = f.FsmVariables.GetFsmGameObject("front"),
+            spawnObjIdx = SPAWN_THIEF,
+        });
+    }
+
     public static ItemObject[] SpecialItems(GameObject parent)
     {
-        ItemObject special = Item(parent, "ItemSpecial0", new[] { Group(AniType.None, Attr(Controller.AttrType.FrameSpeed, 3, 2f, 2f)) });
+        ItemObject special = Item(parent, "ItemSpecial0", null);
+        Thief(special.GetComponent<PlayMakerFSM>());
         return new[] { special };
     }
 
@@ -118,11 +139,24 @@ public static class RaceItems
     /// <summary>The pools' templates are prefab assets of their own, which the pools copy.</summary>
     public static RandomItemMng.SpawnObj[] SpawnObjects(GameObject parent)
     {
-        RandomItemMng.SpawnObj pool = new RandomItemMng.SpawnObj(8);
-        pool.obj = EngineHost.BuildPrefab(Mine);
-        pool.checkEnable = true;
-        pool.objName = pool.obj.name;
-        return new[] { pool };
+        RandomItemMng.SpawnObj mines = new RandomItemMng.SpawnObj(8);
+        mines.obj = EngineHost.BuildPrefab(Mine);
+        mines.checkEnable = true;
+        mines.objName = mines.obj.name;
+        RandomItemMng.SpawnObj thieves = new RandomItemMng.SpawnObj(4);
+        thieves.obj = EngineHost.BuildPrefab(ItemThief);
+        thieves.objName = thieves.obj.name;
+        return new[] { mines, thieves };
+    }
+
+    static GameObject ItemThief()
+    {
+        GameObject go = new GameObject("Thief");
+        CharItemThief thief = go.AddComponent<CharItemThief>();
+        thief.fsm = Make.Fsm(go, "Thief");
+        thief.waitItemTime = 5f;
+        Make.Child<SpriteRenderer>(go, "sprite");
+        return go;
     }
 
     static GameObject Mine()

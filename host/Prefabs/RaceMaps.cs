@@ -84,9 +84,9 @@ public static class RaceMaps
             map.curveBottom.AddKey(new Keyframe(x, y - 25f));
         }
 
-        // The item box odds, one rate set per rank: the mine layer often, on a hilly map with jumps
-        // and shields instead of speed.
-        int[] rates = hilly ? new[] { 0, 0, 30, 20, 20, 0, 0, 30, 0, 0, 0 } : new[] { 0, 30, 0, 10, 0, 20, 0, 40, 0, 0, 0 };
+        // The item box odds, one rate set per rank: the mine layer and the thief often, on a hilly
+        // map with jumps and shields instead of speed.
+        int[] rates = hilly ? new[] { 0, 0, 25, 15, 15, 0, 0, 25, 0, 20, 0 } : new[] { 0, 25, 0, 10, 0, 15, 0, 30, 0, 20, 0 };
         map.arItemRate = new CharacterRandomItemRate[4];
         for (int i = 0; i < map.arItemRate.Length; i++)
             map.arItemRate[i] = new CharacterRandomItemRate { arRank1 = rates, arRank2 = rates, arRank3 = rates, arRank4 = rates };

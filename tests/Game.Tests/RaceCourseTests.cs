@@ -48,6 +48,8 @@ public class RaceCourseTests
 		};
 		Assert.True(race.mng.InitiateGame(info));
 		race.mng.ArrangeLane();
+		// The heroine wears her default parts, the rocket among them.
+		info.equipedHeroineParts = race.mng.heroineCharacter.equipedParts;
 
 		var scene = new GameObject("GameScene").AddComponent<GameScene>();
 		EngineHost.Frame();
@@ -67,6 +69,7 @@ public class RaceCourseTests
 	{
 		Race race = StartRace(map, mission);
 		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+		Assert.Equal(0, race.mng.heroineMoveUpSoundIdx);
 		// The player keeps the heroine 4 below the middle of the course: pressed while under it.
 		bool pressed = false;
 		for (int i = 0; i < 600 && !race.mng.isHeroineGoalin; i++)
