@@ -16,7 +16,12 @@ public class RaceCourseTests
 		public List<object> Of(PlayMng.Event e) { return events.Where(p => p.Key == e).Select(p => p.Value).ToList(); }
 	}
 
-	static Race StartRace(int mapIdx, int missionId)
+	static EventBinaryRecorderData Bot(int characterId, string name)
+	{
+		return new EventBinaryRecorderData { player = new PlayerData(characterId, name), characterData = TestPlayMng.ParsingCharacterLevelData(characterId, 1), lstKey = new List<EventBinaryKey>() };
+	}
+
+	static Race StartRace(int mapIdx, int missionId, params EventBinaryRecorderData[] replays)
 	{
 		Program.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "race-course-test"));
 		DefineBuddy.DefineNetwork.m_bServerMode = false;
@@ -41,11 +46,7 @@ public class RaceCourseTests
 		info.heroineData = new PlayerData(0, "heroine");
 		info.missionInfo = new GameMissionInfo(missionId, "mission");
 		info.arStar = new bool[3];
-		info.recordEventBinaryData = new EventBinaryRecorderData[]
-		{
-			new EventBinaryRecorderData { player = new PlayerData(1, "bot1"), characterData = TestPlayMng.ParsingCharacterLevelData(1, 1), lstKey = new List<EventBinaryKey>() },
-			new EventBinaryRecorderData { player = new PlayerData(2, "bot2"), characterData = TestPlayMng.ParsingCharacterLevelData(2, 1), lstKey = new List<EventBinaryKey>() },
-		};
+		info.recordEventBinaryData = replays;
 		Assert.True(race.mng.InitiateGame(info));
 		race.mng.ArrangeLane();
 		// The heroine wears her default parts, the rocket among them.
@@ -62,19 +63,13 @@ public class RaceCourseTests
 	// The heroine runs to the goal on a map of each theme, steered by touch; the race's mission
 	// (7: pass the first theme's gate; 5: take three coins) is counted from what she met, she used
 	// an item from a box and ran into the slowing obstacle; on the second theme the pipe took her in.
-	[Theory]
-	[InlineData(0, 7)]
-	[InlineData(3, 5)]
-	public void HeroineRacesAShippedMapToTheGoal(int map, int mission)
+	// The player keeps the heroine 4 below the middle of the course: pressed while under it.
+	static void Steer(PlayMng mng)
 	{
-		Race race = StartRace(map, mission);
-		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
-		Assert.Equal(0, race.mng.heroineMoveUpSoundIdx);
-		// The player keeps the heroine 4 below the middle of the course: pressed while under it.
 		bool pressed = false;
-		for (int i = 0; i < 600 && !race.mng.isHeroineGoalin; i++)
+		for (int i = 0; i < 600 && !mng.isHeroineGoalin; i++)
 		{
-			Transform trs = race.mng.heroinePlayer.trs;
+			Transform trs = mng.heroinePlayer.trs;
 			bool below = trs.position.y < (MapMng.Instance.GetTopY(trs.position.x) + MapMng.Instance.GetBottomY(trs.position.x)) / 2f - 4f;
 			if (below && !pressed)
 				EngineHost.TouchBegin(100, 100);
@@ -83,6 +78,18 @@ public class RaceCourseTests
 			pressed = below;
 			EngineHost.RunSeconds(0.1f);
 		}
+		EngineHost.TouchEnd();
+	}
+
+	[Theory]
+	[InlineData(0, 7)]
+	[InlineData(3, 5)]
+	public void HeroineRacesAShippedMapToTheGoal(int map, int mission)
+	{
+		Race race = StartRace(map, mission, Bot(1, "bot1"), Bot(2, "bot2"));
+		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+		Assert.Equal(0, race.mng.heroineMoveUpSoundIdx);
+		Steer(race.mng);
 		Assert.True(race.mng.isHeroineGoalin);
 		Assert.InRange(race.mng.heroinePlayer.goalTime, 15f, 40f);
 
@@ -92,5 +99,24 @@ public class RaceCourseTests
 		Assert.Contains((int)CollisionType.Obstruction, race.Of(PlayMng.Event.HeroineCollision));
 		if (map == 3)
 			Assert.Contains("OnCollision", GameObject.Find("Pipe").GetComponent<PlayMakerFSM>().EventsSent);
+	}
+
+	// A run recorded on a shipped map (obstacles met, the pipe) replays as a bot to the same goal
+	// time: the replay racer repeats the presses and the obstacle hits by their ids in MapMng.
+	[Fact]
+	public void RecordedRunReplaysToTheSameGoalTime()
+	{
+		Race race = StartRace(3, 1);
+		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+		Steer(race.mng);
+		float goalTime = race.mng.heroinePlayer.goalTime;
+		EngineHost.Frame();
+		var recorder = new EventBinaryRecorder();
+		Assert.True(recorder.Import(race.mng.heroinePlayer.GetComponent<HeroineController>().GetRecorderBytes()));
+		Assert.Contains(RECORD_TYPE.IMPACT_EXT, recorder.recordData.lstKey.Select(k => k.recordType));
+
+		race = StartRace(3, 1, recorder.recordData);
+		Assert.True(EngineHost.RunUntil(() => race.mng.nonSortPlayers[1].isGoalin, 3000));
+		Assert.Equal(goalTime, race.mng.nonSortPlayers[1].goalTime, 3);
 	}
 }
