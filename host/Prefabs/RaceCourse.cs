@@ -2,13 +2,17 @@
 // art: every object has the trigger collider the racers' colliders meet, and the obstacles are
 // listed in MapMng.arObstacle (their ids) and, sorted by x, in arSortObstacle (culling).
 // Every map: three stars (MapMng.stars), random item boxes (ObstacleObject RandomItem, respawning),
-// coins, and a slowing obstacle (Obstruction, blocked by a shield) across the middle of the course.
+// coins, a booster gauge area (a PlayMakerTriggerStay2D relay whose graph charges the heroine's
+// gauge: GetTrigger2DCollidedGameObject, IsHeroineCharacter, then PlayMaker's SendMessage of
+// Character.EnteredBoosterGaugeArea), and a slowing obstacle (Obstruction, blocked by a shield)
+// across the middle of the course.
 // A map of the first theme adds a wall of crash obstacles (CrashObstruction) with a PlayMakerTrigger2D
 // relay (PlayMakerTriggerEnter2D, Stay, Exit) in front, whose graph reports GATE_EVENT for the racer
 // that enters it (GetTrigger2DCollidedGameObject, EventMissionOccur); one of the second theme instead a pipe
 // (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
 // environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
-// collider), a spider on its thread (SpiderGrapObstacle, which follows the racer it looks at), an ink
+// collider; its graphs send OnPlayerExitArea and OnCollisionBird), a spider on its thread
+// (SpiderGrapObstacle, which follows the racer it looks at and drops when the thread is cut), an ink
 // blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
 // that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
@@ -73,6 +77,17 @@ public static class RaceCourse
         for (int i = 0; i < 5; i++)
             Obstacle(c, "Coin", 60f + 4f * i, -4f, CollisionType.Coin, 1f).obstacleRenderer = c.sorted[c.sorted.Count - 1].GetComponent<SpriteRenderer>();
 
+        // The booster gauge area: the heroine's gauge charges each step she is inside at full
+        // speed (as its graph calls Character.EnteredBoosterGaugeArea on her), two boosters' worth.
+        GameObject area = c.Place("BoosterArea", 130f, 0f);
+        area.AddComponent<BoxCollider2D>().size = new Vector2(25f, 60f);
+        area.GetComponent<BoxCollider2D>().isTrigger = true;
+        area.AddComponent<PlayMakerTriggerStay2D>();
+        PlayMakerFSM areaFsm = Make.Fsm(area, "BoosterArea");
+        areaFsm.OnEvent("OnTriggerStay2D", f => new GetTrigger2DCollidedGameObject { gameObject = Self(), store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
+        areaFsm.OnEvent("OnTriggerStay2D", f => new IsHeroineCharacter { characterObj = f.FsmVariables.GetFsmGameObject("racer"), trueEvent = new FsmEvent("Heroine") });
+        areaFsm.OnEvent("Heroine", f => Call(f.FsmVariables.GetFsmGameObject("racer").Value, "EnteredBoosterGaugeArea"));
+
         ObstacleObject block = Obstacle(c, "Block", 150f, 0f, CollisionType.Obstruction, 4f);
         block.targetType = TargetType.NotMe;
         block.impactEffectIdx = RaceManagers.EFFECT_IMPACT;
@@ -92,6 +107,21 @@ public static class RaceCourse
         map.arSortObstacle = c.sorted.ToArray();
     }
 
+    static FsmOwnerDefault Self()
+    {
+        return new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner };
+    }
+
+    /// <summary>PlayMaker's SendMessage of a method of target, as the graphs call the scripts.</summary>
+    static HutongGames.PlayMaker.Actions.SendMessage Call(GameObject target, string method)
+    {
+        return new HutongGames.PlayMaker.Actions.SendMessage
+        {
+            gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = new FsmGameObject { Value = target } },
+            functionCall = new FunctionCall { FunctionName = method },
+        };
+    }
+
     static AttrGroup Stun(float time)
     {
         return RaceItems.Group(AniType.Stun, new AttrData { attrType = Controller.AttrType.Stun, calcType = 5, bValue = true, permanence = false, time = time, applyTenacity = true, attrName = "stun" });
@@ -107,7 +137,7 @@ public static class RaceCourse
         relay.AddComponent<PlayMakerTriggerExit2D>();
         // The gate's graph tells the missions that a racer passed it.
         PlayMakerFSM fsm = Make.Fsm(relay, "Relay");
-        fsm.OnEvent("OnTriggerEnter2D", f => new GetTrigger2DCollidedGameObject { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner }, store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
+        fsm.OnEvent("OnTriggerEnter2D", f => new GetTrigger2DCollidedGameObject { gameObject = Self(), store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
         fsm.OnEvent("OnTriggerEnter2D", f => new EventMissionOccur { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = f.FsmVariables.GetFsmGameObject("racer") }, eventName = GATE_EVENT });
 
         foreach (float dy in new[] { 15f, -15f })
@@ -152,9 +182,10 @@ public static class RaceCourse
         area.AddComponent<CircleCollider2D>().radius = 10f;
         area.GetComponent<CircleCollider2D>().isTrigger = true;
         bird.areaTriggerExit = area.AddComponent<PlayMakerTriggerExit2D>();
-        Make.Fsm(area, "BirdArea");
+        // The graphs hand the area's exit and the bird's hit to the bird's own methods.
+        Make.Fsm(area, "BirdArea").OnEvent("OnTriggerExit2D", f => Call(f.transform.parent.gameObject, "OnPlayerExitArea"));
         bird.missileColliderObj = Make.Child<ObstacleObject>(bird.gameObject, "missile");
-        Make.Fsm(bird.gameObject, "Bird");
+        Make.Fsm(bird.gameObject, "Bird").OnEvent("OnCollision", f => Call(f.gameObject, "OnCollisionBird"));
 
         ObstacleObject ink = Obstacle(c, "Ink", 140f, 0f, CollisionType.Obstruction, 3f);
         ink.targetType = TargetType.NotMe;
@@ -173,7 +204,8 @@ public static class RaceCourse
         line.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
         line.GetComponent<BoxCollider2D>().isTrigger = true;
         spider.spiderLineTrigger = line.AddComponent<PlayMakerTriggerEnter2D>();
-        Make.Fsm(line, "SpiderLine");
+        // Cutting the thread drops the spider.
+        Make.Fsm(line, "SpiderLine").OnEvent("OnTriggerEnter2D", f => Call(f.transform.parent.gameObject, "OnSpiderLineTriggerEnter"));
 
         SpreadItemObject spread = Obstacle<SpreadItemObject>(c, "Spread", 90f, 0f, CollisionType.Coin, 3f);
         spread.aniObj = spread.gameObject.AddComponent<Animation>();

@@ -61,8 +61,9 @@ public class RaceCourseTests
 	}
 
 	// The heroine runs to the goal on a map of each theme, steered by touch; the race's mission
-	// (7: pass the first theme's gate; 5: take three coins) is counted from what she met, she used
-	// an item from a box and ran into the slowing obstacle; on the second theme the pipe took her in.
+	// (3: use the booster twice, charged in the booster area; 5: take three coins) is counted from
+	// what she met, she used an item from a box and ran into the slowing obstacle; on the second
+	// theme the pipe took her in.
 	// The player keeps the heroine 4 below the middle of the course: pressed while under it.
 	static void Steer(PlayMng mng)
 	{
@@ -82,7 +83,7 @@ public class RaceCourseTests
 	}
 
 	[Theory]
-	[InlineData(0, 7)]
+	[InlineData(0, 3)]
 	[InlineData(3, 5)]
 	public void HeroineRacesAShippedMapToTheGoal(int map, int mission)
 	{
