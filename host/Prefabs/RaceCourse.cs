@@ -12,7 +12,9 @@
 // (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
 // environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
 // collider; its graphs send OnPlayerExitArea and OnCollisionBird), a spider on its thread
-// (SpiderGrapObstacle, which follows the racer it looks at and drops when the thread is cut), an ink
+// (SpiderGrapObstacle, which follows the racer it looks at; its thread's trigger relays to its
+// graph, which is not answered here: a dropped spider would meet every collider on its way, as the
+// engine's layers that keep it apart are not here), an ink
 // blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
 // that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
@@ -37,15 +39,18 @@ public static class RaceCourse
         public GameObject group;
         public List<ObstacleObject> obstacles = new List<ObstacleObject>();
         public List<GameObject> sorted = new List<GameObject>();
+        public List<Vector3> positions = new List<Vector3>();
 
         /// <summary>y on the middle of the course at x.</summary>
         public float Mid(float x) { return (map.curveTop.Evaluate(x) + map.curveBottom.Evaluate(x)) / 2f; }
 
+        /// <summary>An object at x, dy above the middle, put there once its children are made
+        /// (a child keeps its world position when parented).</summary>
         public GameObject Place(string name, float x, float dy)
         {
             GameObject go = Make.Child(group, name);
-            go.transform.localPosition = new Vector3(x, Mid(x) + dy, 0f);
             sorted.Add(go);
+            positions.Add(new Vector3(x, Mid(x) + dy, 0f));
             return go;
         }
     }
@@ -103,6 +108,8 @@ public static class RaceCourse
             FillFlat(c);
 
         map.arObstacle = c.obstacles.ToArray();
+        for (int i = 0; i < c.sorted.Count; i++)
+            c.sorted[i].transform.localPosition = c.positions[i];
         c.sorted.Sort((a, b) => a.transform.localPosition.x.CompareTo(b.transform.localPosition.x));
         map.arSortObstacle = c.sorted.ToArray();
     }
@@ -204,8 +211,7 @@ public static class RaceCourse
         line.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
         line.GetComponent<BoxCollider2D>().isTrigger = true;
         spider.spiderLineTrigger = line.AddComponent<PlayMakerTriggerEnter2D>();
-        // Cutting the thread drops the spider.
-        Make.Fsm(line, "SpiderLine").OnEvent("OnTriggerEnter2D", f => Call(f.transform.parent.gameObject, "OnSpiderLineTriggerEnter"));
+        Make.Fsm(line, "SpiderLine");
 
         SpreadItemObject spread = Obstacle<SpreadItemObject>(c, "Spread", 90f, 0f, CollisionType.Coin, 3f);
         spread.aniObj = spread.gameObject.AddComponent<Animation>();

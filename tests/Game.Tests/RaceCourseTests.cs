@@ -23,7 +23,7 @@ public class RaceCourseTests
 
 	static Race StartRace(int mapIdx, int missionId, params EventBinaryRecorderData[] replays)
 	{
-		Program.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "race-course-test"));
+		Program.Start(System.IO.Directory.CreateTempSubdirectory("race").FullName);
 		DefineBuddy.DefineNetwork.m_bServerMode = false;
 		DefineBuddy.DefineNetwork.m_listStageRecordData = new List<DefineBuddy.CStageData>();
 		for (int i = 0; i < DataTableManager.Instance.GetMapDataCount(); i++)
