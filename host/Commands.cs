@@ -12,7 +12,9 @@
 //                                  call a method (public or not) by name; one that returns IEnumerator
 //                                  runs as a coroutine on that component, as an FSM action would; with
 //                                  "> FILE" a byte[] result is written to FILE (e.g. a race's replay);
-//                                  a field or property without ARG shows its value
+//                                  a field or property without ARG shows its value; a GameObject
+//                                  argument is given as OBJ, a Vector3 as x,y,z, a string held in an
+//                                  FSM variable as fsm:OBJ.var
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   action OBJ ACTION [field=VALUE ...]
 //                                  run the game's PlayMaker action ACTION (src/HutongGames/PlayMaker/
@@ -228,10 +230,22 @@ public static class Commands
 
     static object Convert(string text, Type type)
     {
+        // fsm:OBJ.var passes the string variable var of OBJ's FSM, as an FSM's Send Message does.
+        if (type == typeof(string) && text.StartsWith("fsm:"))
+        {
+            int dot = text.LastIndexOf('.');
+            return Find(text.Substring(4, dot - 4)).GetComponent<PlayMakerFSM>().FsmVariables.GetFsmString(text.Substring(dot + 1)).Value;
+        }
         if (type == typeof(string)) return text;
         if (text == "null" && !type.IsValueType) return null;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
+        if (type == typeof(GameObject)) return Find(text);
+        if (type == typeof(Vector3))
+        {
+            string[] xyz = text.Split(',');
+            return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
+        }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 

@@ -11,5 +11,9 @@ public static class Scenes
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
         EngineHost.RegisterScene(TutorialGameSceneBuilder.NAME, 5, TutorialGameSceneBuilder.Build);
         EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
+        // The server-mode screens that no code loads by name get plain names (`load NAME`).
+        EngineHost.RegisterScene(RoundRecordScene.NAME, 9, RoundRecordScene.Build);
+        EngineHost.RegisterScene(LeagueScene.NAME, 10, LeagueScene.Build);
+        EngineHost.RegisterScene(RoundScene.NAME, 11, RoundScene.Build);
     }
 }
