@@ -15,8 +15,10 @@
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
+//   button TEXT                    press the OnGUI button labelled TEXT (over one frame)
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
+//   load NAME                      load a scene by name, as an FSM's Load Level action would
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
 // Arguments and values may be "quoted".
@@ -96,8 +98,15 @@ public static class Commands
                 EngineHost.KeyUp(key);
                 EngineHost.Frame();
                 break;
+            case "button":
+                EngineHost.PressButton(words[1]);
+                EngineHost.Frame();
+                break;
             case "prefs":
                 Prefs(words, o);
+                break;
+            case "load":
+                EngineHost.LoadLevel(words[1]);
                 break;
             case "quit":
                 return false;

@@ -9,5 +9,7 @@ public static class Scenes
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
         EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
+        // The game's test scenes (`load NAME`); those that no code loads by name get plain names.
+        EngineHost.RegisterScene(InAppTestScene.NAME, 20, InAppTestScene.Build);
     }
 }

@@ -492,6 +492,8 @@ namespace UnityEngine
             CallAll("Update");
             Scheduler.RunFrame();
             CallAll("LateUpdate");
+            CallAll("OnGUI");
+            GUILayout.s_Pressed = null;
             RunPendingDestroys();
             Input.EndFrame();
             if (s_LevelPending) LoadPendingLevel();

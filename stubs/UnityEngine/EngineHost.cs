@@ -29,6 +29,7 @@
 //   RunUntil(cond, maxFrames) -> whether cond became true (checked before each frame).
 //   TouchBegin(x, y, fingerId = 0), TouchEnd(fingerId = 0)
 //   KeyDown(key), KeyUp(key)       input seen by the next frame(s), see Input.cs.
+//   PressButton(text)              the next frame's OnGUI GUILayout.Button with that text returns true.
 //   QuitRequested                  true once the game called Application.Quit().
 //   Debug.Log/LogWarning/LogError write to Console.Out with "[Log] " / "[Warning] " / "[Error] ".
 //                                  Exceptions thrown by game messages and coroutines are logged as errors
@@ -128,6 +129,8 @@ namespace UnityEngine
         }
 
         public static void Frame() { Engine.Frame(); }
+
+        public static void PressButton(string text) { GUILayout.s_Pressed = text; }
 
         public static void RunFrames(int n)
         {

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine (Unity 4.x API as src/ calls it): immediate-mode GUI used by the
-// OnGUI debug panels. Inert: OnGUI is never called, nothing is drawn, buttons are never pressed.
+// OnGUI debug panels. Nothing is drawn; OnGUI runs once a frame after LateUpdate. A GUILayout.Button is
+// pressed in the frame after the host's EngineHost.PressButton(text) with its text; a window's contents
+// are laid out by calling its function.
 namespace UnityEngine
 {
     public enum FontStyle
@@ -71,7 +73,15 @@ namespace UnityEngine
     {
         public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(); }
         public static void Label(string text, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        internal static string s_Pressed;
+
+        public static bool Button(string text, params GUILayoutOption[] options)
+        {
+            if (text != s_Pressed) return false;
+            s_Pressed = null;
+            return true;
+        }
+
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
@@ -80,7 +90,11 @@ namespace UnityEngine
         public static void BeginArea(Rect screenRect) { }
         public static void BeginArea(Rect screenRect, string text) { }
         public static void EndArea() { }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { return screenRect; }
+        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options)
+        {
+            func(id);
+            return screenRect;
+        }
         public static void Space(float pixels) { }
     }
 }
