@@ -10,3 +10,18 @@ public enum ControlType {
 	LeftEnvObstacle,
 	Goal,
 }
+
+/// <summary>
+/// A recorded control of the heroine at a frame (HeroinePlayer records it, RecordedPlayer replays it).
+/// </summary>
+[System.Serializable]
+public class ControlRecordKey : RecordKey
+{
+	public ControlType type;
+
+	public ControlRecordKey(float _frame, ControlType _type)
+		: base(_frame)
+	{
+		type = _type;
+	}
+}

@@ -94,11 +94,11 @@ public class HeroinePlayer : PlayerController
 	}
 	
 	/// <summary>
-	/// Record ignores type and data, so lstRecordKey stays empty and RecordComplete returns an
-	/// empty key array.
+	/// Keeps the control with the current frame; RecordComplete returns the keys in that order.
 	/// </summary>
 	public void Record(ControlType type, object data)
 	{
+		lstRecordKey.Add(new ControlRecordKey(currentFrame, type));
 	}
 	
 	public RecordPlayerData RecordComplete()

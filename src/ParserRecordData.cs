@@ -41,6 +41,26 @@ public class ParserRecordData : ParserBinary
         return isLoad;
     }
 
+    /// <summary>
+    /// Writes what Import reads: the header, the player, the key count and the keys, to strName + ".bytes".
+    /// </summary>
+    public override void Export(string strName)
+    {
+        DataSetting();
+        if (Save(strName))
+        {
+            formatter.Serialize(fileStream, header);
+            formatter.Serialize(fileStream, data.player);
+            int count = data.keys != null ? data.keys.Length : 0;
+            formatter.Serialize(fileStream, count);
+            for (int i = 0; i < count; ++i)
+            {
+                formatter.Serialize(fileStream, data.keys[i]);
+            }
+        }
+        SaveClose();
+    }
+
     void DataSetting()
     {
         header.version = VERSION;

@@ -72,6 +72,7 @@ public class PlayerController : ObserverComponent
 	{
 		if ("Finish" == other.tag)
 		{
+			Goal();
 		}
 		else if ("SkillItem" == other.tag && true == this.isHeroine)
 		{

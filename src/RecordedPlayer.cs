@@ -12,10 +12,20 @@ public class RecordedPlayer : PlayerController
 	public void ImportRecordedData(RecordPlayerData data)
 	{
 		record = data;
+		// The mover on this object follows the record from now on, not the player's input.
+		SendMessage("DeregistFromObserver");
 	}
 	
 	protected override void UpdateFrame ()
 	{
+		// Replays every key recorded by the end of the last frame (a control taken between frames
+		// moves the runner from the next one); the keys are in frame order.
+		while (record.keys != null && currentIdx < record.keys.Length && record.keys[currentIdx].frame <= currentFrame)
+		{
+			ReplayControl(((ControlRecordKey)record.keys[currentIdx]).type);
+			++currentIdx;
+		}
+
 		base.UpdateFrame();
 	}
 
@@ -30,6 +40,12 @@ public class RecordedPlayer : PlayerController
 		switch (control)
 		{
 		case ControlType.Impact:
+			break;
+		case ControlType.MoveUp:
+		case ControlType.MoveDown:
+		case ControlType.UseSkill:
+			// The mover on this object (CharacterMove) takes the control as it would from InputMng.
+			SendMessage(control.ToString(), null);
 			break;
 		default:
 			break;

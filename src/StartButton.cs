@@ -22,12 +22,22 @@ public class StartButton : MonoBehaviour
         {
             // A missing or failed import just skips that slot, so the list may hold fewer than
             // three entries.
-            if (load.Import(Application.loadedLevelName + "_" + i + ".bytes") == true)
+            if (load.Import(Application.loadedLevelName + "_" + i) == true)
             {
                 listImportRecordData.Add(load.data);
             }
         }
         load = null;
+
+        // The runners under character: the heroine records this run, the recorded ones replay the
+        // imported runs.
+        character.GetComponentInChildren<HeroinePlayer>().Initiate(info.heroineData, null);
+        RecordedPlayer[] recorded = character.GetComponentsInChildren<RecordedPlayer>();
+        for (int i = 0; i < recorded.Length && i < listImportRecordData.Count; i++)
+        {
+            recorded[i].Initiate(listImportRecordData[i].player, null);
+            recorded[i].ImportRecordedData(listImportRecordData[i]);
+        }
 
         PlayMng.Instance.InitiateGame(info);
         PlayMng.Instance.ArrangeLane();        

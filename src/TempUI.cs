@@ -18,13 +18,16 @@ public class TempUI : SingletonMonoBehaviour<TempUI>
 
     private void ShowFinishLabel()
     {
+        finishLabel.SetActive(true);
     }
 
     public void SetSkillGuage(float val)
     {
+        skillGuage.fillAmount = val;
     }
 
     public void SetSkillButtonEnabled(bool isEnabled)
     {
+        skillButton.isEnabled = isEnabled;
     }
 }

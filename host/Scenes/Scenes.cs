@@ -11,5 +11,6 @@ public static class Scenes
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
         // The game's test scenes (`load NAME`); those that no code loads by name get plain names.
         EngineHost.RegisterScene(InAppTestScene.NAME, 20, InAppTestScene.Build);
+        EngineHost.RegisterScene(RecordTestScene.NAME, 21, RecordTestScene.Build);
     }
 }
