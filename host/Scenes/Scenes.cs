@@ -12,5 +12,6 @@ public static class Scenes
         // The game's test scenes (`load NAME`); those that no code loads by name get plain names.
         EngineHost.RegisterScene(InAppTestScene.NAME, 20, InAppTestScene.Build);
         EngineHost.RegisterScene(RecordTestScene.NAME, 21, RecordTestScene.Build);
+        EngineHost.RegisterScene(LoginTestScene.NAME, 22, LoginTestScene.Build);
     }
 }
