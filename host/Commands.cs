@@ -21,7 +21,7 @@
 //   load NAME                      load a scene by name, as an FSM's Load Level action would
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
-// Arguments and values may be "quoted".
+// Arguments and values may be "quoted"; null passes null, a byte[] argument is the bytes of the named file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -217,6 +217,8 @@ public static class Commands
         if (type == typeof(string)) return text;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
+        if (type == typeof(byte[])) return File.ReadAllBytes(text);
+        if (text == "null" && !type.IsValueType) return null;
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
@@ -271,7 +273,7 @@ public static class Commands
                 else if (file != null && result is byte[])
                     File.WriteAllBytes(file, (byte[])result);
                 else if (m.ReturnType != typeof(void))
-                    o.WriteLine("= " + (result ?? "null"));
+                    o.WriteLine("= " + (result is ICollection ? ((ICollection)result).Count + " items" : result ?? "null"));
                 return;
             }
         }
