@@ -86,6 +86,7 @@ public class TempSelectSceneUI : MonoBehaviour
 
             var info = new StartGameInfo();
             info.theme = theme;
+            info.mapfile = DefineNetwork.m_strMapFile;
             info.mapId = mapId;
             info.heroineData = new PlayerData(charIdx, userName);
 

@@ -13,5 +13,6 @@ public static class Scenes
         EngineHost.RegisterScene(InAppTestScene.NAME, 20, InAppTestScene.Build);
         EngineHost.RegisterScene(RecordTestScene.NAME, 21, RecordTestScene.Build);
         EngineHost.RegisterScene(LoginTestScene.NAME, 22, LoginTestScene.Build);
+        EngineHost.RegisterScene(TempSelectScene.NAME, 23, TempSelectScene.Build);
     }
 }
