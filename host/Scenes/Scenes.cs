@@ -15,5 +15,6 @@ public static class Scenes
         EngineHost.RegisterScene(RecordTestScene.NAME, 21, RecordTestScene.Build);
         EngineHost.RegisterScene(LoginTestScene.NAME, 22, LoginTestScene.Build);
         EngineHost.RegisterScene(TempSelectScene.NAME, 23, TempSelectScene.Build);
+        EngineHost.RegisterScene(MapTestScene.NAME, 24, MapTestScene.Build);
     }
 }

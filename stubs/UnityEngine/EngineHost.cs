@@ -9,7 +9,7 @@
 //       TextAssets from resourcesPath ?? the folder "Resources" beside this assembly;
 //       Application.streamingAssetsPath is the folder "StreamingAssets" beside that one. persistentDataPath =
 //       the given folder or a fresh temp folder (the previous fresh one is deleted unless passed again);
-//       dataPath = the same. PlayerPrefs are read back from
+//       dataPath = the folder holding the Resources folder (as the editor's Assets). PlayerPrefs are read back from
 //       persistentDataPath/PlayerPrefs.json (so a second Reset on the same folder is a "restart").
 //   RegisterScene(name, buildIndex, build)
 //                                  Application.LoadLevel(name or index) runs build() at the end of the
@@ -84,7 +84,7 @@ namespace UnityEngine
             s_TempDir = persistentDataPath.StartsWith(Path.Combine(Path.GetTempPath(), "engine-"), StringComparison.Ordinal) ? persistentDataPath : null;
             Directory.CreateDirectory(persistentDataPath);
             Application.s_PersistentDataPath = persistentDataPath;
-            Application.s_DataPath = persistentDataPath;
+            Application.s_DataPath = Path.GetDirectoryName(ResourcesPath);
             Application.s_LoadedLevelName = "";
             Application.s_LoadedLevel = -1;
             Application.s_QuitRequested = false;
