@@ -15,13 +15,7 @@ public static class MapTestScene
 
     public static void Build()
     {
-        DT_MapData_Info stage = DataTableManager.Instance.GetMapData(0);
-        DefineBuddy.DefineNetwork.m_mapID = stage.m_ID;
-        PoolManager.Instance.DownloadAll("Themes/" + stage.m_ThemeFile, stage.m_ThemeFile, AssetbundleType.Data, null);
-        GameObject map = (GameObject)Object.Instantiate(Resources.Load("Maps/" + stage.m_MapFile + "/Map"));
-        map.AddComponent<EditorObject>();
-        foreach (string name in new string[] { "EffectMng", "RandomItemMng", "MinimapMng", "SoundMng" })
-            Object.Instantiate(Resources.Load(name + "/" + name));
+        DT_MapData_Info stage = Course();
 
         Object.DestroyImmediate(CharacterSourceMng.Instance.gameObject);
         GameObject managers = Make.Root("TestManagers");
@@ -62,5 +56,18 @@ public static class MapTestScene
         mng.showRecordLabel = true;
 
         Make.Activate(managers, root, ui[1], go);
+    }
+
+    /// <summary>The first stage's map with its theme in PoolManager, and the race managers.</summary>
+    public static DT_MapData_Info Course()
+    {
+        DT_MapData_Info stage = DataTableManager.Instance.GetMapData(0);
+        DefineBuddy.DefineNetwork.m_mapID = stage.m_ID;
+        PoolManager.Instance.DownloadAll("Themes/" + stage.m_ThemeFile, stage.m_ThemeFile, AssetbundleType.Data, null);
+        GameObject map = (GameObject)Object.Instantiate(Resources.Load("Maps/" + stage.m_MapFile + "/Map"));
+        map.AddComponent<EditorObject>();
+        foreach (string name in new string[] { "EffectMng", "RandomItemMng", "MinimapMng", "SoundMng" })
+            Object.Instantiate(Resources.Load(name + "/" + name));
+        return stage;
     }
 }

@@ -8,7 +8,9 @@
 //     moved by CharacterMove: the heroine's by InputMng (`call InputMng.InputMng.OnPress true|false`,
 //     `call InputMng.InputMng.OnClickSkillButton`), the others' by their records. The course has
 //     three skill items and the finish line at FINISH_X.
-//   TempUI: the finish label, the skill gauge and the skill button.
+//   TempUI: the finish label, the skill gauge and the skill button (ArrangeUI puts it in the screen's
+//     bottom right corner); ViewScaleControl scales the UI down on screens no wider than 3:2.
+//   Camera: rdnTxtTst, the render texture test (its shader pass draws nothing here).
 using UnityEngine;
 
 public static class RecordTestScene
@@ -19,6 +21,11 @@ public static class RecordTestScene
 
     public static void Build()
     {
+        // PlayMng's race runs on the first stage's map (MapTest's course), under the runners.
+        if (PlayMng.Instance == null)
+            Object.Instantiate(Resources.Load("PlayMng/PlayMng"));
+        MapTestScene.Course();
+
         GameObject input = Make.Root("InputMng");
         input.AddComponent<InputMng>();
 
@@ -28,6 +35,14 @@ public static class RecordTestScene
         tempUI.finishLabel.SetActive(false);
         tempUI.skillGuage = Make.Child<UISprite>(ui, "SkillGauge");
         tempUI.skillButton = Make.Child<UIButton>(ui, "SkillButton");
+        ArrangeUI arrange = tempUI.skillButton.gameObject.AddComponent<ArrangeUI>();
+        arrange.pivot = UIWidget.Pivot.BottomRight;
+        arrange.bound = new Vector2(120f, 120f);
+        ui.AddComponent<ViewScaleControl>().sizeScale = 0.8f;
+
+        GameObject cam = Make.Root("Camera");
+        cam.AddComponent<Camera>();
+        cam.AddComponent<rdnTxtTst>().rndTxt = new RenderTexture();
 
         GameObject runners = Make.Root("Runners");
         Runner(runners, "Heroine", typeof(HeroinePlayer), 0f);
@@ -45,7 +60,7 @@ public static class RecordTestScene
         GameObject start = Make.Root("StartButton");
         start.AddComponent<StartButton>().character = runners;
 
-        Make.Activate(input, ui, runners, course, start);
+        Make.Activate(input, ui, cam, runners, course, start);
     }
 
     static void Runner(GameObject parent, string name, System.Type player, float y)
