@@ -58,6 +58,7 @@ public class SetupLogin : MonoBehaviour
         DefineNetwork.m_urlServer = m_url;
         m_labelUrl.text = m_url;
         DefineNetwork.m_urlPatchServer = m_urlPatchServer;
+        DefineNetwork.m_urlAssetServer = m_urlPatchServer;
         m_labelPatchUrl.text = m_urlPatchServer;
     }
 
@@ -142,6 +143,7 @@ public class SetupLogin : MonoBehaviour
     {
         m_urlPatchServer = url;
         DefineNetwork.m_urlPatchServer = m_urlPatchServer;
+        DefineNetwork.m_urlAssetServer = m_urlPatchServer;
 
         PlayerPrefs.SetString("PatchServerUrl", DefineNetwork.m_urlPatchServer);
     }

@@ -25,6 +25,8 @@ public static class LoginScene
             roots.Add(ReplayServer(Kept(Make.Root("TestServerMng"), typeof(TestServerMng))));
         if (PoolManager.Instance == null)
             roots.Add(Kept(Make.Root("PoolManager"), typeof(PoolManager)));
+        if (FileDownloadMng.Instance == null)
+            roots.Add(Kept(Make.Root("FileDownloadMng"), typeof(FileDownloadMng)));
         if (GameSceneMng.Instance == null)
             roots.Add(Manager("GameSceneMng", typeof(GameSceneMng)));
         if (FlurryMng.Instance == null)

@@ -6,7 +6,8 @@
 // hearts, toys, parts, slots, stage records, replays and mail in memory for its run and answers from
 // them and the game's data tables (src/Resources/xmlData). It also serves the outside addresses the
 // code names, reached through the host's --server-map: the check-IP page, and the replay upload,
-// download and random-list endpoints (TestServerMng, NetworkBuddy.Networking, RandomReplayDown).
+// download and random-list endpoints (TestServerMng, NetworkBuddy.Networking, RandomReplayDown), and
+// the asset bundles under the patch address (.../assetbundles/...: the shipped StreamingAssets folders).
 //
 //   dotnet run --project stubs/GameServer -- [--port N] [--maintenance TEXT] [--notice ID]
 //     --port N            default: the port of DT_ServerPatchURL row 0 (the login's patch-mode server)
@@ -16,6 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -359,6 +361,20 @@ public partial class GameServer : IDisposable
     {
         if (path == "" && request.HttpMethod == "GET")
             return Encoding.UTF8.GetBytes("<html><body>IP Address: " + request.RemoteEndPoint.Address + "</body></html>");
+        // An asset bundle under the patch address: the shipped bundle folder, zipped as the engine
+        // stand-in reads a downloaded one.
+        int bundle = path.IndexOf("assetbundles/", StringComparison.Ordinal);
+        string bundleFolder = bundle < 0 ? null : Path.Combine(AppContext.BaseDirectory, "StreamingAssets", path.Substring(bundle));
+        if (bundleFolder != null && request.HttpMethod == "GET" && Directory.Exists(bundleFolder))
+        {
+            using (MemoryStream zipped = new MemoryStream())
+            {
+                using (ZipArchive zip = new ZipArchive(zipped, ZipArchiveMode.Create))
+                    foreach (string file in Directory.GetFiles(bundleFolder))
+                        zip.CreateEntryFromFile(file, Path.GetFileName(file));
+                return zipped.ToArray();
+            }
+        }
         // A missing replay falls through to the unknown request answer (400).
         if (path.StartsWith("Replay/") && request.HttpMethod == "GET")
         {
