@@ -10,11 +10,12 @@ public static class Scenes
         EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
         EngineHost.RegisterScene(TutorialGameSceneBuilder.NAME, 5, TutorialGameSceneBuilder.Build);
+        EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
         // The game's test scenes (`load NAME`); those that no code loads by name get plain names.
-        EngineHost.RegisterScene(InAppTestScene.NAME, 20, InAppTestScene.Build);
-        EngineHost.RegisterScene(RecordTestScene.NAME, 21, RecordTestScene.Build);
-        EngineHost.RegisterScene(LoginTestScene.NAME, 22, LoginTestScene.Build);
-        EngineHost.RegisterScene(TempSelectScene.NAME, 23, TempSelectScene.Build);
-        EngineHost.RegisterScene(MapTestScene.NAME, 24, MapTestScene.Build);
+        EngineHost.RegisterScene(InAppTestScene.NAME, 30, InAppTestScene.Build);
+        EngineHost.RegisterScene(RecordTestScene.NAME, 31, RecordTestScene.Build);
+        EngineHost.RegisterScene(LoginTestScene.NAME, 32, LoginTestScene.Build);
+        EngineHost.RegisterScene(TempSelectScene.NAME, 33, TempSelectScene.Build);
+        EngineHost.RegisterScene(MapTestScene.NAME, 34, MapTestScene.Build);
     }
 }
