@@ -29,12 +29,13 @@
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
 //   pause true|false               the app goes to the background / comes back (OnApplicationPause)
+//   button TEXT                    press the OnGUI button labelled TEXT (over one frame)
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
 //   load NAME                      load a scene by name, as an FSM's Load Level action would
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
-// Arguments and values may be "quoted".
+// Arguments and values may be "quoted"; null passes null, a byte[] argument is the bytes of the named file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,6 +118,10 @@ public static class Commands
                 break;
             case "pause":
                 EngineHost.ApplicationPause(bool.Parse(words[1]));
+                break;
+            case "button":
+                EngineHost.PressButton(words[1]);
+                EngineHost.Frame();
                 break;
             case "prefs":
                 Prefs(words, o);
@@ -246,6 +251,7 @@ public static class Commands
             string[] xyz = text.Split(',');
             return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
         }
+        if (type == typeof(byte[])) return File.ReadAllBytes(text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
@@ -300,7 +306,7 @@ public static class Commands
                 else if (file != null && result is byte[])
                     File.WriteAllBytes(file, (byte[])result);
                 else if (m.ReturnType != typeof(void))
-                    o.WriteLine("= " + (result ?? "null"));
+                    o.WriteLine("= " + (result is ICollection ? ((ICollection)result).Count + " items" : result ?? "null"));
                 return;
             }
         }

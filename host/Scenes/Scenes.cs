@@ -15,5 +15,11 @@ public static class Scenes
         EngineHost.RegisterScene(RoundRecordScene.NAME, 9, RoundRecordScene.Build);
         EngineHost.RegisterScene(LeagueScene.NAME, 10, LeagueScene.Build);
         EngineHost.RegisterScene(RoundScene.NAME, 11, RoundScene.Build);
+        // The game's test scenes (`load NAME`); those that no code loads by name get plain names.
+        EngineHost.RegisterScene(InAppTestScene.NAME, 30, InAppTestScene.Build);
+        EngineHost.RegisterScene(RecordTestScene.NAME, 31, RecordTestScene.Build);
+        EngineHost.RegisterScene(LoginTestScene.NAME, 32, LoginTestScene.Build);
+        EngineHost.RegisterScene(TempSelectScene.NAME, 33, TempSelectScene.Build);
+        EngineHost.RegisterScene(MapTestScene.NAME, 34, MapTestScene.Build);
     }
 }
