@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -44,7 +45,7 @@ public class PoolManager : SingletonMonoBehaviour<PoolManager>
 		dicFiles[path] = null;
 
 		if (callback != null)
-			callback(path, param);
+			StartCoroutine(CallBack(callback, path, param));
 	}
 
 	/// <summary>
@@ -58,7 +59,17 @@ public class PoolManager : SingletonMonoBehaviour<PoolManager>
 		dicFiles[path] = null;
 
 		if (callback != null)
-			callback(path, param);
+			StartCoroutine(CallBack(callback, path, param));
+	}
+
+	/// <summary>
+	/// A local download calls back on the next frame, as a bundle load does: scenes start their
+	/// downloads in Awake and their observers register in Start.
+	/// </summary>
+	private IEnumerator CallBack(onDownload callback, string path, object param)
+	{
+		yield return null;
+		callback(path, param);
 	}
 
 	/// <summary>

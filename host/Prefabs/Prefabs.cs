@@ -9,16 +9,21 @@ public static class Prefabs
         // SetupLogin.Login downloads ("PlayMng", "PlayMng") and instantiates it once the tutorial was
         // played; comGetMyInfo instantiates it after the tutorial.
         EngineHost.RegisterPrefab("PlayMng/PlayMng", PlayMngPrefab);
+        StoryModeScenes.Register();
     }
 
     static GameObject PlayMngPrefab()
     {
         GameObject go = new GameObject("PlayMng");
-        PlayMng mng = go.AddComponent<PlayMng>();
-        // The animation priorities in AniType order (a later member plays over an earlier one).
+        AnimationOrder(go.AddComponent<PlayMng>());
+        return go;
+    }
+
+    /// <summary>The animation priorities in AniType order (a later member plays over an earlier one).</summary>
+    public static void AnimationOrder(PlayMng mng)
+    {
         mng.animationOrder = new int[(int)AniType.Size];
         for (int i = 0; i < mng.animationOrder.Length; i++)
             mng.animationOrder[i] = i;
-        return go;
     }
 }

@@ -29,8 +29,10 @@ public class PoolTests
 		MultipleMissionObject multi = new GameObject("MissionObject_1").AddComponent<MultipleMissionObject>();
 		multi.missionIds = new int[] { 7 };
 
-		// The callback runs at once (local load), loads the prefab and initiates the copy.
+		// The callback runs on the next frame, loads the prefab and initiates the copy.
 		Assert.False(multi.Initiate());
+		Assert.False(multi.initiated);
+		EngineHost.Frame();
 		Assert.True(multi.initiated);
 		Assert.Equal("MissionObject_7", multi.getMissionObjs[0].name);
 		Assert.Same(Resources.Load("MissionDatas/MissionObject_7"), PoolManager.Instance.Load("MissionObject_7"));
@@ -44,6 +46,7 @@ public class PoolTests
 		MultipleMissionObject broken = new GameObject("MissionObject_2").AddComponent<MultipleMissionObject>();
 		broken.missionIds = new int[] { 8 };
 		broken.Initiate();
+		EngineHost.Frame();
 		Assert.False(broken.initiated);
 	}
 
@@ -53,6 +56,7 @@ public class PoolTests
 		Managers();
 		string got = null;
 		PoolManager.Instance.DownloadAll("xmlData", "Tables", AssetbundleType.Data, (ab, p) => got = ab + p, "!");
+		EngineHost.Frame();
 
 		Assert.Equal("xmlData!", got);
 		TextAsset table = PoolManager.Instance.Load("DT_BotName") as TextAsset;
@@ -118,6 +122,7 @@ public class PoolTests
 		// Walter has parts data but no source, so he is not registered.
 		mng.partsDatas = new CharacterParts[] { colette, new CharacterParts(10001) };
 		mng.Initiate();
+		EngineHost.Frame();
 
 		Assert.True(mng.initiated);
 		Assert.Equal(0, mng.CharacterIdToIndex(10000));
