@@ -13,19 +13,13 @@
 //                                  runs as a coroutine on that component, as an FSM action would; with
 //                                  "> FILE" a byte[] result is written to FILE (e.g. a race's replay)
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
-//   action OBJ ACTION [FIELD=VALUE ...]
-//                                  run a PlayMaker action (HutongGames.PlayMaker.Actions.ACTION) on OBJ's
-//                                  first FSM as a state of the absent graph would (PlayMakerFSM.RunAction),
-//                                  its fields set after Reset (e.g. action StoryModeScene
-//                                  StoryMode_ShowCutScene cutScene=0)
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
-// Arguments and values may be "quoted". A value for an Fsm variable sets its Value; a Vector3 or Color is
-// "x,y,z" or "r,g,b[,a]"; a GameObject is an OBJ.
+// Arguments and values may be "quoted".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,9 +82,6 @@ public static class Commands
                 break;
             case "event":
                 Event(words, o);
-                break;
-            case "action":
-                RunAction(words);
                 break;
             case "touch":
                 EngineHost.TouchBegin(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
@@ -215,20 +206,6 @@ public static class Commands
     static object Convert(string text, Type type)
     {
         if (type == typeof(string)) return text;
-        if (typeof(HutongGames.PlayMaker.NamedVariable).IsAssignableFrom(type))
-        {
-            object variable = Activator.CreateInstance(type);
-            PropertyInfo value = type.GetProperty("Value");
-            value.SetValue(variable, Convert(text, value.PropertyType));
-            return variable;
-        }
-        if (type == typeof(GameObject)) return Find(text);
-        if (type == typeof(Vector3) || type == typeof(Color))
-        {
-            float[] v = Array.ConvertAll(text.Split(','), x => float.Parse(x, CultureInfo.InvariantCulture));
-            if (type == typeof(Vector3)) return new Vector3(v[0], v[1], v[2]);
-            return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1f);
-        }
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
@@ -302,24 +279,6 @@ public static class Commands
             return;
         }
         throw new ArgumentException("no FSM on " + go.name);
-    }
-
-    static void RunAction(List<string> words)
-    {
-        PlayMakerFSM fsm = Find(words[1]).GetComponent<PlayMakerFSM>();
-        if (fsm == null) throw new ArgumentException("no FSM on " + words[1]);
-        Type type = typeof(PlayMng).Assembly.GetType("HutongGames.PlayMaker.Actions." + words[2]);
-        if (type == null) throw new ArgumentException("no action " + words[2]);
-        HutongGames.PlayMaker.FsmStateAction action = (HutongGames.PlayMaker.FsmStateAction)Activator.CreateInstance(type);
-        action.Reset();
-        for (int i = 3; i < words.Count; i++)
-        {
-            int eq = words[i].IndexOf('=');
-            FieldInfo f = type.GetField(words[i].Substring(0, eq));
-            if (f == null) throw new ArgumentException("no field " + words[i].Substring(0, eq) + " on " + words[2]);
-            f.SetValue(action, Convert(words[i].Substring(eq + 1), f.FieldType));
-        }
-        fsm.RunAction(action);
     }
 
     // ---------------------------------------------------------------- prefs

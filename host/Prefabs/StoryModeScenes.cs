@@ -1,18 +1,37 @@
 // What a story stage loads by name, for each "Story<theme>_<scene>" entry of "Datas/StoryModeInfo":
 // - "Story<t>_<s>/StoryModeScene" (StoryModeSceneMng: PoolManager.Download("Story<t>_<s>",
-//   "StoryModeScene")): StoryModeScene with its FSM (the story's graph is absent), the map triggers
-//   (StoryModeMapTriggerObj, a tall trigger each at TRIGGERS along the course), and the AI objects the
-//   racers are put under: the heroine's (HeroineController, then LandingController, then
-//   StopController, as StoryMode_NextController hands on) and one per replay of the entry
-//   (EventBinaryRecordedController playing the replay, then LandingController, then StopController).
+//   "StoryModeScene")): StoryModeScene with its FSM, the map triggers (StoryModeMapTriggerObj, a tall
+//   trigger each at TRIGGERS along the course), and the AI objects the racers are put under: the
+//   heroine's (HeroineController, then LandingController, then StopController, as
+//   StoryMode_NextController hands on) and one per replay of the entry (EventBinaryRecordedController
+//   playing the replay, then the same two).
 // - "CutScene_<i>/CutScene_<i>" (the cut scene packs, blank), one per texture of the scene's viewer.
 // The replays themselves are files: Resources/Story<t>_<s>_Replays/<name>.bytes.
+//
+// The story's graph is an asset and absent; the FSM answers the events the code sends with the game's
+// own story actions (PlayMakerFSM.OnEvent), as the graph would:
+//   EVT_StartLogic          the first cut scene (StoryMode_ShowCutScene)
+//   EVT_ClickCutScene       the next cut scene, after the last StoryMode_HideCutScene
+//   EVT_TriggerEnter        trigger i (triggerIndex) before the last: the line "<stage>_<i+1>" of
+//                           DT_StoryDialog in a bubble (StoryMode_ShowBubble; left for even i with the
+//                           heroine's icon, right for odd i), on the second also an alert label
+//                           (StoryMode_ShowToggleLabel); the last: the heroine lands LANDING past it
+//                           (StoryMode_LandingCtrlSetting, StoryMode_NextController). Each trigger
+//                           answers once and is then switched off (ColliderEnable).
+//   EVT_ClickStoryBoard     both bubbles hidden (StoryMode_HideBubble)
+//   EVT_EndedLanding        the alert hidden, the result window opened (StoryMode_OpenResultWnd),
+//                           complete when the heroine leads
+//   EVT_ClickStoryResultWnd the window closed and the game ended (StoryMode_CloseResultWnd,
+//                           StoryMode_ExitStoryModeGame); the graph then loads the launcher (level 0).
 using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 
 public static class StoryModeScenes
 {
-    public static readonly float[] TRIGGERS = { 30f, 120f, 200f };
+    public static readonly float[] TRIGGERS = { 30f, 100f, 160f };
+    public const float LANDING = 30f;
 
     public static void Register()
     {
@@ -54,9 +73,9 @@ public static class StoryModeScenes
         JsonArrayCollection replays = stage.GetObject("ETCREPLAYS") as JsonArrayCollection;
         scene.etcCharacterAIs = new GameObject[replays != null ? replays.GetCount() : 0];
         for (int i = 0; i < scene.etcCharacterAIs.Length; i++)
-        {
             scene.etcCharacterAIs[i] = AI(Make.Child<EventBinaryRecordedController>(go, "EtcAI" + i));
-        }
+
+        Graph(scene);
         return go;
     }
 
@@ -71,6 +90,69 @@ public static class StoryModeScenes
         landing.enabled = false;
         stop.enabled = false;
         return ai;
+    }
+
+    static void Graph(StoryModeScene scene)
+    {
+        PlayMakerFSM fsm = scene.fsm;
+        int[] cuts = scene.cutScenes;
+        string stage = scene.sceneName;
+        int last = TRIGGERS.Length - 1;
+        string icon = DataTableManager.Instance.GetCharacter(scene.heroineId).m_IconFileName;
+
+        if (cuts.Length > 0)
+            fsm.OnEvent("EVT_StartLogic", f => new StoryMode_ShowCutScene { cutScene = cuts[0] });
+        fsm.OnEvent("EVT_ClickCutScene", f =>
+        {
+            int step = ++f.FsmVariables.GetFsmInt("cutSceneStep").Value;
+            if (step < cuts.Length)
+                return new StoryMode_ShowCutScene { cutScene = cuts[step] };
+            return new StoryMode_HideCutScene();
+        });
+
+        fsm.OnEvent("EVT_TriggerEnter", f =>
+        {
+            int i = Entered(f);
+            if (i < 0)
+                return null;
+            if (i == last)
+                return new StoryMode_LandingCtrlSetting { playerIndex = 0, position = new Vector3(TRIGGERS[last] + LANDING, 0f, 0f), decreaseSpeedDist = 10f, endAnimation = AniType.Standing.ToString() };
+            return new StoryMode_ShowBubble { bubblePositionType = i % 2 == 0 ? StoryModeScriptBubbleMng.BubblePositionType.LeftTop : StoryModeScriptBubbleMng.BubblePositionType.RightTop, portraitName = i % 2 == 0 ? icon : "icon_rival", scriptId = stage + "_" + (i + 1).ToString("D2"), bubbleCounter = f.FsmVariables.GetFsmInt("bubbleCounter") };
+        });
+        fsm.OnEvent("EVT_TriggerEnter", f =>
+        {
+            int i = Entered(f);
+            if (i == last)
+                return new StoryMode_NextController { playerIndex = 0 };
+            if (i == 1)
+                return new StoryMode_ShowToggleLabel { text = "Last stretch!", color1 = Color.red, color2 = Color.white, time = 0.5f };
+            return null;
+        });
+        fsm.OnEvent("EVT_TriggerEnter", f =>
+        {
+            int i = Entered(f);
+            if (i < 0)
+                return null;
+            FsmOwnerDefault trigger = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject };
+            trigger.GameObject.Value = f.transform.Find("Trigger" + i).gameObject;
+            return new ColliderEnable { gameObject = trigger, enabled = false };
+        });
+
+        fsm.OnEvent("EVT_ClickStoryBoard", f => new StoryMode_HideBubble { bubblePositionType = StoryModeScriptBubbleMng.BubblePositionType.LeftTop });
+        fsm.OnEvent("EVT_ClickStoryBoard", f => new StoryMode_HideBubble { bubblePositionType = StoryModeScriptBubbleMng.BubblePositionType.RightTop });
+
+        fsm.OnEvent("EVT_EndedLanding", f => new StoryMode_HideAlertLabel());
+        fsm.OnEvent("EVT_EndedLanding", f => new StoryMode_OpenResultWnd { completeText = "Stage clear!", failedText = "Try again!", missionComplete = PlayMng.Instance.heroinePlayer.ranking == 1, posFromCenter = new Vector3(0f, 0f, 10f) });
+
+        fsm.OnEvent("EVT_ClickStoryResultWnd", f => new StoryMode_CloseResultWnd());
+        fsm.OnEvent("EVT_ClickStoryResultWnd", f => new StoryMode_ExitStoryModeGame { giveup = false, fadeoutTime = 1f });
+    }
+
+    // The trigger that sent EVT_TriggerEnter while it is still on, else -1.
+    static int Entered(PlayMakerFSM f)
+    {
+        int i = f.FsmVariables.GetFsmInt("triggerIndex").Value;
+        return f.transform.Find("Trigger" + i).collider2D.enabled ? i : -1;
     }
 
     static int[] Numbers(JsonArrayCollection list)

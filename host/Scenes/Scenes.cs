@@ -9,6 +9,6 @@ public static class Scenes
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
         EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
-        EngineHost.RegisterScene(StoryModeSceneBuilder.NAME, 4, StoryModeSceneBuilder.Build);
+        EngineHost.RegisterScene(StoryModeSceneBuilder.NAME, 5, StoryModeSceneBuilder.Build);
     }
 }

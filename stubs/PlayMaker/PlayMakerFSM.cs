@@ -7,7 +7,8 @@
 //   it is not finished; OnExit once it finishes or an event it fires leaves the state (Fsm.Event).
 //   Several actions may run at once.
 // - OnEvent(name, action) stands for the graph's answer to an event: each SendEvent(name) then runs a
-//   new action that action makes for this FSM (RunAction), as the state the event leads to would.
+//   new action that action makes for this FSM (RunAction), as the state the event leads to would; none
+//   when it makes null (the graph's condition leads elsewhere).
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -50,7 +51,11 @@ public class PlayMakerFSM : MonoBehaviour
         if (eventActions.TryGetValue(eventName, out actions))
         {
             foreach (System.Func<PlayMakerFSM, FsmStateAction> action in actions)
-                RunAction(action(this));
+            {
+                FsmStateAction made = action(this);
+                if (made != null)
+                    RunAction(made);
+            }
         }
     }
 
