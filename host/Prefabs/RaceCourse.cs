@@ -4,16 +4,23 @@
 // Every map: three stars (MapMng.stars), random item boxes (ObstacleObject RandomItem, respawning),
 // coins, and a slowing obstacle (Obstruction, blocked by a shield) across the middle of the course.
 // A map of the first theme adds a wall of crash obstacles (CrashObstruction) with a PlayMakerTrigger2D
-// relay (PlayMakerTriggerEnter2D, Stay, Exit) in front; one of the second theme instead a pipe
+// relay (PlayMakerTriggerEnter2D, Stay, Exit) in front, whose graph reports GATE_EVENT for the racer
+// that enters it (GetTrigger2DCollidedGameObject, EventMissionOccur); one of the second theme instead a pipe
 // (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
 // environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
-// collider), an ink blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
+// collider), a spider on its thread (SpiderGrapObstacle, which follows the racer it looks at), an ink
+// blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
 // that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 
 public static class RaceCourse
 {
+    /// <summary>The mission event of the first theme's gate.</summary>
+    public const string GATE_EVENT = "PassGate";
+
     /// <summary>The course length: a race takes some 20 to 30 seconds of game time.</summary>
     public static float Distance(DT_MapData_Info row)
     {
@@ -98,7 +105,10 @@ public static class RaceCourse
         relay.AddComponent<PlayMakerTriggerEnter2D>();
         relay.AddComponent<PlayMakerTriggerStay2D>();
         relay.AddComponent<PlayMakerTriggerExit2D>();
-        Make.Fsm(relay, "Relay");
+        // The gate's graph tells the missions that a racer passed it.
+        PlayMakerFSM fsm = Make.Fsm(relay, "Relay");
+        fsm.OnEvent("OnTriggerEnter2D", f => new GetTrigger2DCollidedGameObject { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner }, store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
+        fsm.OnEvent("OnTriggerEnter2D", f => new EventMissionOccur { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = f.FsmVariables.GetFsmGameObject("racer") }, eventName = GATE_EVENT });
 
         foreach (float dy in new[] { 15f, -15f })
         {
@@ -150,6 +160,20 @@ public static class RaceCourse
         ink.targetType = TargetType.NotMe;
         ink.gameObject.AddComponent<PaintObstacle>();
         ink.attrGroups = new[] { RaceItems.Group(AniType.None, new AttrData { attrType = Controller.AttrType.ReverseControlTime, calcType = 5, bValue = true, permanence = false, time = 1f, applyTenacity = true, attrName = "ink" }) };
+
+        // The spider hangs from the top edge on its thread and turns to the racer it looks at.
+        GameObject spiderGo = c.Place("Spider", 210f, 10f);
+        SpiderGrapObstacle spider = spiderGo.AddComponent<SpiderGrapObstacle>();
+        spider.fsm = Make.Fsm(spiderGo, "Spider");
+        spider.spider = spiderGo;
+        spider.spiderEye = Make.Child(spiderGo, "eye").transform;
+        spider.spiderPoint = Make.Child(spiderGo, "point").transform;
+        GameObject line = Make.Child(spiderGo, "line");
+        spider.spiderLine = line.transform;
+        line.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
+        line.GetComponent<BoxCollider2D>().isTrigger = true;
+        spider.spiderLineTrigger = line.AddComponent<PlayMakerTriggerEnter2D>();
+        Make.Fsm(line, "SpiderLine");
 
         SpreadItemObject spread = Obstacle<SpreadItemObject>(c, "Spread", 90f, 0f, CollisionType.Coin, 3f);
         spread.aniObj = spread.gameObject.AddComponent<Animation>();
