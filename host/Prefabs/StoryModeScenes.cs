@@ -16,7 +16,8 @@
 //                           DT_StoryDialog in a bubble (StoryMode_ShowBubble; left for even i with the
 //                           heroine's icon, right for odd i), on the second also an alert label
 //                           (StoryMode_ShowToggleLabel); the last: the heroine lands LANDING past it
-//                           (StoryMode_LandingCtrlSetting, StoryMode_NextController). Each trigger
+//                           (StoryMode_NextController, then StoryMode_LandingCtrlSetting, whose curve
+//                           starts from the speeds handed on). Each trigger
 //                           answers once and is then switched off (ColliderEnable).
 //   EVT_ClickStoryBoard     both bubbles hidden (StoryMode_HideBubble)
 //   EVT_EndedLanding        the alert hidden, the result window opened (StoryMode_OpenResultWnd),
@@ -116,14 +117,14 @@ public static class StoryModeScenes
             if (i < 0)
                 return null;
             if (i == last)
-                return new StoryMode_LandingCtrlSetting { playerIndex = 0, position = new Vector3(TRIGGERS[last] + LANDING, 0f, 0f), decreaseSpeedDist = 10f, endAnimation = AniType.Standing.ToString() };
+                return new StoryMode_NextController { playerIndex = 0 };
             return new StoryMode_ShowBubble { bubblePositionType = i % 2 == 0 ? StoryModeScriptBubbleMng.BubblePositionType.LeftTop : StoryModeScriptBubbleMng.BubblePositionType.RightTop, portraitName = i % 2 == 0 ? icon : "icon_rival", scriptId = stage + "_" + (i + 1).ToString("D2"), bubbleCounter = f.FsmVariables.GetFsmInt("bubbleCounter") };
         });
         fsm.OnEvent("EVT_TriggerEnter", f =>
         {
             int i = Entered(f);
             if (i == last)
-                return new StoryMode_NextController { playerIndex = 0 };
+                return new StoryMode_LandingCtrlSetting { playerIndex = 0, position = new Vector3(TRIGGERS[last] + LANDING, 0f, 0f), decreaseSpeedDist = 10f, endAnimation = AniType.Standing.ToString() };
             if (i == 1)
                 return new StoryMode_ShowToggleLabel { text = "Last stretch!", color1 = Color.red, color2 = Color.white, time = 0.5f };
             return null;
