@@ -433,7 +433,7 @@ public class JsonTextParser
                 case ']':       if (isFirstToken) { return true; }; break;
 
                 // Any other element, including true or null, goes to number parsing.
-                default:		depth++; toks = new JsonObject(string.Empty); toks.depth = depth; if (!ParseNumberObject(toks)) { depth--; return false; } depth--; break;// 숫자
+                default:		curPos--; depth++; toks = new JsonObject(string.Empty); toks.depth = depth; if (!ParseNumberObject(toks)) { depth--; return false; } depth--; break;// 숫자
             }
             
             if (toks != null) { obj.Add(toks); isFirstToken = false; }

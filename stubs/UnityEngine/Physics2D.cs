@@ -3,7 +3,8 @@
 // between enabled colliders on active objects where at least one side has a Rigidbody2D (on its object or
 // a parent). Shapes use world position and lossyScale; rotation is ignored; a polygon counts as its
 // bounding box. Trigger pairs get OnTriggerEnter2D/Stay2D/Exit2D(Collider2D), others
-// OnCollisionEnter2D/Stay2D/Exit2D(Collision2D), sent to the behaviours of both objects.
+// OnCollisionEnter2D/Stay2D/Exit2D(Collision2D), sent to the behaviours of both objects (no exit when a side
+// was destroyed).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -287,7 +288,8 @@ namespace UnityEngine
             foreach (long key in s_PairOrder.ToArray())
             {
                 if (touching.Contains(key)) continue;
-                exited.Add(s_Pairs[key]);
+                // A destroyed collider leaves its pairs without an exit message, as in the engine.
+                if (!s_Pairs[key].a.m_Destroyed && !s_Pairs[key].b.m_Destroyed) exited.Add(s_Pairs[key]);
                 s_Pairs.Remove(key);
                 s_PairOrder.Remove(key);
             }
