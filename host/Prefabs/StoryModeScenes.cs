@@ -14,7 +14,8 @@
 //   EVT_ClickCutScene       the next cut scene, after the last StoryMode_HideCutScene
 //   EVT_TriggerEnter        trigger i (triggerIndex) before the last: the line "<stage>_<i+1>" of
 //                           DT_StoryDialog in a bubble (StoryMode_ShowBubble; left for even i with the
-//                           heroine's icon, right for odd i), on the second also an alert label
+//                           heroine's icon, right for odd i with the last racer's), on the second also
+//                           an alert label
 //                           (StoryMode_ShowToggleLabel); the last: the heroine lands LANDING past it
 //                           (StoryMode_NextController, then StoryMode_LandingCtrlSetting, whose curve
 //                           starts from the speeds handed on). Each trigger
@@ -28,6 +29,7 @@ using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
+using BubblePosition = StoryModeScriptBubbleMng.BubblePositionType;
 
 public static class StoryModeScenes
 {
@@ -99,7 +101,6 @@ public static class StoryModeScenes
         int[] cuts = scene.cutScenes;
         string stage = scene.sceneName;
         int last = TRIGGERS.Length - 1;
-        string icon = DataTableManager.Instance.GetCharacter(scene.heroineId).m_IconFileName;
 
         if (cuts.Length > 0)
             fsm.OnEvent("EVT_StartLogic", f => new StoryMode_ShowCutScene { cutScene = cuts[0] });
@@ -118,7 +119,15 @@ public static class StoryModeScenes
                 return null;
             if (i == last)
                 return new StoryMode_NextController { playerIndex = 0 };
-            return new StoryMode_ShowBubble { bubblePositionType = i % 2 == 0 ? StoryModeScriptBubbleMng.BubblePositionType.LeftTop : StoryModeScriptBubbleMng.BubblePositionType.RightTop, portraitName = i % 2 == 0 ? icon : "icon_rival", scriptId = stage + "_" + (i + 1).ToString("D2"), bubbleCounter = f.FsmVariables.GetFsmInt("bubbleCounter") };
+            bool left = i % 2 == 0;
+            Character speaker = PlayMng.Instance.nonSortPlayers[left ? 0 : PlayMng.Instance.playerNum - 1];
+            return new StoryMode_ShowBubble
+            {
+                bubblePositionType = left ? BubblePosition.LeftTop : BubblePosition.RightTop,
+                portraitName = DataTableManager.Instance.GetCharacter(speaker.source.characterId).m_IconFileName,
+                scriptId = stage + "_" + (i + 1).ToString("D2"),
+                bubbleCounter = f.FsmVariables.GetFsmInt("bubbleCounter"),
+            };
         });
         fsm.OnEvent("EVT_TriggerEnter", f =>
         {
@@ -139,8 +148,8 @@ public static class StoryModeScenes
             return new ColliderEnable { gameObject = trigger, enabled = false };
         });
 
-        fsm.OnEvent("EVT_ClickStoryBoard", f => new StoryMode_HideBubble { bubblePositionType = StoryModeScriptBubbleMng.BubblePositionType.LeftTop });
-        fsm.OnEvent("EVT_ClickStoryBoard", f => new StoryMode_HideBubble { bubblePositionType = StoryModeScriptBubbleMng.BubblePositionType.RightTop });
+        fsm.OnEvent("EVT_ClickStoryBoard", f => new StoryMode_HideBubble { bubblePositionType = BubblePosition.LeftTop });
+        fsm.OnEvent("EVT_ClickStoryBoard", f => new StoryMode_HideBubble { bubblePositionType = BubblePosition.RightTop });
 
         fsm.OnEvent("EVT_EndedLanding", f => new StoryMode_HideAlertLabel());
         fsm.OnEvent("EVT_EndedLanding", f => new StoryMode_OpenResultWnd { completeText = "Stage clear!", failedText = "Try again!", missionComplete = PlayMng.Instance.heroinePlayer.ranking == 1, posFromCenter = new Vector3(0f, 0f, 10f) });
