@@ -27,13 +27,14 @@ public static class Prefabs
     static GameObject PlayMngPrefab()
     {
         GameObject go = new GameObject("PlayMng");
-        AnimationOrder(go.AddComponent<PlayMng>());
+        PlayMngSettings(go.AddComponent<PlayMng>());
         return go;
     }
 
-    /// <summary>The animation priorities in AniType order (a later member plays over an earlier one).</summary>
-    public static void AnimationOrder(PlayMng mng)
+    /// <summary>The PlayMng prefab's inspector values (also those of the tutorial scene's TutorialPlayMng and the story scene's StoryModeMng).</summary>
+    public static void PlayMngSettings(PlayMng mng)
     {
+        // The animation priorities in AniType order (a later member plays over an earlier one).
         mng.animationOrder = new int[(int)AniType.Size];
         for (int i = 0; i < mng.animationOrder.Length; i++)
             mng.animationOrder[i] = i;

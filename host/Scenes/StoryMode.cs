@@ -19,7 +19,7 @@ public static class StoryModeSceneBuilder
     public static void Build()
     {
         GameObject mngRoot = Make.Root("StoryModeMng");
-        Prefabs.AnimationOrder(mngRoot.AddComponent<StoryModeMng>());
+        Prefabs.PlayMngSettings(mngRoot.AddComponent<StoryModeMng>());
 
         GameObject story = Make.Root("StoryUI");
         GameObject root = Make.Root("GameScene");
