@@ -2,13 +2,19 @@
 // art: every object has the trigger collider the racers' colliders meet, and the obstacles are
 // listed in MapMng.arObstacle (their ids) and, sorted by x, in arSortObstacle (culling).
 // Every map: three stars (MapMng.stars), random item boxes (ObstacleObject RandomItem, respawning),
-// coins, and a slowing obstacle (Obstruction, blocked by a shield) across the middle of the course.
+// coins, a booster gauge area (a PlayMakerTriggerStay2D relay whose graph charges the heroine's
+// gauge: GetTrigger2DCollidedGameObject, IsHeroineCharacter, then PlayMaker's SendMessage of
+// Character.EnteredBoosterGaugeArea), and a slowing obstacle (Obstruction, blocked by a shield)
+// across the middle of the course.
 // A map of the first theme adds a wall of crash obstacles (CrashObstruction) with a PlayMakerTrigger2D
 // relay (PlayMakerTriggerEnter2D, Stay, Exit) in front, whose graph reports GATE_EVENT for the racer
 // that enters it (GetTrigger2DCollidedGameObject, EventMissionOccur); one of the second theme instead a pipe
 // (PipeObstacle) that carries the racers along a bezier path, a puddle (Environment, MapMng's
 // environment sound, slowing while inside), a bird (BirdObstacle with its area trigger and missile
-// collider), a spider on its thread (SpiderGrapObstacle, which follows the racer it looks at), an ink
+// collider; its graphs send OnPlayerExitArea and OnCollisionBird), a spider on its thread
+// (SpiderGrapObstacle, which follows the racer it looks at; its thread's trigger relays to its
+// graph, which is not answered here: a dropped spider would meet every collider on its way, as the
+// engine's layers that keep it apart are not here), an ink
 // blot (PaintObstacle on an obstacle) and a spread item (SpreadItemObject, a coin
 // that leaves a mine from RandomItemMng's pool where it is taken).
 using System.Collections.Generic;
@@ -33,15 +39,18 @@ public static class RaceCourse
         public GameObject group;
         public List<ObstacleObject> obstacles = new List<ObstacleObject>();
         public List<GameObject> sorted = new List<GameObject>();
+        public List<Vector3> positions = new List<Vector3>();
 
         /// <summary>y on the middle of the course at x.</summary>
         public float Mid(float x) { return (map.curveTop.Evaluate(x) + map.curveBottom.Evaluate(x)) / 2f; }
 
+        /// <summary>An object at x, dy above the middle, put there once its children are made
+        /// (a child keeps its world position when parented).</summary>
         public GameObject Place(string name, float x, float dy)
         {
             GameObject go = Make.Child(group, name);
-            go.transform.localPosition = new Vector3(x, Mid(x) + dy, 0f);
             sorted.Add(go);
+            positions.Add(new Vector3(x, Mid(x) + dy, 0f));
             return go;
         }
     }
@@ -73,6 +82,17 @@ public static class RaceCourse
         for (int i = 0; i < 5; i++)
             Obstacle(c, "Coin", 60f + 4f * i, -4f, CollisionType.Coin, 1f).obstacleRenderer = c.sorted[c.sorted.Count - 1].GetComponent<SpriteRenderer>();
 
+        // The booster gauge area: the heroine's gauge charges each step she is inside at full
+        // speed (as its graph calls Character.EnteredBoosterGaugeArea on her), two boosters' worth.
+        GameObject area = c.Place("BoosterArea", 130f, 0f);
+        area.AddComponent<BoxCollider2D>().size = new Vector2(25f, 60f);
+        area.GetComponent<BoxCollider2D>().isTrigger = true;
+        area.AddComponent<PlayMakerTriggerStay2D>();
+        PlayMakerFSM areaFsm = Make.Fsm(area, "BoosterArea");
+        areaFsm.OnEvent("OnTriggerStay2D", f => new GetTrigger2DCollidedGameObject { gameObject = Self(), store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
+        areaFsm.OnEvent("OnTriggerStay2D", f => new IsHeroineCharacter { characterObj = f.FsmVariables.GetFsmGameObject("racer"), trueEvent = new FsmEvent("Heroine") });
+        areaFsm.OnEvent("Heroine", f => Call(f.FsmVariables.GetFsmGameObject("racer").Value, "EnteredBoosterGaugeArea"));
+
         ObstacleObject block = Obstacle(c, "Block", 150f, 0f, CollisionType.Obstruction, 4f);
         block.targetType = TargetType.NotMe;
         block.impactEffectIdx = RaceManagers.EFFECT_IMPACT;
@@ -88,8 +108,25 @@ public static class RaceCourse
             FillFlat(c);
 
         map.arObstacle = c.obstacles.ToArray();
+        for (int i = 0; i < c.sorted.Count; i++)
+            c.sorted[i].transform.localPosition = c.positions[i];
         c.sorted.Sort((a, b) => a.transform.localPosition.x.CompareTo(b.transform.localPosition.x));
         map.arSortObstacle = c.sorted.ToArray();
+    }
+
+    static FsmOwnerDefault Self()
+    {
+        return new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner };
+    }
+
+    /// <summary>PlayMaker's SendMessage of a method of target, as the graphs call the scripts.</summary>
+    static HutongGames.PlayMaker.Actions.SendMessage Call(GameObject target, string method)
+    {
+        return new HutongGames.PlayMaker.Actions.SendMessage
+        {
+            gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = new FsmGameObject { Value = target } },
+            functionCall = new FunctionCall { FunctionName = method },
+        };
     }
 
     static AttrGroup Stun(float time)
@@ -107,7 +144,7 @@ public static class RaceCourse
         relay.AddComponent<PlayMakerTriggerExit2D>();
         // The gate's graph tells the missions that a racer passed it.
         PlayMakerFSM fsm = Make.Fsm(relay, "Relay");
-        fsm.OnEvent("OnTriggerEnter2D", f => new GetTrigger2DCollidedGameObject { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseOwner }, store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
+        fsm.OnEvent("OnTriggerEnter2D", f => new GetTrigger2DCollidedGameObject { gameObject = Self(), store = f.FsmVariables.GetFsmGameObject("racer"), isCharacter = true });
         fsm.OnEvent("OnTriggerEnter2D", f => new EventMissionOccur { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = f.FsmVariables.GetFsmGameObject("racer") }, eventName = GATE_EVENT });
 
         foreach (float dy in new[] { 15f, -15f })
@@ -152,9 +189,10 @@ public static class RaceCourse
         area.AddComponent<CircleCollider2D>().radius = 10f;
         area.GetComponent<CircleCollider2D>().isTrigger = true;
         bird.areaTriggerExit = area.AddComponent<PlayMakerTriggerExit2D>();
-        Make.Fsm(area, "BirdArea");
+        // The graphs hand the area's exit and the bird's hit to the bird's own methods.
+        Make.Fsm(area, "BirdArea").OnEvent("OnTriggerExit2D", f => Call(f.transform.parent.gameObject, "OnPlayerExitArea"));
         bird.missileColliderObj = Make.Child<ObstacleObject>(bird.gameObject, "missile");
-        Make.Fsm(bird.gameObject, "Bird");
+        Make.Fsm(bird.gameObject, "Bird").OnEvent("OnCollision", f => Call(f.gameObject, "OnCollisionBird"));
 
         ObstacleObject ink = Obstacle(c, "Ink", 140f, 0f, CollisionType.Obstruction, 3f);
         ink.targetType = TargetType.NotMe;
