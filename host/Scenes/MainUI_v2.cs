@@ -8,9 +8,8 @@
 //     sends that once the saved data is loaded, which the character list and the stage map read in
 //     their Start): comGetCharacter with the figure list and the toy shop dialog (parts lists),
 //     comStageScroller with a theme of stage pads per theme of the map table, and the stage dialog
-//     with comGetStageInfo.
-// Dialogs start hidden, as the open-dialog FSM shows them. The friend records and photos of the
-// server and Facebook paths are left out.
+//     with comGetStageInfo and its friends' records (a comFriendRecordState row per friend).
+// Dialogs start hidden, as the open-dialog FSM shows them.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -131,7 +130,57 @@ public static class MainScene
         scroller.trsLeftMyFlag = Make.Child(lobby, "LeftMyFlag").transform;
         scroller.trsRightMyFlag = Make.Child(lobby, "RightMyFlag").transform;
 
+        Options(main);
+        // InAppPurchaseManager, the iOS shop: the cameras it blocks while buying, the shop dialog and
+        // the add-coin boards of the main board and of the toy shop.
+        InAppPurchaseManager iap = Make.Child<InAppPurchaseManager>(main, "InAppPurchaseManager");
+        iap.m_uiCam = Make.Child<UICamera>(main, "UICamera");
+        iap.m_dialogCam = camDialog;
+        iap.m_fsmDialogShop = fsmShop;
+        iap.m_fsmAddCoinMainBoard = Make.Fsm(goMyInfo, "AddCoinMainBoard", "FSM");
+        iap.m_fsmAddCoinToyBoxBoard = Make.Fsm(fsmToyShop.gameObject, "AddCoinToyBoxBoard", "FSM");
+        iap.m_fsmAddCoinMainBoard.gameObject.SetActive(false);
+        iap.m_fsmAddCoinToyBoxBoard.gameObject.SetActive(false);
+
         Make.Activate(main);
+    }
+
+    // The options dialog (opened by its FSM, which reads the sound toggles and the language list and
+    // runs ToyRaceUIBgmMode / ToyRaceUISoundMode or comGetMyInfo.SetLanguage), the credits it shows
+    // (GetCreditsList fills the grid of an AutoScrollingPanel with rows: job label, name label), and
+    // the web view that OpenHtmlWebView shows (UniWebViewInstance: the view and its close button).
+    static void Options(GameObject main)
+    {
+        GameObject options = Make.Fsm(main, "OptionDialog", "FSM").gameObject;
+        Make.Child<UIToggle>(options, "BgmToggle");
+        Make.Child<UIToggle>(options, "SoundToggle");
+        UIPopupList language = Make.Child<UIPopupList>(options, "LanguagePopup");
+        language.items.AddRange(System.Enum.GetNames(typeof(DefineBuddy.ToyRaceLanguage)));
+        language.value = DefineBuddy.DefineNetwork.m_Language.ToString();
+        Make.Child<UIButton>(options, "BtCredits");
+        GameObject credits = Make.Child(options, "Credits");
+        GameObject panel = Make.Child(credits, "CreditsPanel");
+        panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 1280, 600);
+        GetCreditsList list = credits.AddComponent<GetCreditsList>();
+        list.autoScollPanel = panel.AddComponent<AutoScrollingPanel>();
+        list.listRoot = Make.Child<UIGrid>(panel, "CreditsGrid");
+        list.resList = EngineHost.BuildPrefab(CreditRow);
+        credits.SetActive(false);
+        options.SetActive(false);
+
+        UniWebViewInstance web = Make.Child<UniWebViewInstance>(main, "WebView");
+        web.webView = Make.Child(web.gameObject, "View");
+        web.closeButton = Make.Child(web.gameObject, "BtCloseWebView");
+        web.webView.SetActive(false);
+        web.closeButton.SetActive(false);
+    }
+
+    static GameObject CreditRow()
+    {
+        GameObject go = new GameObject("CreditRow");
+        Make.Label(go, "LabelJob");
+        Make.Label(go, "LabelName");
+        return go;
     }
 
     // comStateFigure's card: its FSM, a name label and a figure sprite.
@@ -188,6 +237,23 @@ public static class MainScene
         info.arDeactiveStars = Make.Objects(go, "StarOff", 3);
         info.goDisconnected = Make.Child(go, "Disconnected");
         info.goConnected = Make.Child(go, "Connected");
+        info.scrollViewFriends = Make.Child<UIScrollView>(info.goConnected, "Friends");
+        info.gridFriendRoot = Make.Child<UIGrid>(info.scrollViewFriends.gameObject, "FriendGrid");
+        info.resFriendRecord = EngineHost.BuildPrefab(FriendRecord);
+    }
+
+    // comFriendRecordState's row: the crowns, the photo or its placeholder, the best time.
+    static GameObject FriendRecord()
+    {
+        GameObject go = new GameObject("FriendRecord");
+        comFriendRecordState state = go.AddComponent<comFriendRecordState>();
+        state.goCrownGold = Make.Child(go, "CrownGold");
+        state.goCrownSilver = Make.Child(go, "CrownSilver");
+        state.goCrownBronze = Make.Child(go, "CrownBronze");
+        state.goEmptyPhoto = Make.Child(go, "EmptyPhoto");
+        state.texPhoto = Make.Child<UITexture>(go, "Photo");
+        state.labelRecordTime = Make.Label(go, "LabelRecordTime");
+        return go;
     }
 
     // One theme per theme of the map table, three cells wide, with a stage pad per map row.

@@ -11,5 +11,6 @@ public static class Scenes
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
         EngineHost.RegisterScene(StoryModeSceneBuilder.NAME, 4, StoryModeSceneBuilder.Build);
         EngineHost.RegisterScene(TutorialGameSceneBuilder.NAME, 5, TutorialGameSceneBuilder.Build);
+        EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
     }
 }

@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class RaceCourseTests
 {
-	class Race
+	internal class Race
 	{
 		public PlayMng mng;
 		public List<KeyValuePair<PlayMng.Event, object>> events = new List<KeyValuePair<PlayMng.Event, object>>();
@@ -21,7 +21,7 @@ public class RaceCourseTests
 		return new EventBinaryRecorderData { player = new PlayerData(characterId, name), characterData = TestPlayMng.ParsingCharacterLevelData(characterId, 1), lstKey = new List<EventBinaryKey>() };
 	}
 
-	static Race StartRace(int mapIdx, int missionId, params EventBinaryRecorderData[] replays)
+	internal static Race StartRace(int mapIdx, int missionId, params EventBinaryRecorderData[] replays)
 	{
 		Program.Start(System.IO.Directory.CreateTempSubdirectory("race").FullName);
 		DefineBuddy.DefineNetwork.m_bServerMode = false;
