@@ -12,5 +12,9 @@ public static class Scenes
         EngineHost.RegisterScene(StoryModeSceneBuilder.NAME, 4, StoryModeSceneBuilder.Build);
         EngineHost.RegisterScene(TutorialGameSceneBuilder.NAME, 5, TutorialGameSceneBuilder.Build);
         EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
+        // The server-mode screens that no code loads by name get plain names (`load NAME`).
+        EngineHost.RegisterScene(RoundRecordScene.NAME, 9, RoundRecordScene.Build);
+        EngineHost.RegisterScene(LeagueScene.NAME, 10, LeagueScene.Build);
+        EngineHost.RegisterScene(RoundScene.NAME, 11, RoundScene.Build);
     }
 }
