@@ -9,6 +9,7 @@ public static class Scenes
         EngineHost.RegisterScene(MainScene.NAME, 1, MainScene.Build);
         EngineHost.RegisterScene(RaceLoadingScene.NAME, 2, RaceLoadingScene.Build);
         EngineHost.RegisterScene(GameSceneBuilder.NAME, 3, GameSceneBuilder.Build);
+        EngineHost.RegisterScene(StoryModeSceneBuilder.NAME, 4, StoryModeSceneBuilder.Build);
         EngineHost.RegisterScene(TutorialGameSceneBuilder.NAME, 5, TutorialGameSceneBuilder.Build);
         EngineHost.RegisterScene(CreditsScene.NAME, 20, CreditsScene.Build);
         // The server-mode screens that no code loads by name get plain names (`load NAME`).

@@ -36,7 +36,7 @@ public class RaceCourseTests
 			PlayMng.Event ev = e;
 			race.mng.RegistObserver(rec, r => race.events.Add(new KeyValuePair<PlayMng.Event, object>(ev, r)), ev);
 		}
-		EngineHost.Frame();
+		EngineHost.RunFrames(2);
 
 		DT_MapData_Info row = DataTableManager.Instance.GetMapData(mapIdx);
 		var info = new StartGameInfo();
