@@ -6,8 +6,14 @@
 // scene is not made again (GameSceneMng.Logout destroys most of them before it reloads the scene,
 // and GameSceneMng survives it). GameSceneMng, FlurryMng, GoogleAnalyticsMng, SNSMng, GoogleAdsMng,
 // PrefabsPoolMng and BgmUIPlayer keep themselves across scenes; DataTableManager, TestServerMng,
-// PoolManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
+// PoolManager, EveryPlayManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
 // not in src).
+//
+// The story mode test launcher (StoryTest, off until the player opens it): the theme and scene inputs,
+// the start button (enabled once "Datas" is in; it loads "StoryMode") and, on the launcher's root, the
+// loading gauge that goes along to "StoryMode" (its object is kept), starts the stage once loaded and
+// then removes itself with the launcher. It is opened before the login, as the story stage brings its
+// own PlayMng.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,9 +28,11 @@ public static class LoginScene
         if (DataTableManager.Instance == null)
             roots.Add(Kept(Make.Root("DataTableManager"), typeof(DataTableManager)));
         if (TestServerMng.Instance == null)
-            roots.Add(Kept(Make.Root("TestServerMng"), typeof(TestServerMng)));
+            roots.Add(ReplayServer(Kept(Make.Root("TestServerMng"), typeof(TestServerMng))));
         if (PoolManager.Instance == null)
             roots.Add(Kept(Make.Root("PoolManager"), typeof(PoolManager)));
+        if (FileDownloadMng.Instance == null)
+            roots.Add(Kept(Make.Root("FileDownloadMng"), typeof(FileDownloadMng)));
         if (GameSceneMng.Instance == null)
             roots.Add(Manager("GameSceneMng", typeof(GameSceneMng)));
         if (FlurryMng.Instance == null)
@@ -39,6 +47,14 @@ public static class LoginScene
         }
         if (SNSMng.Instance == null)
             roots.Add(Manager("SNSMng", typeof(SNSMng)));
+        if (EveryPlayManager.Instance == null)
+        {
+            // Its thumbnail pool is on while a recording runs.
+            GameObject everyPlay = Kept(Make.Root("EveryPlayManager"), typeof(EveryPlayManager));
+            everyPlay.GetComponent<EveryPlayManager>().poolThumbnail = everyPlay.AddComponent<EveryplayThumbnailPool>();
+            everyPlay.GetComponent<EveryPlayManager>().poolThumbnail.enabled = false;
+            roots.Add(everyPlay);
+        }
         if (RequestLocalizePriceInApp.Instance == null)
             roots.Add(Manager("RequestLocalizePriceInApp", typeof(RequestLocalizePriceInApp)));
         if (GoogleAdsMng.Instance == null)
@@ -53,6 +69,7 @@ public static class LoginScene
         roots.Add(SetupLoginUI());
 
         Make.Activate(roots.ToArray());
+        StoryTestUI();
 
         if (CharacterSourceMng.Instance == null)
         {
@@ -77,15 +94,36 @@ public static class LoginScene
         return go;
     }
 
+    // TestServerMng's replay transfers: the download root of the random list is its replay root.
+    static GameObject ReplayServer(GameObject go)
+    {
+        TestServerMng mng = go.GetComponent<TestServerMng>();
+        mng.network = go.AddComponent<NetworkBuddy.Networking>();
+        mng.network.downUrl = mng.replayUrlroot;
+        mng.randNetwork = go.AddComponent<RandomReplayDown>();
+        mng.randNetwork.networkingCom = mng.network;
+        return go;
+    }
+
     static GameObject BgmPlayer()
     {
         GameObject go = Make.Root("BgmUIPlayer");
         MultiSoundsComponent sound = go.AddComponent<MultiSoundsComponent>();
         sound.m_sounds = new AudioSource[] { Make.Child<AudioSource>(go, "Sound0") };
         sound.m_clip = go.AddComponent<AudioControlComponent>();
-        sound.m_clip.m_audios = new AudioControlComponent.AudioClipInfo[] { new AudioControlComponent.AudioClipInfo() };
+        sound.m_clip.m_audios = new AudioControlComponent.AudioClipInfo[] { new AudioControlComponent.AudioClipInfo { loop = true } };
         go.AddComponent<BgmUIPlayer>().multiSound = sound;
         return go;
+    }
+
+    static void StoryTestUI()
+    {
+        GameObject ui = Make.Root("StoryTest");
+        ui.AddComponent<StoryTest_LoadingUI>().slider = Make.Child<UISlider>(ui, "Slider");
+        StoryTest_StartButton start = Make.Child<StoryTest_StartButton>(ui, "StartButton");
+        start.gameObject.AddComponent<UIButton>().isEnabled = false;
+        start.themeInput = Make.Child<UIInput>(ui, "InputTheme");
+        start.sceneInput = Make.Child<UIInput>(ui, "InputScene");
     }
 
     static GameObject SetupLoginUI()
