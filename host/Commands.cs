@@ -212,6 +212,7 @@ public static class Commands
         if (type == typeof(string)) return text;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
+        if (type == typeof(byte[]) && text.StartsWith("@")) return File.ReadAllBytes(text.Substring(1));
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 

@@ -22,7 +22,7 @@ public static class LoginScene
         if (DataTableManager.Instance == null)
             roots.Add(Kept(Make.Root("DataTableManager"), typeof(DataTableManager)));
         if (TestServerMng.Instance == null)
-            roots.Add(Kept(Make.Root("TestServerMng"), typeof(TestServerMng)));
+            roots.Add(ReplayServer(Kept(Make.Root("TestServerMng"), typeof(TestServerMng))));
         if (PoolManager.Instance == null)
             roots.Add(Kept(Make.Root("PoolManager"), typeof(PoolManager)));
         if (GameSceneMng.Instance == null)
@@ -67,6 +67,17 @@ public static class LoginScene
     {
         GameObject go = Make.Root(name);
         go.AddComponent(type);
+        return go;
+    }
+
+    // TestServerMng with the replay transfer it is wired to; downloads are relative to its replay root.
+    static GameObject ReplayServer(GameObject go)
+    {
+        TestServerMng mng = go.GetComponent<TestServerMng>();
+        mng.network = go.AddComponent<NetworkBuddy.Networking>();
+        mng.network.downUrl = mng.replayUrlroot;
+        mng.randNetwork = go.AddComponent<RandomReplayDown>();
+        mng.randNetwork.networkingCom = mng.network;
         return go;
     }
 
