@@ -11,7 +11,7 @@ public partial class GameServer
 {
     private const string Ok = "0", Refused = "1", UsedReceipt = "518";
     private readonly List<string> redeemed = new List<string>();
-    private int recordIds;
+    private int mailIds;
 
     partial void AddHandlers()
     {
@@ -224,7 +224,8 @@ public partial class GameServer
     // GameEnd/: the race's coins; a grade's score (30 for the first place down to 0 for the last)
     // and exp (10 a place above the last, at least 5); the stars got join the stage's, and three
     // stars give the stage's DT_Reward_ThreeStar reward once; a cleared current stage opens the
-    // next. The best time keeps its replay. A level up mails the player a slot unlock or hearts.
+    // next, and a race on it gives the round's DT_Record grade of the player's league. The best time
+    // keeps its replay.
     private object GameEnd(Account a, Dictionary<string, object> req)
     {
         CRequestGameEnd r = As<CRequestGameEnd>(req);
@@ -238,7 +239,7 @@ public partial class GameServer
         a.Streak = grade == 0 ? a.Streak + 1 : 0;
         int streakScore = a.Streak > 1 ? 5 * (a.Streak - 1) : 0;
         a.Score += score + streakScore;
-        int oldLevel = PlayerLevel(a.Exp).m_PlayerLevel;
+        int oldSlots = PlayerLevel(a.Exp).m_SlotCount;
         a.Exp += Math.Max(5, 10 * (3 - grade));
         a.Grades[r.ReplayDataSize == 0 && grade == 3 ? 4 : grade]++;
 
@@ -276,16 +277,23 @@ public partial class GameServer
             a.Replays[r.MapID] = r.ReplayData;
         }
 
-        DT_PlayerLevel_Info level = PlayerLevel(a.Exp);
-        if (level.m_PlayerLevel > oldLevel)
-        {
-            bool slot = level.m_SlotCount > PlayerLevel(0).m_SlotCount && level.m_SlotCount > a.Slots.Count(s => s.IsEquip != 0) && a.Mail.All(m => m.ItemKey != 1002);
-            a.Mail.Add(new MailData { Index = ++recordIds, MsgType = (int)DefineNetwork.MAIL_TYPE.EMAIL_LEVELUP, ItemKey = slot ? 1002 : 1000,
-                ItemCount = slot ? 1 : level.m_PlayerLevel, Description = level.m_PlayerLevel.ToString(CultureInfo.InvariantCulture) });
-        }
+        // A level with more slots mails the unlock (1002): taking it fills the slot items.
+        if (PlayerLevel(a.Exp).m_SlotCount > oldSlots)
+            a.Mail.Add(new MailData { Index = ++mailIds, MsgType = (int)DefineNetwork.MAIL_TYPE.EMAIL_LEVELUP, ItemKey = 1002,
+                ItemCount = PlayerLevel(a.Exp).m_SlotCount, Description = PlayerLevel(a.Exp).m_PlayerLevel.ToString(CultureInfo.InvariantCulture) });
 
         return new CResponseGameEnd { ReturnCode = Ok, Gold = a.Money, Heart = a.Heart, IsLastMapPlay = last ? 1 : 0, IsStarReward = starReward, RacingScore = score,
-            RecordResultID = ++recordIds, TotalAccountExp = a.Exp, WinningStreakScore = streakScore };
+            RecordResultID = last ? RecordGrade(a) : 0, TotalAccountExp = a.Exp, WinningStreakScore = streakScore };
+    }
+
+    // The id of the DT_Record row of the player's league (220000 + its row), the first row when none.
+    private int RecordGrade(Account a)
+    {
+        int row = 0;
+        for (int i = 0; i < records.GetInfoSize(); i++)
+            if (records.GetInfoByIndex(i).m_PlayerLeagueID == League(a).m_LevelKey)
+                row = i;
+        return a.RecordGrade = 220000 + row;
     }
 
     // The DT_Ranking_Level league of a score.
@@ -365,7 +373,7 @@ public partial class GameServer
     }
 
     // GetMailItem/: takes one mail: hearts (1000) or coins (1001) answer the new total; a slot
-    // unlock (1002) gives one of each slot item of DT_Shop_SlotItem.
+    // unlock (1002) fills each slot item of DT_Shop_SlotItem to its most.
     private object MailItem(Account a, Dictionary<string, object> req)
     {
         MailData mail = a.Mail.Find(m => m.Index == As<CRequestChangeMail>(req).MailIndex);
@@ -379,16 +387,16 @@ public partial class GameServer
             total = a.Money += mail.ItemCount;
         else if (mail.ItemKey == 1002)
             for (int i = 0; i < slotItems.GetInfoSize(); i++)
-                AddSlotItem(a, slotItems.GetInfoByIndex(i).m_ID, mail.ItemCount);
+                AddSlotItem(a, slotItems.GetInfoByIndex(i));
         return new CResponseChangeMail { ReturnCode = Ok, ItemKey = mail.ItemKey.ToString(CultureInfo.InvariantCulture), ItemCount = total.ToString(CultureInfo.InvariantCulture) };
     }
 
-    private void AddSlotItem(Account a, int id, int count)
+    private static void AddSlotItem(Account a, DT_Shop_SlotItem_Info info)
     {
-        SlotInfo s = a.Slots.Find(x => x.ItemID == id);
+        SlotInfo s = a.Slots.Find(x => x.ItemID == info.m_ID);
         if (s == null)
-            a.Slots.Add(s = new SlotInfo { ItemID = id });
-        s.ItemCount = Math.Min(s.ItemCount + count, slotItems.GetInfo(id.ToString(CultureInfo.InvariantCulture)).m_RocketGearMaxCount);
+            a.Slots.Add(s = new SlotInfo { ItemID = info.m_ID });
+        s.ItemCount = info.m_RocketGearMaxCount;
     }
 
     // GetNotice/: the server's notice and the one this player saw last (now marked seen).
@@ -399,15 +407,15 @@ public partial class GameServer
         return reply;
     }
 
-    // FacebookReward/: a feed posted by a player linked to Facebook gives the DT_FacebookFeed
-    // reward of the player's last finish (row 1 for a first place, else row 0), once a day.
+    // FacebookReward/: the feed of a player linked to Facebook about the last round record gives
+    // the DT_FacebookFeed reward of that record's DT_Record rank, once a record.
     private object FacebookReward(Account a, Dictionary<string, object> req)
     {
-        bool ok = a.OuterAccountType == (int)OuterAccountType.Facebook && a.FeedDay != DateTime.UtcNow.Date;
+        bool ok = a.OuterAccountType == (int)OuterAccountType.Facebook && a.RecordGrade != 0;
         if (ok)
         {
-            a.FeedDay = DateTime.UtcNow.Date;
-            a.Heart += feeds.GetInfoByIndex(a.Streak > 0 ? 1 : 0).m_FeedRewardValue;
+            a.Heart += feeds.GetInfoByIndex(records.GetInfoByIndex(a.RecordGrade - 220000).m_RewardRank).m_FeedRewardValue;
+            a.RecordGrade = 0;
         }
         return new CResponseFacebookReward { ReturnCode = ok ? Ok : Refused, TotalHeart = a.Heart };
     }

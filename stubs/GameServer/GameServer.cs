@@ -44,8 +44,8 @@ public partial class GameServer : IDisposable
         public Dictionary<int, byte[]> Replays = new Dictionary<int, byte[]>();
         public Dictionary<int, int> StarFlags = new Dictionary<int, int>();
         public int[] Grades = new int[5];
-        public int Score, Streak;
-        public DateTime NextAdTime = DateTime.MinValue, FeedDay;
+        public int Score, Streak, RecordGrade;
+        public DateTime NextAdTime = DateTime.MinValue;
         public List<MailData> Mail = new List<MailData>();
         public string ReadNotice;
     }
@@ -71,6 +71,7 @@ public partial class GameServer : IDisposable
     public readonly CDT_FacebookFeedManager feeds = new CDT_FacebookFeedManager();
     public readonly CDT_ServerPatchURLManager serverUrls = new CDT_ServerPatchURLManager();
     public readonly CDT_Ranking_LevelManager leagues = new CDT_Ranking_LevelManager();
+    public readonly CDT_RecordManager records = new CDT_RecordManager();
 
     public static int Main(string[] args)
     {
@@ -97,7 +98,7 @@ public partial class GameServer : IDisposable
     /// <summary>A server on 127.0.0.1:port; port 0 takes the port of DT_ServerPatchURL row 0.</summary>
     public GameServer(int port)
     {
-        foreach (object table in new object[] { characters, parts, maps, heartToCoin, iap, rewardEtc, rewardStar, slotItems, charLevels, playerLevels, feeds, serverUrls, leagues })
+        foreach (object table in new object[] { characters, parts, maps, heartToCoin, iap, rewardEtc, rewardStar, slotItems, charLevels, playerLevels, feeds, serverUrls, leagues, records })
             table.GetType().GetMethod("Load").Invoke(table, null);
         this.port = port != 0 ? port : new Uri(serverUrls.GetInfoByIndex(0).m_ServerURL).Port;
         listener.Prefixes.Add("http://127.0.0.1:" + this.port + "/");
