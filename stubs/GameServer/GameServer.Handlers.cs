@@ -349,15 +349,15 @@ public partial class GameServer
         return accounts.Values.Where(o => o.Records.ContainsKey(mapId) && (!friends || o.OuterAccountType != 0)).Select(o => o.Records[mapId]).OrderBy(d => d.RecordTime);
     }
 
-    // GetRoundMapInfo/: the league, the equipped toy, its fuel, the round's end (the UTC day's end)
-    // and, for each open stage, the best time on it and who holds it.
+    // GetRoundMapInfo/: the league, the equipped toy, its fuel, the time left in the round (to the
+    // UTC day's end, h:m:s.fff) and, for each open stage, the best time on it and who holds it.
     private object RoundMapInfo(Account a, Dictionary<string, object> req)
     {
         CharInfo c = a.Chars[a.EquipChar];
         List<CRecordData> best = a.Stages.Select(s => RecordsOf(s.MapID, false).FirstOrDefault()).ToList();
         return new CResponseRoundMapInfo { ReturnCode = Ok, LeagueKey = League(a).m_LevelKey, CharKey = c.CharKey, CharacterLevel = a.CharLevels[c.CharKey],
             Part1 = c.ItemKey[0], Part2 = c.ItemKey[1], Part3 = c.ItemKey[2], NowFuel = characters.GetInfo(c.CharKey.ToString(CultureInfo.InvariantCulture)).m_MaxFuel,
-            FuelUpdateTime = Now(), RoundEndTime = DateTime.UtcNow.Date.AddDays(1).ToString(Time, CultureInfo.InvariantCulture),
+            FuelUpdateTime = Now(), RoundEndTime = (DateTime.UtcNow.Date.AddDays(1) - DateTime.UtcNow).ToString(@"hh\:mm\:ss\.fff", CultureInfo.InvariantCulture),
             MapID = string.Join(",", a.Stages.Select(s => s.MapID)), MapRecordTime = string.Join(",", best.Select(d => d == null ? 0 : d.RecordTime)),
             OuterAccountType = string.Join(",", best.Select(d => d == null ? 0 : d.OuterAccountType)), OuterAccountID = string.Join(",", best.Select(d => d == null ? "" : d.OuterAccountID)) };
     }
