@@ -12,7 +12,9 @@
 //                                  call a method (public or not) by name; one that returns IEnumerator
 //                                  runs as a coroutine on that component, as an FSM action would; with
 //                                  "> FILE" a byte[] result is written to FILE (e.g. a race's replay);
-//                                  a field or property without ARG shows its value
+//                                  a field or property without ARG shows its value; a GameObject
+//                                  argument is given as OBJ, a Vector3 as x,y,z, a string held in an
+//                                  FSM variable as fsm:OBJ.var
 //   event OBJ EVENT [FSM]          send an FSM event to OBJ's FSM (the one named FSM, else the first)
 //   action OBJ ACTION [field=VALUE ...]
 //                                  run the game's PlayMaker action ACTION (src/HutongGames/PlayMaker/
@@ -27,12 +29,13 @@
 //   touch X Y / release            press / lift finger 0
 //   key KEY                        press and release a key (KeyCode name, e.g. Escape) over two frames
 //   pause true|false               the app goes to the background / comes back (OnApplicationPause)
+//   button TEXT                    press the OnGUI button labelled TEXT (over one frame)
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
 //   load NAME                      load a scene by name, as an FSM's Load Level action would
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
-// Arguments and values may be "quoted".
+// Arguments and values may be "quoted"; null passes null, a byte[] argument is the bytes of the named file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,6 +118,10 @@ public static class Commands
                 break;
             case "pause":
                 EngineHost.ApplicationPause(bool.Parse(words[1]));
+                break;
+            case "button":
+                EngineHost.PressButton(words[1]);
+                EngineHost.Frame();
                 break;
             case "prefs":
                 Prefs(words, o);
@@ -228,11 +235,23 @@ public static class Commands
 
     static object Convert(string text, Type type)
     {
+        // fsm:OBJ.var passes the string variable var of OBJ's FSM, as an FSM's Send Message does.
+        if (type == typeof(string) && text.StartsWith("fsm:"))
+        {
+            int dot = text.LastIndexOf('.');
+            return Find(text.Substring(4, dot - 4)).GetComponent<PlayMakerFSM>().FsmVariables.GetFsmString(text.Substring(dot + 1)).Value;
+        }
         if (type == typeof(string)) return text;
         if (text == "null" && !type.IsValueType) return null;
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
-        if (type == typeof(byte[]) && text.StartsWith("@")) return File.ReadAllBytes(text.Substring(1));
+        if (type == typeof(GameObject)) return Find(text);
+        if (type == typeof(Vector3))
+        {
+            string[] xyz = text.Split(',');
+            return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
+        }
+        if (type == typeof(byte[])) return File.ReadAllBytes(text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
@@ -287,7 +306,7 @@ public static class Commands
                 else if (file != null && result is byte[])
                     File.WriteAllBytes(file, (byte[])result);
                 else if (m.ReturnType != typeof(void))
-                    o.WriteLine("= " + (result ?? "null"));
+                    o.WriteLine("= " + (result is ICollection ? ((ICollection)result).Count + " items" : result ?? "null"));
                 return;
             }
         }

@@ -9,6 +9,7 @@ public static class Prefabs
         // SetupLogin.Login downloads ("PlayMng", "PlayMng") and instantiates it once the tutorial was
         // played; comGetMyInfo instantiates it after the tutorial.
         EngineHost.RegisterPrefab("PlayMng/PlayMng", PlayMngPrefab);
+        StoryModeScenes.Register();
     }
 
     /// <summary>
@@ -30,7 +31,7 @@ public static class Prefabs
         return go;
     }
 
-    /// <summary>The PlayMng prefab's inspector values (also those of the tutorial scene's TutorialPlayMng).</summary>
+    /// <summary>The PlayMng prefab's inspector values (also those of the tutorial scene's TutorialPlayMng and the story scene's StoryModeMng).</summary>
     public static void PlayMngSettings(PlayMng mng)
     {
         // The animation priorities in AniType order (a later member plays over an earlier one).

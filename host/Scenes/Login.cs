@@ -8,6 +8,12 @@
 // PrefabsPoolMng and BgmUIPlayer keep themselves across scenes; DataTableManager, TestServerMng,
 // PoolManager, EveryPlayManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
 // not in src).
+//
+// The story mode test launcher (StoryTest, off until the player opens it): the theme and scene inputs,
+// the start button (enabled once "Datas" is in; it loads "StoryMode") and, on the launcher's root, the
+// loading gauge that goes along to "StoryMode" (its object is kept), starts the stage once loaded and
+// then removes itself with the launcher. It is opened before the login, as the story stage brings its
+// own PlayMng.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +31,8 @@ public static class LoginScene
             roots.Add(ReplayServer(Kept(Make.Root("TestServerMng"), typeof(TestServerMng))));
         if (PoolManager.Instance == null)
             roots.Add(Kept(Make.Root("PoolManager"), typeof(PoolManager)));
+        if (FileDownloadMng.Instance == null)
+            roots.Add(Kept(Make.Root("FileDownloadMng"), typeof(FileDownloadMng)));
         if (GameSceneMng.Instance == null)
             roots.Add(Manager("GameSceneMng", typeof(GameSceneMng)));
         if (FlurryMng.Instance == null)
@@ -61,6 +69,7 @@ public static class LoginScene
         roots.Add(SetupLoginUI());
 
         Make.Activate(roots.ToArray());
+        StoryTestUI();
 
         if (CharacterSourceMng.Instance == null)
         {
@@ -78,7 +87,14 @@ public static class LoginScene
         return go;
     }
 
-    // TestServerMng with the replay transfer it is wired to; downloads are relative to its replay root.
+    static GameObject Kept(GameObject go, System.Type type)
+    {
+        go.AddComponent(type);
+        Object.DontDestroyOnLoad(go);
+        return go;
+    }
+
+    // TestServerMng's replay transfers: the download root of the random list is its replay root.
     static GameObject ReplayServer(GameObject go)
     {
         TestServerMng mng = go.GetComponent<TestServerMng>();
@@ -86,13 +102,6 @@ public static class LoginScene
         mng.network.downUrl = mng.replayUrlroot;
         mng.randNetwork = go.AddComponent<RandomReplayDown>();
         mng.randNetwork.networkingCom = mng.network;
-        return go;
-    }
-
-    static GameObject Kept(GameObject go, System.Type type)
-    {
-        go.AddComponent(type);
-        Object.DontDestroyOnLoad(go);
         return go;
     }
 
@@ -105,6 +114,16 @@ public static class LoginScene
         sound.m_clip.m_audios = new AudioControlComponent.AudioClipInfo[] { new AudioControlComponent.AudioClipInfo { loop = true } };
         go.AddComponent<BgmUIPlayer>().multiSound = sound;
         return go;
+    }
+
+    static void StoryTestUI()
+    {
+        GameObject ui = Make.Root("StoryTest");
+        ui.AddComponent<StoryTest_LoadingUI>().slider = Make.Child<UISlider>(ui, "Slider");
+        StoryTest_StartButton start = Make.Child<StoryTest_StartButton>(ui, "StartButton");
+        start.gameObject.AddComponent<UIButton>().isEnabled = false;
+        start.themeInput = Make.Child<UIInput>(ui, "InputTheme");
+        start.sceneInput = Make.Child<UIInput>(ui, "InputScene");
     }
 
     static GameObject SetupLoginUI()

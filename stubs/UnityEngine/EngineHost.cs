@@ -9,7 +9,7 @@
 //       TextAssets from resourcesPath ?? the folder "Resources" beside this assembly;
 //       Application.streamingAssetsPath is the folder "StreamingAssets" beside that one. persistentDataPath =
 //       the given folder or a fresh temp folder (the previous fresh one is deleted unless passed again);
-//       dataPath = the same. PlayerPrefs are read back from
+//       dataPath = the folder holding the Resources folder (as the editor's Assets). PlayerPrefs are read back from
 //       persistentDataPath/PlayerPrefs.json (so a second Reset on the same folder is a "restart").
 //   RegisterScene(name, buildIndex, build)
 //                                  Application.LoadLevel(name or index) runs build() at the end of the
@@ -31,6 +31,7 @@
 //   KeyDown(key), KeyUp(key)       input seen by the next frame(s), see Input.cs.
 //   ApplicationPause(pause)        the app goes to the background (true) or comes back (false):
 //                                  OnApplicationPause(pause) to every running behaviour.
+//   PressButton(text)              the next frame's OnGUI GUILayout.Button with that text returns true.
 //   QuitRequested                  true once the game called Application.Quit().
 //   Debug.Log/LogWarning/LogError write to Console.Out with "[Log] " / "[Warning] " / "[Error] ".
 //                                  Exceptions thrown by game messages and coroutines are logged as errors
@@ -85,7 +86,7 @@ namespace UnityEngine
             s_TempDir = persistentDataPath.StartsWith(Path.Combine(Path.GetTempPath(), "engine-"), StringComparison.Ordinal) ? persistentDataPath : null;
             Directory.CreateDirectory(persistentDataPath);
             Application.s_PersistentDataPath = persistentDataPath;
-            Application.s_DataPath = persistentDataPath;
+            Application.s_DataPath = Path.GetDirectoryName(ResourcesPath);
             Application.s_LoadedLevelName = "";
             Application.s_LoadedLevel = -1;
             Application.s_QuitRequested = false;
@@ -137,6 +138,8 @@ namespace UnityEngine
         }
 
         public static void Frame() { Engine.Frame(); }
+
+        public static void PressButton(string text) { GUILayout.s_Pressed = text; }
 
         public static void RunFrames(int n)
         {
