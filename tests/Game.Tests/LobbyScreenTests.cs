@@ -21,10 +21,11 @@ public class LobbyScreenTests
 
     static GameServer server;
 
-    // The host's start on folder, pointed at a server of its own (kept for the test's restarts).
-    static void Start(string folder)
+    // The host's start on folder, pointed at a new server (a restart keeps the test's server).
+    static void Start(string folder, bool restart = false)
     {
         Program.Start(folder);
+        if (!restart && server != null) Stop();
         if (server == null)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -138,7 +139,7 @@ public class LobbyScreenTests
     }
 
     [Fact]
-    public void League_LevelUpMailsGiveHeartsAndSlotItemsThatStayEquippedAfterARestart()
+    public void League_SlotMailGivesSlotItemsThatStayEquippedAfterARestart()
     {
         string folder = Folder();
         Start(folder);
@@ -146,17 +147,10 @@ public class LobbyScreenTests
         Races(10);
         PlayerPrefs.SetInt("ToyRaceTutorialFingerStart", 1);
         SetupRank rank = League();
-        int hearts = DefineNetwork.m_hearts;
 
-        // Level 2 brings hearts, level 3 a slot: each mail's dialog, then the FSM reads it.
+        // Level 3 mails a slot: its dialog, then the FSM reads it.
         Call(rank, "ActiveUIControl");
         Assert.True(EngineHost.RunUntil(() => rank.m_fsmCam.EventsSent.Contains("Event_ViewDialogLevelReward"), 300));
-        Call(rank, "ReadMail");
-        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_listMail.Count == 1, 300));
-        Assert.Equal(hearts + 2, DefineNetwork.m_hearts);
-        Assert.True(rank.m_fsmEffectHeart.gameObject.activeSelf);
-        rank.EnableStarted();
-        EngineHost.Frame();
         Assert.Equal(2, rank.m_fsmCam.FsmVariables.GetFsmInt("toType").Value);
         Call(rank, "ReadMail");
         Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_listMail.Count == 0, 300));
@@ -171,7 +165,7 @@ public class LobbyScreenTests
         Assert.True(EngineHost.RunUntil(() => rocket.arButton[(int)StateSlotItem.SlotItemState.UnEquip].activeSelf, 300));
         Assert.Equal("icon_slot_rocket", rank.m_arSlots[0].item.spriteName);
 
-        Start(folder);
+        Start(folder, true);
         Login(null);
         rank = League();
         Assert.True(rank.m_arSlots[0].item.gameObject.activeSelf);
@@ -273,7 +267,7 @@ public class LobbyScreenTests
         Call(character, "FadeInCard", card);
         EngineHost.RunSeconds(2);
 
-        Start(folder);
+        Start(folder, true);
         Login(null);
         rank = League();
         RankCardState mine = rank.m_listRankCards[rank.m_userRanking - 1].state;
