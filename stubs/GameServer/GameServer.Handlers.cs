@@ -225,7 +225,7 @@ public partial class GameServer
     // and exp (10 a place above the last, at least 5); the stars got join the stage's, and three
     // stars give the stage's DT_Reward_ThreeStar reward once; a cleared current stage opens the
     // next, and a race on it gives the round's DT_Record grade of the player's league. The best time
-    // keeps its replay.
+    // keeps its replay. A level up mails the player a slot unlock or hearts.
     private object GameEnd(Account a, Dictionary<string, object> req)
     {
         CRequestGameEnd r = As<CRequestGameEnd>(req);
@@ -239,7 +239,7 @@ public partial class GameServer
         a.Streak = grade == 0 ? a.Streak + 1 : 0;
         int streakScore = a.Streak > 1 ? 5 * (a.Streak - 1) : 0;
         a.Score += score + streakScore;
-        int oldSlots = PlayerLevel(a.Exp).m_SlotCount;
+        int oldLevel = PlayerLevel(a.Exp).m_PlayerLevel;
         a.Exp += Math.Max(5, 10 * (3 - grade));
         a.Grades[r.ReplayDataSize == 0 && grade == 3 ? 4 : grade]++;
 
@@ -277,10 +277,15 @@ public partial class GameServer
             a.Replays[r.MapID] = r.ReplayData;
         }
 
-        // A level with more slots mails the unlock (1002): taking it fills the slot items.
-        if (PlayerLevel(a.Exp).m_SlotCount > oldSlots)
-            a.Mail.Add(new MailData { Index = ++mailIds, MsgType = (int)DefineNetwork.MAIL_TYPE.EMAIL_LEVELUP, ItemKey = 1002,
-                ItemCount = PlayerLevel(a.Exp).m_SlotCount, Description = PlayerLevel(a.Exp).m_PlayerLevel.ToString(CultureInfo.InvariantCulture) });
+        // A level up mails a slot unlock (1002) when the level has more slots than the first, the
+        // player has none waiting and its slots are not all in use; else hearts, as many as the level.
+        DT_PlayerLevel_Info level = PlayerLevel(a.Exp);
+        if (level.m_PlayerLevel > oldLevel)
+        {
+            bool slot = level.m_SlotCount > PlayerLevel(0).m_SlotCount && level.m_SlotCount > a.Slots.Count(s => s.IsEquip != 0) && a.Mail.All(m => m.ItemKey != 1002);
+            a.Mail.Add(new MailData { Index = ++mailIds, MsgType = (int)DefineNetwork.MAIL_TYPE.EMAIL_LEVELUP, ItemKey = slot ? 1002 : 1000,
+                ItemCount = slot ? 1 : level.m_PlayerLevel, Description = level.m_PlayerLevel.ToString(CultureInfo.InvariantCulture) });
+        }
 
         return new CResponseGameEnd { ReturnCode = Ok, Gold = a.Money, Heart = a.Heart, IsLastMapPlay = last ? 1 : 0, IsStarReward = starReward, RacingScore = score,
             RecordResultID = last ? RecordGrade(a) : 0, TotalAccountExp = a.Exp, WinningStreakScore = streakScore };
@@ -373,7 +378,7 @@ public partial class GameServer
     }
 
     // GetMailItem/: takes one mail: hearts (1000) or coins (1001) answer the new total; a slot
-    // unlock (1002) fills each slot item of DT_Shop_SlotItem to its most.
+    // unlock (1002) gives one of each slot item of DT_Shop_SlotItem.
     private object MailItem(Account a, Dictionary<string, object> req)
     {
         MailData mail = a.Mail.Find(m => m.Index == As<CRequestChangeMail>(req).MailIndex);
@@ -387,16 +392,16 @@ public partial class GameServer
             total = a.Money += mail.ItemCount;
         else if (mail.ItemKey == 1002)
             for (int i = 0; i < slotItems.GetInfoSize(); i++)
-                AddSlotItem(a, slotItems.GetInfoByIndex(i));
+                AddSlotItem(a, slotItems.GetInfoByIndex(i).m_ID, mail.ItemCount);
         return new CResponseChangeMail { ReturnCode = Ok, ItemKey = mail.ItemKey.ToString(CultureInfo.InvariantCulture), ItemCount = total.ToString(CultureInfo.InvariantCulture) };
     }
 
-    private static void AddSlotItem(Account a, DT_Shop_SlotItem_Info info)
+    private void AddSlotItem(Account a, int id, int count)
     {
-        SlotInfo s = a.Slots.Find(x => x.ItemID == info.m_ID);
+        SlotInfo s = a.Slots.Find(x => x.ItemID == id);
         if (s == null)
-            a.Slots.Add(s = new SlotInfo { ItemID = info.m_ID });
-        s.ItemCount = info.m_RocketGearMaxCount;
+            a.Slots.Add(s = new SlotInfo { ItemID = id });
+        s.ItemCount = Math.Min(s.ItemCount + count, slotItems.GetInfo(id.ToString(CultureInfo.InvariantCulture)).m_RocketGearMaxCount);
     }
 
     // GetNotice/: the server's notice and the one this player saw last (now marked seen).

@@ -192,6 +192,8 @@ public class LobbyScreenTests
         Assert.Equal("5 / 5", stages.labelFuel.text);
 
         comGetCharacterList toys = Find<comGetCharacterList>("CharacterList");
+        // The toy list marks the owned toys once its inventory and character list have come.
+        Assert.True(EngineHost.RunUntil(() => (bool)typeof(comGetCharacterList).GetField("bStarted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(toys), 300));
         Call(toys, "SetCharacterInfo", 10000);
         Assert.Contains("Event_Have", toys.fsmDialogToyInfo.EventsSent);
 
