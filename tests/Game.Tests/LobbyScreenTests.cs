@@ -139,7 +139,7 @@ public class LobbyScreenTests
     }
 
     [Fact]
-    public void League_SlotMailGivesSlotItemsThatStayEquippedAfterARestart()
+    public void League_LevelUpMailsGiveHeartsAndSlotItemsThatStayEquippedAfterARestart()
     {
         string folder = Folder();
         Start(folder);
@@ -147,10 +147,17 @@ public class LobbyScreenTests
         Races(10);
         PlayerPrefs.SetInt("ToyRaceTutorialFingerStart", 1);
         SetupRank rank = League();
+        int hearts = DefineNetwork.m_hearts;
 
-        // Level 3 mails a slot: its dialog, then the FSM reads it.
+        // Level 2 brings hearts, level 3 a slot: each mail's dialog, then the FSM reads it.
         Call(rank, "ActiveUIControl");
         Assert.True(EngineHost.RunUntil(() => rank.m_fsmCam.EventsSent.Contains("Event_ViewDialogLevelReward"), 300));
+        Call(rank, "ReadMail");
+        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_listMail.Count == 1, 300));
+        Assert.Equal(hearts + 2, DefineNetwork.m_hearts);
+        Assert.True(rank.m_fsmEffectHeart.gameObject.activeSelf);
+        rank.EnableStarted();
+        EngineHost.Frame();
         Assert.Equal(2, rank.m_fsmCam.FsmVariables.GetFsmInt("toType").Value);
         Call(rank, "ReadMail");
         Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_listMail.Count == 0, 300));
