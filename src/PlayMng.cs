@@ -585,7 +585,8 @@ public class PlayMng : SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>
 	/// </summary>
 	protected void UpdateMission()
 	{
-		if( getMissionObject == null )
+		// A mission made of others (MultipleMissionObject) is read once all of its parts have loaded.
+		if( getMissionObject == null || !getMissionObject.initiated )
 			return;
 
 		maxMissionNum = getMissionObject.maxNum;

@@ -23,7 +23,7 @@ public static class RaceItems
     public const int SPAWN_MINE = 0;
     public const int SPAWN_THIEF = 1;
 
-    static AttrData Attr(Controller.AttrType type, int calcType, float value, float time)
+    public static AttrData Attr(Controller.AttrType type, int calcType, float value, float time)
     {
         AttrData a = new AttrData();
         a.attrType = type;

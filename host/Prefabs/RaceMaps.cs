@@ -103,6 +103,9 @@ public static class RaceMaps
 
         map.topAttrObj = EdgeAttribute(go, "attr_top");
         map.bottomAttrObj = EdgeAttribute(go, "attr_bottom");
+        // Scraping the floor holds a racer to a third of its top speed: a racer that never rises falls
+        // far behind.
+        map.bottomAttrObj.attrGroups = new[] { RaceItems.Group(AniType.None, RaceItems.Attr(Controller.AttrType.CurrentMoveSpeed, 3, 0.2f, 1f)) };
 
         // Cameras: the background one at the root, the others in the group CameraMove moves.
         Camera bg = Make.Child<Camera>(go, MapMng.CAM_NAME_BG);

@@ -38,7 +38,10 @@ public class TutorialTests
 		Run("release", "seconds 1");
 		Assert.True(mng.heroinePlayer.trs.position.y < risen);
 
-		Run("seconds 40");
+		// Steered off the floor, which slows a racer that scrapes it, to the goal.
+		for (int i = 0; i < 45; i++)
+			Run("touch 0 0", "seconds 0.3", "release", "seconds 0.3");
+		Run("seconds 15");
 		Assert.Contains("START_RESULT", GameObject.Find("RewardWindow").GetComponent<PlayMakerFSM>().EventsSent);
 		Assert.True(mng.heroinePlayer.isGoalin && !mng.heroinePlayer.isRetire);
 		Assert.False(PlayerPrefs.HasKey("ToyRaceFirstPlay"));
