@@ -8,12 +8,6 @@
 // PrefabsPoolMng and BgmUIPlayer keep themselves across scenes; DataTableManager, TestServerMng,
 // PoolManager, EveryPlayManager and CharacterSourceMng are kept here, as the scene does (the code that keeps them is
 // not in src).
-//
-// The story mode test launcher (StoryTest, off until the player opens it): the theme and scene inputs,
-// the start button (enabled once "Datas" is in; it loads "StoryMode") and, on the launcher's root, the
-// loading gauge that goes along to "StoryMode" (its object is kept), starts the stage once loaded and
-// then removes itself with the launcher. It is opened before the login, as the story stage brings its
-// own PlayMng.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -69,7 +63,6 @@ public static class LoginScene
         roots.Add(SetupLoginUI());
 
         Make.Activate(roots.ToArray());
-        StoryTestUI();
 
         if (CharacterSourceMng.Instance == null)
         {
@@ -114,16 +107,6 @@ public static class LoginScene
         sound.m_clip.m_audios = new AudioControlComponent.AudioClipInfo[] { new AudioControlComponent.AudioClipInfo { loop = true } };
         go.AddComponent<BgmUIPlayer>().multiSound = sound;
         return go;
-    }
-
-    static void StoryTestUI()
-    {
-        GameObject ui = Make.Root("StoryTest");
-        ui.AddComponent<StoryTest_LoadingUI>().slider = Make.Child<UISlider>(ui, "Slider");
-        StoryTest_StartButton start = Make.Child<StoryTest_StartButton>(ui, "StartButton");
-        start.gameObject.AddComponent<UIButton>().isEnabled = false;
-        start.themeInput = Make.Child<UIInput>(ui, "InputTheme");
-        start.sceneInput = Make.Child<UIInput>(ui, "InputScene");
     }
 
     static GameObject SetupLoginUI()

@@ -22,5 +22,6 @@ public static class Scenes
         EngineHost.RegisterScene(LoginTestScene.NAME, 32, LoginTestScene.Build);
         EngineHost.RegisterScene(TempSelectScene.NAME, 33, TempSelectScene.Build);
         EngineHost.RegisterScene(MapTestScene.NAME, 34, MapTestScene.Build);
+        EngineHost.RegisterScene(StoryTestScene.NAME, 35, StoryTestScene.Build);
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// A story stage from the launcher's start button to its result window, on the host's scenes: the
+// A story stage from the test launcher's start button to its result window, on the host's scenes: the
 // stage's info, scene prefab, replays and cut scenes loaded by name, the scripted racers, the map
 // triggers answered by the stage's graph with the game's story actions.
 [Collection("Engine")]
@@ -16,7 +16,7 @@ public class StoryModeTests
 	public void StoryStagePlaysFromTheStartButtonToItsResult()
 	{
 		Program.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "story-test"));
-		Find("StoryTest").SetActive(true);
+		EngineHost.LoadLevel("StoryTest");
 		EngineHost.RunFrames(2);
 		StoryTest_StartButton start = Find("StartButton").GetComponent<StoryTest_StartButton>();
 		Assert.True(start.GetComponent<UIButton>().isEnabled);
