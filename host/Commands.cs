@@ -33,6 +33,8 @@
 //   prefs [KEY [VALUE]]            show the PlayerPrefs (all or one); with VALUE set it (an integer is
 //                                  stored as int, a number with '.' as float, else as string)
 //   load NAME                      load a scene by name, as an FSM's Load Level action would
+//   repeat N CMD; CMD; ...         run the commands N times (e.g. the steering: repeat 40 touch 0 0;
+//                                  seconds 0.3; release; seconds 0.3)
 //   quit                           stop (also when the game calls Application.Quit)
 // OBJ is an object's name or the end of its path (A/B/C); NAME[i] picks the i-th object of that name.
 // Arguments and values may be "quoted"; null passes null, a byte[] argument is the bytes of the named file.
@@ -128,6 +130,16 @@ public static class Commands
                 break;
             case "load":
                 EngineHost.LoadLevel(words[1]);
+                break;
+            case "repeat":
+                string[] body = string.Join(" ", words.GetRange(2, words.Count - 2)).Split(';');
+                for (int i = int.Parse(words[1], CultureInfo.InvariantCulture); i > 0; i--)
+                {
+                    foreach (string part in body)
+                    {
+                        if (part.Trim().Length > 0 && !Execute(Split(part.Trim()), o)) return false;
+                    }
+                }
                 break;
             case "quit":
                 return false;
