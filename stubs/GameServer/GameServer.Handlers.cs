@@ -193,12 +193,14 @@ public partial class GameServer
         return a.Stages.Find(s => s.MapID == mapId);
     }
 
-    // GameStart/: an open stage; the racers are the other players who finished it with a replay,
-    // best times first (up to three), each with that replay. Each equipped slot item sent is used
-    // up once.
+    // GameStart/: an open stage (map 0: the server chooses, the player's last open stage); the racers
+    // are the other players who finished it with a replay, best times first (up to three), each with
+    // that replay. Each equipped slot item sent is used up once.
     private object GameStart(Account a, Dictionary<string, object> req)
     {
         CRequestGameStart r = As<CRequestGameStart>(req);
+        if (r.MapID == 0 && a.Stages.Count > 0)
+            r.MapID = a.Stages[a.Stages.Count - 1].MapID;
         StageInfoData stage = Stage(a, r.MapID);
         if (stage == null)
             return new CResponseGameStart { ReturnCode = Refused, MapID = r.MapID, GetStarPosition = new int[0], UserList = new OtherUserData[0] };

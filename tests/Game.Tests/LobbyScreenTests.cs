@@ -282,4 +282,24 @@ public class LobbyScreenTests
         Assert.Equal(50009, mine.parts1);
         Stop();
     }
+
+    [Fact]
+    public void League_RaceStartGoesToTheRaceOnTheServersMap()
+    {
+        Start(Folder());
+        Login("starter");
+        // The login's PlayMng, kept for the race.
+        UnityEngine.Object.DontDestroyOnLoad(UnityEngine.Object.Instantiate(Resources.Load("PlayMng/PlayMng")));
+        DefineNetwork.m_listStageRecordData.Clear();
+        DefineNetwork.m_listStageRecordData.Add(new CStageData { id = 60000 });
+        League();
+        SetupStart start = Find<SetupStart>("SetupStart");
+        start.gameObject.SetActive(true);
+        start.StartCoroutine(start.RaceStart());
+
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Game", 1000));
+        Assert.Equal(60000, DefineNetwork.m_mapID);
+        Assert.True(EngineHost.RunUntil(() => SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>.Instance.startedGame, 2000));
+        Stop();
+    }
 }
