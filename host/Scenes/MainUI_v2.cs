@@ -94,18 +94,7 @@ public static class MainScene
         PlayMakerFSM fsmToyShop = Make.Fsm(lobby, "ToyShopDialog", "FSM");
         character.fsmToyShopDialog = fsmToyShop;
         fsmToyShop.FsmVariables.GetFsmGameObject("sourceRoot").Value = Make.Child(fsmToyShop.gameObject, "SourceRoot");
-        character.rootParts = new UIGrid[3];
-        character.arScollViewParts = new ScrollingEquipParts[3];
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject partsScroll = Make.Child(fsmToyShop.gameObject, "PartsScroll" + i);
-            partsScroll.AddComponent<UIPanel>();
-            UIScrollView view = partsScroll.AddComponent<UIScrollView>();
-            GameObject grid = Make.Child(partsScroll, "PartsGrid" + i);
-            character.rootParts[i] = grid.AddComponent<UIGrid>();
-            character.arScollViewParts[i] = grid.AddComponent<ScrollingEquipParts>();
-            character.arScollViewParts[i].scrollView = view;
-        }
+        PartsLists(fsmToyShop.gameObject, out character.rootParts, out character.arScollViewParts);
         fsmToyShop.gameObject.SetActive(false);
 
         // comStageScroller, the stage dialog and comGetStageInfo
@@ -181,6 +170,23 @@ public static class MainScene
         Make.Label(go, "LabelJob");
         Make.Label(go, "LabelName");
         return go;
+    }
+
+    // A toy shop dialog's three parts lists (one a parts type): a scroll view holding a grid.
+    public static void PartsLists(GameObject dialog, out UIGrid[] grids, out ScrollingEquipParts[] lists)
+    {
+        grids = new UIGrid[3];
+        lists = new ScrollingEquipParts[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject partsScroll = Make.Child(dialog, "PartsScroll" + i);
+            partsScroll.AddComponent<UIPanel>();
+            UIScrollView view = partsScroll.AddComponent<UIScrollView>();
+            GameObject grid = Make.Child(partsScroll, "PartsGrid" + i);
+            grids[i] = grid.AddComponent<UIGrid>();
+            lists[i] = grid.AddComponent<ScrollingEquipParts>();
+            lists[i].scrollView = view;
+        }
     }
 
     // comStateFigure's card: its FSM, a name label and a figure sprite.

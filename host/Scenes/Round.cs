@@ -124,17 +124,7 @@ public static class RoundScene
         list.labelNeedsGainFuelPrice = Make.Label(list.goActiveGainFuel, "LabelPrice");
 
         list.resPartsBox = EngineHost.BuildPrefab(MainScene.PartsBox);
-        list.rootParts = new UIGrid[3];
-        list.arScollViewParts = new ScrollingEquipParts[3];
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject scroll = Make.Child(list.fsmDialogToyShop.gameObject, "PartsScroll" + i);
-            scroll.AddComponent<UIPanel>();
-            GameObject grid = Make.Child(scroll, "PartsGrid" + i);
-            list.rootParts[i] = grid.AddComponent<UIGrid>();
-            list.arScollViewParts[i] = grid.AddComponent<ScrollingEquipParts>();
-            list.arScollViewParts[i].scrollView = scroll.AddComponent<UIScrollView>();
-        }
+        MainScene.PartsLists(list.fsmDialogToyShop.gameObject, out list.rootParts, out list.arScollViewParts);
     }
 
     // A dialog FSM whose "sourceRoot" takes the toy shown in it.

@@ -4,6 +4,7 @@ using System.IO;
 using DefineBuddy;
 using UnityEngine;
 using Xunit;
+using static TutorialTests;
 
 // The offline race as the program joins it: the host's start, the login and the menu, stage 60000's
 // race loading (comRaceStarter with a bot from the shipped replays), the race to the goal steered by
@@ -12,13 +13,6 @@ using Xunit;
 [Collection("Engine")]
 public class RaceFlowTests
 {
-	static void Run(params string[] commands)
-	{
-		StringWriter output = new StringWriter();
-		Commands.Run(new StringReader(string.Join("\n", commands)), output);
-		Assert.DoesNotContain("\n! ", "\n" + output);
-	}
-
 	// An offline login to the menu, then stage 60000's race loading up to the race scene. The game's
 	// statics start as in a new process.
 	static comRaceStarter StartStage(string folder)

@@ -9,7 +9,8 @@ public class TutorialTests
 {
 	static readonly string[] LOGIN = { "set InputNickName.UIInput.value Tommy", "call SetupLogin.SetupLogin.OnSubmit", "call SetupLogin.SetupLogin.Login", "seconds 1" };
 
-	static void Run(params string[] commands)
+	// The host's commands, as typed; none may fail.
+	internal static void Run(params string[] commands)
 	{
 		StringWriter output = new StringWriter();
 		Commands.Run(new StringReader(string.Join("\n", commands)), output);
