@@ -258,10 +258,10 @@ public static class Commands
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return bool.Parse(text);
         if (type == typeof(GameObject)) return Find(text);
-        if (type == typeof(Vector3))
+        if (type == typeof(Vector3) || type == typeof(Color))
         {
-            string[] xyz = text.Split(',');
-            return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
+            float[] f = Array.ConvertAll(text.Split(','), x => float.Parse(x, CultureInfo.InvariantCulture));
+            return type == typeof(Vector3) ? (object)new Vector3(f[0], f[1], f[2]) : new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
         }
         if (type == typeof(byte[])) return File.ReadAllBytes(text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
@@ -442,11 +442,6 @@ public static class Commands
         {
             GameObject go = Find(text.Substring(1));
             return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
-        }
-        if (type == typeof(Vector3) || type == typeof(Color))
-        {
-            float[] f = Array.ConvertAll(text.Split(','), x => float.Parse(x, CultureInfo.InvariantCulture));
-            return type == typeof(Vector3) ? (object)new Vector3(f[0], f[1], f[2]) : new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
         }
         return Convert(text, type);
     }
