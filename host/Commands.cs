@@ -5,7 +5,8 @@
 //   frames N                       run N frames (1/60 s each)
 //   seconds S                      run S seconds of game time
 //   tree [OBJ]                     the objects (all roots, or OBJ and its children): name, [i] when the
-//                                  name repeats, (inactive), components, label/input texts, sprites
+//                                  name repeats, (inactive), components, label/input texts, sprites, the
+//                                  FSM with its string variables that are set
 //   set OBJ.Component.field VALUE  set a field or property (e.g. InputNickName.UIInput.value Tommy);
 //                                  Component "GameObject" is the object itself
 //   call OBJ.Component.Method [ARG ...] [> FILE]
@@ -233,6 +234,11 @@ public static class Commands
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" sprite=").Append(sprite.spriteName);
         PlayMakerFSM fsm = go.GetComponent<PlayMakerFSM>();
         if (fsm != null) sb.Append(" fsm=").Append(fsm.FsmName);
+        if (fsm != null)
+        {
+            foreach (FsmString v in fsm.FsmVariables.StringVariables)
+                if (!string.IsNullOrEmpty(v.Value)) sb.Append(' ').Append(v.Name).Append("=\"").Append(v.Value.Replace("\n", "\\n")).Append('"');
+        }
         o.WriteLine(sb.ToString());
         for (int i = 0; i < go.transform.childCount; i++) Tree(go.transform.GetChild(i).gameObject, depth + 1, o);
     }

@@ -75,7 +75,7 @@ public class GameSceneMng : SingletonSubjectMonoBehaviour<GameSceneMng, GameScen
 		if (PrefabsPoolMng.Instance != null) { DestroyImmediate(PrefabsPoolMng.Instance.gameObject); PrefabsPoolMng.Instance = null;}		
 
 		// EndGame runs before the PlayMng object is destroyed.
-		if (destroyPlayMap) { PlayMng.Instance.EndGame(0f); }
+		if (destroyPlayMap) { PlayMng.Instance.EndGame(0f); PoolManager.Instance.Unload("Map"); }
 		if (PlayMng.Instance != null) {DestroyImmediate (PlayMng.Instance.gameObject);}
 		PoolManager.Instance.Unload("PlayMng");
 		
@@ -95,8 +95,8 @@ public class GameSceneMng : SingletonSubjectMonoBehaviour<GameSceneMng, GameScen
 			EveryPlayManager.Instance = null;
 		}
 
-		// destroyPlayMap also decides whether ChangeScene unloads the "Map" pool.
-		ChangeScene(SCENESTATE.PATCH, destroyPlayMap);
+		// The "Map" pool went above, while PoolManager was still there.
+		ChangeScene(SCENESTATE.PATCH);
 		
 		
 	}

@@ -84,8 +84,8 @@ public class RandomItemMng : SingletonSubjectMonoBehaviour<RandomItemMng, Random
 			}
 			int prevSlot = this.slotNum;
 			this.slotNum = newSlotNum;
-			// arId is not resized here, so ids for the new slots cannot be stored in it.
 			System.Array.Resize(ref this.arObj, this.slotNum);
+			System.Array.Resize(ref this.arId, this.slotNum);
 			System.Array.Resize(ref this.arObstacle, this.slotNum);
 			if (this.checkEnable) {
 				System.Array.Resize(ref this.arEnabled, this.slotNum);

@@ -27,7 +27,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour
         {
             lock (syncRoot)
             {
-                if (instance != null && instance != null && value != null)
+                if (instance != null && instance.Target != null && value != null)
                 {
                     Debug.LogError("Must created only one " + instance.Target.GetType().ToString() + " object");
                     return;

@@ -42,6 +42,7 @@ public class comGetCharacterList : MonoBehaviour
     private Dictionary<int, comPartsBoxState>	dicPartsState		= new Dictionary<int, comPartsBoxState>();
 
     private int selCharacterID = 0;
+    private int levelUpKey = 0;
 
     private int[] selPartsID = new int[3];
     private int[] equipPartsID = new int[3];
@@ -722,6 +723,7 @@ public class comGetCharacterList : MonoBehaviour
     #region Level
     void ActivateToyLevelUp(int levelKey)
     {
+        levelUpKey = levelKey;
         goActiveLevelUp.SetActive(true);
         goDeactiveLevelUp.SetActive(false);
 
@@ -760,14 +762,21 @@ public class comGetCharacterList : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The server took the price shown and raised the toy to its next level, the next row of the
+    /// level table; the level-up dialog shows it and the button offers the level after.
+    /// </summary>
     void ConnectedToyLevelUp(BuddyRunPacket.Response.CResponeCommon respone)
     {
+        DefineNetwork.m_coins -= System.Convert.ToInt32(labelNeedsLevelUpPrice.text);
+        fsmDialogToyShop.FsmVariables.GetFsmString("coins").Value = DefineNetwork.m_coins.ToString();
+        fsmDialogToyShop.SendEvent("Event_ResetCoin");
 
+        SetNOpenToyLevelUpInfo(levelUpKey + 1);
+        ActivateToyLevelUp(levelUpKey + 1);
+        UnlockTouchEvent();
     }
 
-    /// <summary>
-    /// Only the cancel path unlocks touch here.
-    /// </summary>
     void CancelledToyLevelUp()
     {
         UnlockTouchEvent();

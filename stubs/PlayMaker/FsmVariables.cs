@@ -133,6 +133,16 @@ namespace HutongGames.PlayMaker
         public FsmGameObject GetFsmGameObject(string name) { return Get<FsmGameObject>(name); }
         public FsmVector3 GetFsmVector3(string name) { return Get<FsmVector3>(name); }
 
+        public FsmString[] StringVariables
+        {
+            get
+            {
+                Dictionary<string, NamedVariable> byName;
+                if (!variables.TryGetValue(typeof(FsmString), out byName)) return new FsmString[0];
+                return new List<NamedVariable>(byName.Values).ConvertAll(v => (FsmString)v).ToArray();
+            }
+        }
+
         public FsmGameObject FindFsmGameObject(string name) { return Find<FsmGameObject>(name); }
         public FsmVector3 FindFsmVector3(string name) { return Find<FsmVector3>(name); }
     }

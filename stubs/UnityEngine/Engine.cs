@@ -477,6 +477,9 @@ namespace UnityEngine
         {
             float dt = Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f;
             RunPendingDestroys();
+            // A level asked for between frames (by a host command, standing for an FSM action of the
+            // frame before) loads as that frame would end, before this one's updates.
+            if (s_LevelPending) LoadPendingLevel();
             Time.BeginFrame(dt);
             RunPendingStarts();
             while (Time.NextFixedStepDue())

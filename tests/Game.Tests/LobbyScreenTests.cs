@@ -225,6 +225,34 @@ public class LobbyScreenTests
     }
 
     [Fact]
+    public void Round_ToyLevelUpTakesItsPriceShowsTheNewLevelAndTheNextCanBeAsked()
+    {
+        Start(Folder());
+        Login("leveller");
+        Run(DefineNetwork.RequestHeartToCoinMessage(80001));
+        int coins = DefineNetwork.m_coins = DefineNetwork.m_responeCoins;
+        EngineHost.LoadLevel("Round");
+        EngineHost.Frame();
+        comGetCharacterList toys = Find<comGetCharacterList>("CharacterList");
+        Assert.True(EngineHost.RunUntil(() => toys.fsmCharacterList[0].fsm.FsmVariables.GetFsmBool("bHave").Value, 300));
+        Call(toys, "SetCharacterInfo", 10000);
+        Call(toys, "ActivateToyLevelUp", 280000);
+
+        Call(toys, "RequestToyLevelUp");
+        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_coins == coins - 500, 300));
+        Assert.EndsWith("IS NOW LEVEL 2", toys.fsmDialogToyLevelup.FsmVariables.GetFsmString("level").Value);
+        Assert.Equal((coins - 500).ToString(), toys.fsmDialogToyShop.FsmVariables.GetFsmString("coins").Value);
+
+        // The next level's price, asked for with touch unlocked; the server agrees on the level.
+        Assert.Equal(1 << LayerMask.NameToLayer("UI_Dialog"), toys.camUIDialog.eventReceiverMask.value);
+        Call(toys, "RequestToyLevelUp");
+        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_coins == coins - 1500, 300));
+        Call(Find<GetStageList>("StageList"), "Init");
+        Assert.True(EngineHost.RunUntil(() => DefineNetwork.m_selCharacterLevel == 3, 300));
+        Stop();
+    }
+
+    [Fact]
     public void RoundRecord_ShowsEachStagesStarsAndGoesBackToTheMenu()
     {
         Start(Folder());

@@ -233,6 +233,20 @@ public class PlayMakerActionTests
     }
 
     [Fact]
+    public void AGrownMinePoolSpawnsIntoItsNewSlots()
+    {
+        Character heroine = Race().heroinePlayer;
+        PlayMakerFSM fsm = heroine.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.RunAction(new ResizeRandomItem { itemIdx = 0, itemSize = 12 });
+
+        // Mines keep their slots until they hit: the ninth to twelfth go into the new ones.
+        var mines = new System.Collections.Generic.HashSet<GameObject>();
+        for (int i = 0; i < 12; i++)
+            mines.Add(RandomItemMng.Instance.SpawnObject(1, 0, heroine));
+        Assert.Equal(12, mines.Count);
+    }
+
+    [Fact]
     public void MapGridPositionsLieInsideTheSelectedColumns()
     {
         Race();

@@ -22,8 +22,16 @@ public class RaceFlowTests
 		DefineNetwork.m_coins = 0;
 		DefineNetwork.m_hearts = 0;
 		DefineNetwork.m_listStageRecordData = new List<CStageData>();
+		EveryPlayManager.Instance = null;
 		Program.Start(folder);
-		Run("prefs ToyRaceFirstPlay 1", "set InputNickName.UIInput.value Tommy", "call SetupLogin.SetupLogin.OnSubmit",
+		Run("prefs ToyRaceFirstPlay 1");
+		return LoginToStage();
+	}
+
+	// From the login screen: the login, the menu and stage 60000's race loading.
+	static comRaceStarter LoginToStage()
+	{
+		Run("set InputNickName.UIInput.value Tommy", "call SetupLogin.SetupLogin.OnSubmit",
 			"call SetupLogin.SetupLogin.Login", "seconds 1", "call Lobby.GameObject.SetActive true", "seconds 1",
 			"call StageInfo.comGetStageInfo.Init 60000", "call GameSceneMng.GameSceneMng.ChangeScene RACE_LOADING", "seconds 0.5",
 			"call LoadingUI.comRaceStarter.RaceStart", "seconds 1");
@@ -102,6 +110,20 @@ public class RaceFlowTests
 		Assert.True(GameObject.Find("RetiredPopup").GetComponent<RetiredPopup>().root.activeSelf);
 		Assert.Equal(1, DefineNetwork.m_listStageRecordData[0].state);
 		Assert.Single(DefineNetwork.m_listStageRecordData);
+	}
+
+	[Fact]
+	public void ALogoutInARaceGoesToTheLoginWhereTheNextLoginRacesAndRecords()
+	{
+		StartStage(Folder());
+		Run("seconds 6", "action GameScene ToyRaceLogout destroyPlayMap=true", "frames 1");
+		Assert.Equal(0, Application.loadedLevel);
+
+		// The login's managers are made anew, each the game's one instance.
+		LoginToStage();
+		Run("seconds 6");
+		Assert.True(PlayMng.Instance.startedGame);
+		Assert.Same(Object.FindObjectOfType(typeof(EveryPlayManager)), EveryPlayManager.Instance);
 	}
 
 	static void End(int mapId, int cleared, int[] stars, int gold)
