@@ -47,7 +47,7 @@ public class CharacterSourceMng : SingletonMonoBehaviour<CharacterSourceMng>
 
 	/// <summary>
 	/// Loads the character sources, then registers every character of the data table that has
-	/// parts data and a source. initiated turns true when that is done (a frame later with local loading).
+	/// parts data and a source. initiated turns true when that is done (at once with local loading).
 	/// Start calls it; scenes that need the sources again call it once more.
 	/// </summary>
 	public void Initiate()
@@ -56,7 +56,8 @@ public class CharacterSourceMng : SingletonMonoBehaviour<CharacterSourceMng>
 
 		if (SingletonSubjectMonoBehaviour<TestServerMng, TestServerMng.Event>.Instance.useServer == false)
 		{
-			SingletonMonoBehaviour<PoolManager>.Instance.DownloadAll(PATH_SOURCES, POOL_NAME, AssetbundleType.Character, OnDownloadedSources);
+			SingletonMonoBehaviour<PoolManager>.Instance.DownloadAll(PATH_SOURCES, POOL_NAME, AssetbundleType.Character, null);
+			OnDownloadedSources(PATH_SOURCES, null);
 		}
 		else
 		{

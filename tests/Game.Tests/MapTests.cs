@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -111,5 +112,18 @@ public class MapTests
         cam.targetCharacter.position = new Vector3(130f, 15f, 0f);
         EngineHost.RunSeconds(0.05f);
         Assert.Equal(new Vector3(140f, 5f, 0f), cam.targetPos);
+    }
+
+    [Fact]
+    public void MapTestSceneRacesTheHeroineAndTheMapsThreeBotReplaysToTheGoal()
+    {
+        // From the start: TestPlayMng copies character 0 right after CharacterSourceMng.Initiate.
+        DefineBuddy.DefineNetwork.m_bServerMode = false;
+        Program.Start(Path.Combine(Path.GetTempPath(), "maptest-" + System.Guid.NewGuid().ToString("N")));
+        TutorialTests.Run("load MapTest", "seconds 5", "touch 0 0", "seconds 1", "release", "seconds 60");
+
+        Assert.Equal(4, PlayMng.Instance.players.Length);
+        Assert.True(PlayMng.Instance.heroinePlayer.isGoalin);
+        Assert.Contains("Event_CallFirst", GameObject.Find("GameResult").GetComponent<PlayMakerFSM>().EventsSent);
     }
 }
