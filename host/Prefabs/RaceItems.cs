@@ -64,7 +64,7 @@ public static class RaceItems
         ItemObject[] items = new ItemObject[DefineUtils.ToyRaceUtil.NUM_ITEM];
         for (int i = 0; i < items.Length; i++)
         {
-            items[i] = Item(parent, "Item" + i, ItemEffect(i));
+            items[i] = Item("Item" + i, ItemEffect(i));
             items[i].targetType = TargetType.Me;
         }
         items[ITEM_MINE].attrGroups = null;
@@ -115,14 +115,15 @@ public static class RaceItems
 
     public static ItemObject[] SpecialItems(GameObject parent)
     {
-        ItemObject special = Item(parent, "ItemSpecial0", null);
+        ItemObject special = Item("ItemSpecial0", null);
         Thief(special.GetComponent<PlayMakerFSM>());
         return new[] { special };
     }
 
-    static ItemObject Item(GameObject parent, string name, AttrGroup[] groups)
+    /// <summary>An item is an active prefab asset of its own, so each copy the pools make runs Awake.</summary>
+    static ItemObject Item(string name, AttrGroup[] groups)
     {
-        GameObject go = Make.Child(parent, name);
+        GameObject go = new GameObject(name);
         ItemObject item = go.AddComponent<ItemObject>();
         item.spriteRenderer = go.AddComponent<SpriteRenderer>();
         item.waitTime = 1.5f;
@@ -132,7 +133,6 @@ public static class RaceItems
         item.attrGroups = groups;
         Make.Child<SpriteRenderer>(go, "gauge");
         Make.Fsm(go, "Item");
-        go.SetActive(false);
         return item;
     }
 

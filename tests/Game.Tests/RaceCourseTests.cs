@@ -120,4 +120,26 @@ public class RaceCourseTests
 		Assert.True(EngineHost.RunUntil(() => race.mng.nonSortPlayers[1].isGoalin, 3000));
 		Assert.Equal(goalTime, race.mng.nonSortPlayers[1].goalTime, 3);
 	}
+
+	// A thief sent to the racer ahead takes the next item it gets (a pool copy never shown before)
+	// and carries it back into its owner's gauge, where the owner's gauge starts it.
+	[Fact]
+	public void ThiefTakesTheNextItemOfTheRacerAheadBackToItsOwner()
+	{
+		Race race = StartRace(0, 3, Bot(1, "bot1"));
+		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+		EngineHost.RunSeconds(1f);
+		Character owner = race.mng.nonSortPlayers[1], ahead = race.mng.heroinePlayer;
+		Assert.Equal(new[] { ahead, owner }, race.mng.players);
+		CharItemThief thief = RandomItemMng.Instance.SpawnObject(-1, RaceItems.SPAWN_THIEF, owner).GetComponent<CharItemThief>();
+		owner.SpawnedThief(thief, ahead);
+
+		ahead.GotItem(1);
+		ItemObject stolen = thief.item;
+		Assert.NotNull(stolen);
+		Assert.Same(stolen, owner.source.itemGaugeDummy.item);
+		EngineHost.RunSeconds(1.3f);
+		Assert.Same(owner, stolen.ownerCharacter);
+		Assert.Same(owner.source.itemGaugeDummyTrs, stolen.trs.parent);
+	}
 }
