@@ -288,19 +288,18 @@ public class Controller : ObserverComponent {
 
 	public void UpdateAttrs() {
 		arAttribute[(int)AttrType.Invicible].Update(calcTenacityRate);
-		// Passing 0 makes tenacity-aware modifiers on these stats expire on the next tick, while
-		// modifiers without tenacity run their full time.
-		arAttribute[(int)AttrType.MaxSpeed].Update(0f);
-		arAttribute[(int)AttrType.Acceleration].Update(0f);
-		arAttribute[(int)AttrType.RiseMaxSpeed].Update(0f);
-		arAttribute[(int)AttrType.RiseAcceleration].Update(0f);
-		arAttribute[(int)AttrType.FallMaxSpeed].Update(0f);
-		arAttribute[(int)AttrType.FallAcceleration].Update(0f);
+		arAttribute[(int)AttrType.MaxSpeed].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.Acceleration].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.RiseMaxSpeed].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.RiseAcceleration].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.FallMaxSpeed].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.FallAcceleration].Update(calcTenacityRate);
+		// Passing 0 makes a tenacity-aware modifier on tenacity expire on the next tick.
 		arAttribute[(int)AttrType.Tenacity].Update(0f);
-		arAttribute[(int)AttrType.UpSet].Update(0f);
-		arAttribute[(int)AttrType.DownSet].Update(0f);
-		arAttribute[(int)AttrType.CurrentMoveSpeed].Update(0f);
-		arAttribute[(int)AttrType.CurrentRiseSpeed].Update(0f);
+		arAttribute[(int)AttrType.UpSet].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.DownSet].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.CurrentMoveSpeed].Update(calcTenacityRate);
+		arAttribute[(int)AttrType.CurrentRiseSpeed].Update(calcTenacityRate);
 	}
 
 	public virtual void MoveProcess(Transform targetTrs, bool isGoalin) {

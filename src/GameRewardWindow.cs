@@ -340,12 +340,12 @@ public class GameRewardWindow : ObserverComponent {
 						UnlockTouchEvent();
 						
 						// In server mode the server grants the reward and returns the total.
-						// Offline, twice the run's coins are added to the local balance.
+						// Offline, the run's coins are added once more, doubling them.
 						if(DefineBuddy.DefineNetwork.m_bServerMode == true) {
 							StartCoroutine(DefineBuddy.DefineNetwork.RequestAdViewReward(ConnectedWatch, FailedWatch, SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>.Instance.heroinePlayer.coin));
 						}
 						else {
-							DefineBuddy.DefineNetwork.m_coins += SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>.Instance.heroinePlayer.coin * 2;
+							DefineBuddy.DefineNetwork.m_coins += SingletonSubjectMonoBehaviour<PlayMng, PlayMng.Event>.Instance.heroinePlayer.coin;
 							ConnectedWatch(null);
 						}
 						

@@ -24,8 +24,7 @@ public class RankingMissionObject : MissionObject
 	{
 		base.OnHeroineGoal (result);
 
-		// Must match exactly; finishing better than the required rank does not complete.
-		if (ranking == PlayMng.Instance.heroinePlayer.ranking)
+		if (ranking >= PlayMng.Instance.heroinePlayer.ranking)
 		{	// 골인 지점에서 미션 처리
 			Complete();
 		}

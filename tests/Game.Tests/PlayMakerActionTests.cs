@@ -54,6 +54,17 @@ public class PlayMakerActionTests
     }
 
     [Fact]
+    public void FixedDeltaTimeStoresTheFixedStepNotTheFramesTime()
+    {
+        EngineHost.Reset();
+        PlayMakerFSM fsm = new GameObject("Clock").AddComponent<PlayMakerFSM>();
+        fsm.RunAction(new FixedDeltaTime { store = fsm.FsmVariables.GetFsmFloat("fdt") });
+        EngineHost.RunFrames(2);
+
+        Assert.Equal(0.02f, fsm.FsmVariables.GetFsmFloat("fdt").Value);
+    }
+
+    [Fact]
     public void PopupListTextGivesTheChosenItemsIndexOrMinusOne()
     {
         EngineHost.Reset();

@@ -80,7 +80,7 @@ public class RaceFlowTests
 		// After a restart the menu has the stage cleared with its stars, 60001 open and the coins.
 		Program.Start(folder);
 		Run("set InputNickName.UIInput.value Tommy", "call SetupLogin.SetupLogin.OnSubmit", "call SetupLogin.SetupLogin.Login", "seconds 1");
-		Assert.Equal(3 * coin, DefineNetwork.m_coins);
+		Assert.Equal(2 * coin, DefineNetwork.m_coins);
 		Assert.Equal(2, DefineNetwork.m_listStageRecordData[0].state);
 		Assert.Equal(stars, DefineNetwork.m_listStageRecordData[0].starCount);
 		Assert.Equal(60001, DefineNetwork.m_listStageRecordData[1].id);

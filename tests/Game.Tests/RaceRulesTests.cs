@@ -108,17 +108,19 @@ public class RaceRulesTests
     public void TimedModifiersExpireOnFixedStepsAndCollisionRemovesOnlyMarkedOnes()
     {
         ResetEngine();
-        Controller controller = CreateController(new CharacterData { maxSpeed = 10f });
+        Controller controller = CreateController(new CharacterData { maxSpeed = 10f, tenacity = 20f });
 
-        // Max speed ticks with rate 0, so a tenacity-aware modifier ends on its first tick even
-        // with 5 s left; a 0.1 s one is dropped by the sixth tick. Each step reads the value
-        // before ticking.
+        // Max speed ticks with the tenacity rate 0.8: the block's tenacity-aware x0.5 for 1 s
+        // (10 * 0.5 * 0.8 = 4) ends after 0.8 s, while a 0.1 s x2 without tenacity is dropped by
+        // the sixth tick. Each step reads the value before ticking.
+        controller.AttachAttribute(Controller.AttrType.MaxSpeed, new MulAttribute { fValue = 0.5f, time = 1f, applyTenacity = true });
         controller.AttachAttribute(Controller.AttrType.MaxSpeed, new MulAttribute { fValue = 2f, time = 0.1f });
-        controller.AttachAttribute(Controller.AttrType.MaxSpeed, new MulAttribute { fValue = 3f, time = 5f, applyTenacity = true });
         EngineHost.RunFrames(1);
-        Assert.Equal(60f, controller.maxSpeed, 4);
-        EngineHost.RunFrames(5);
-        Assert.Equal(20f, controller.maxSpeed, 4);
+        Assert.Equal(8f, controller.maxSpeed, 4);
+        EngineHost.RunFrames(6);
+        Assert.Equal(4f, controller.maxSpeed, 4);
+        EngineHost.RunFrames(34);
+        Assert.Equal(4f, controller.maxSpeed, 4);
         EngineHost.RunFrames(1);
         Assert.Equal(10f, controller.maxSpeed, 4);
 

@@ -191,6 +191,18 @@ public class RaceTests
 		Assert.Empty(race.Of(PlayMng.Event.RetireHeroine));
 	}
 
+	// "Finish in the top three" (mission 101): the heroine's second place completes it.
+	[Fact]
+	public void FinishingAboveTheMissionsRankCompletesIt()
+	{
+		Race race = StartRace(2, 30f);
+		RankingMissionObject topThree = new GameObject("MissionObject_101").AddComponent<RankingMissionObject>();
+		topThree.ranking = 3;
+		Assert.True(EngineHost.RunUntil(() => race.Of(PlayMng.Event.HeroineGoal).Count == 1, 600));
+		Assert.Equal(2, race.heroine.ranking);
+		Assert.True(topThree.complete);
+	}
+
 	[Fact]
 	public void HeroineStillRunningWhenCountdownEndsIsRetired()
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Stores the frame's delta time in a float variable, updating it every frame.
+    /// Stores the fixed delta time in a float variable, updating it every frame.
     /// </summary>
     [ActionCategory("Custom")]
     [Tooltip("Fixed delta time.")]
@@ -30,8 +30,7 @@ namespace HutongGames.PlayMaker.Actions
 
         void Store()
         {
-            // This is Time.deltaTime, not Time.fixedDeltaTime.
-            store.Value = Time.deltaTime;
+            store.Value = Time.fixedDeltaTime;
         }
     }
 }
