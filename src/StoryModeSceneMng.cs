@@ -537,13 +537,6 @@ public class StoryModeSceneMng : GameScene
 
 	protected override void Update ()
 	{
-		// The base per-frame update runs only in bonus stages; story stages are driven elsewhere.
-		if (bonusStage)
-		{
-			base.Update();
-			
-			// 보너스 스테이지.
-			return;
-		}
+		base.Update();
 	}
 }

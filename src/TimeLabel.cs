@@ -24,7 +24,7 @@ public class TimeLabel : ObserverComponent
 
     private void Update()
     {
-        if (PlayMng.Instance.startedGame)
+        if (PlayMng.Instance.startedGame && !PlayMng.Instance.isPause)
         {
             time += Time.deltaTime;
             // Example: time 125.7 gives 02:05.

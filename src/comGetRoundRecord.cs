@@ -190,9 +190,8 @@ public class comGetRoundRecord : MonoBehaviour
         if (dicRoundRanker.TryGetValue(key, out tempRanker))
         {
             labelYourRank.text = tempRanker.rank.ToString();
-            // Only places 1 to 3 get their own suffix. Every other place, including 11 to 13, gets
-            // TH.
-            switch (tempRanker.rank)
+            // The suffix follows the last digit; 11, 12 and 13 take TH.
+            switch (tempRanker.rank % 100 / 10 == 1 ? 0 : tempRanker.rank % 10)
             {
                 case 1:
                     labelYourRankTh.text = "ST";

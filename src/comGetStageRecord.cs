@@ -272,6 +272,7 @@ public class comGetStageRecord : MonoBehaviour
                 return;
             }
 
+            goRootLead.SetActive(true);
             for (int i = 0; i < listRecord.Count; i++)
             {
                 // Index 0 fills the fixed lead panel; every later record becomes an instantiated
@@ -316,10 +317,9 @@ public class comGetStageRecord : MonoBehaviour
     
                 labelYourRank.text   = rank.rank.ToString();
     
-                switch (rank.rank)
+                switch (rank.rank % 100 / 10 == 1 ? 0 : rank.rank % 10)
                 {
-                    // Only ranks 1 to 3 get special suffixes; 11, 12 and 13 fall back to TH, as do
-                    // 21 and 22.
+                    // The suffix follows the last digit; 11, 12 and 13 take TH.
                     case 1:
                         labelYourRankTh.text = "ST";
                         break;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using BuddyRunPacket.Response;
 using DefineBuddy;
 using UnityEngine;
 using Xunit;
@@ -222,6 +223,61 @@ public class LobbyScreenTests
         Stop();
         Call(stages, "Init");
         Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 0, 3000));
+    }
+
+    [Fact]
+    public void Round_StageRecordShowsTheLeadAgainAfterAStageWithNone()
+    {
+        Start(Folder());
+        Login("leader");
+        Races(1);
+        EngineHost.LoadLevel("Round");
+        EngineHost.Frame();
+
+        comGetStageRecord records = Find<comGetStageRecord>("StageRecord");
+        records.Request(60002);
+        Assert.True(EngineHost.RunUntil(() => records.fsmDialogStage.gameObject.activeSelf && !records.goRootLead.activeSelf, 300));
+        records.DestroyStageRecord();
+        records.Request(60000);
+        Assert.True(EngineHost.RunUntil(() => records.labelLeadName.text == "leader", 300));
+        Assert.True(records.goRootLead.activeSelf);
+        Stop();
+    }
+
+    [Fact]
+    public void Round_PlacesTwentyOneToTwentyThreeReadStNdRd()
+    {
+        Start(Folder());
+        Login("placer");
+        EngineHost.LoadLevel("Round");
+        EngineHost.Frame();
+        GetStageList stages = Find<GetStageList>("StageList");
+        Call(stages, "Init");
+        Assert.True(EngineHost.RunUntil(() => stages.rootList.GetChildList().Count == 1, 300));
+
+        // The player behind place - 1 others and ahead of one, by time and by firsts.
+        long me = Convert.ToInt64(DefineNetwork.m_ukey);
+        comGetStageRecord records = Find<comGetStageRecord>("StageRecord");
+        comGetRoundRecord division = Find<comGetRoundRecord>("RoundRecord");
+        foreach (string place in new[] { "21ST", "22ND", "23RD" })
+        {
+            int n = int.Parse(place.Substring(0, 2));
+            CRecordData[] times = new CRecordData[n + 1];
+            CUserRecord[] firsts = new CUserRecord[n + 1];
+            for (int i = 0; i <= n; i++)
+            {
+                long key = i == n - 1 ? me : me + 1 + i;
+                times[i] = new CRecordData { UKey = key, NickName = "p" + i, RecordTime = 1000 + i };
+                firsts[i] = new CUserRecord { UKey = key, NickName = "p" + i, FirstGradeCount = 100 - i };
+            }
+            records.DestroyStageRecord();
+            records.Connected(new CResponseStageRacingRecord { UserData = times });
+            division.DestroyRoundRecord();
+            division.Connected(new CResponseDivisionInfo { UserData = firsts });
+            Assert.Equal(place, records.labelYourRank.text + records.labelYourRankTh.text);
+            Assert.Equal(place, division.labelYourRank.text + division.labelYourRankTh.text);
+        }
+        Stop();
     }
 
     [Fact]

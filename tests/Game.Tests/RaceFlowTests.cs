@@ -104,6 +104,20 @@ public class RaceFlowTests
 		Assert.Single(DefineNetwork.m_listStageRecordData);
 	}
 
+	[Fact]
+	public void ThePausePopupHoldsTheClockUntilItCloses()
+	{
+		StartStage(Folder());
+		Run("seconds 7.5");
+		UILabel clock = GameObject.Find("LabelTime").GetComponent<UILabel>();
+		string held = clock.text;
+		Run("key Escape", "seconds 10");
+		Assert.True(PlayMng.Instance.isPause);
+		Assert.Equal(held, clock.text);
+		Run("call BackButton.BackButton.OnClick", "seconds 3");
+		Assert.NotEqual(held, clock.text);
+	}
+
 	static void End(int mapId, int cleared, int[] stars, int gold)
 	{
 		IEnumerator end = DefineNetwork.RequestRaceEndMessage(cleared == 1 ? 0 : 3, mapId, gold, null, cleared, stars, 20f, 20f);

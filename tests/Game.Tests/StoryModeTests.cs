@@ -12,8 +12,8 @@ public class StoryModeTests
 		return System.Array.Find(EngineHost.AllObjects(), go => go.name == name);
 	}
 
-	[Fact]
-	public void StoryStagePlaysFromTheStartButtonToItsResult()
+	// Stage 1_1 from the launcher's start button, up to the race's start.
+	static void StartStage()
 	{
 		Program.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "story-test"));
 		EngineHost.LoadLevel("StoryTest");
@@ -23,8 +23,14 @@ public class StoryModeTests
 		start.themeInput.value = "1";
 		start.sceneInput.value = "1";
 		start.SendMessage("OnClick");
-
+		Assert.True(EngineHost.RunUntil(() => Find("Fadeout")?.activeSelf == true, 600));
 		Assert.True(EngineHost.RunUntil(() => PlayMng.Instance != null && PlayMng.Instance.startedGame, 600));
+	}
+
+	[Fact]
+	public void StoryStagePlaysFromTheStartButtonToItsResult()
+	{
+		StartStage();
 		Assert.Equal("StoryMode", Application.loadedLevelName);
 		Assert.Equal(3, StoryModeMng.GetInstance().playerNum);
 		GameObject viewer = Find("CutSceneViewer");
@@ -44,5 +50,12 @@ public class StoryModeTests
 		window.SendMessage("OnClick");
 		Assert.False(result.rootObj.activeSelf);
 		Assert.True(EngineHost.RunUntil(() => PlayMng.Instance.players == null, 120));
+	}
+
+	[Fact]
+	public void TheStoryStagesStartFadeInEnds()
+	{
+		StartStage();
+		Assert.True(EngineHost.RunUntil(() => !Find("Fadeout").activeSelf, 120));
 	}
 }
