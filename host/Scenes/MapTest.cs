@@ -1,7 +1,7 @@
 // "MapTest": the map test scene (no code loads it; `load MapTest` from the start, before a login makes
 // PlayMng). As the editor's scene holds them: the first stage's map (its theme in PoolManager for the
 // backgrounds), the race managers (EffectMng, RandomItemMng, MinimapMng, SoundMng), the race scene's
-// UI (GameScene), TestCharacterSourceMng in place of the login's CharacterSourceMng, TestInputMng and
+// UI (GameScene; its mission icon off, as it reads the menu's stage list), TestCharacterSourceMng in place of the login's CharacterSourceMng, TestInputMng and
 // TestPlayMng, which starts the race by itself: character 0 with its slots' first parts, the map's
 // three shipped bot replays (StreamingAssets, read from beside Resources), the stage's mission, the
 // obstacle preview and the record label. Debug labels: FpsLabel, TempPathLabel (Application.dataPath),
@@ -25,6 +25,7 @@ public static class MapTestScene
         GameObject root = Make.Root("GameScene");
         GameScene scene = root.AddComponent<GameScene>();
         GameObject[] ui = GameSceneBuilder.UI(scene, false);
+        scene.arActiveObject[0].transform.Find("MissionIcon").gameObject.SetActive(false);
         GameObject labels = Make.Child(ui[1], "DebugLabels");
         Make.Child<FpsLabel>(labels, "Fps").fpsLabel = Make.Label(labels, "LabelFps");
         Make.Child<TempPathLabel>(labels, "Path").label = Make.Label(labels, "LabelPath");
