@@ -61,8 +61,7 @@ public static class Program
         Scenes.Register();
         Prefabs.Register();
 
+        // Runs the scene's first frame: its Starts run before the first command.
         EngineHost.LoadLevel(0);
-        // The scene's first frame: its Starts run before the first command.
-        EngineHost.Frame();
     }
 }

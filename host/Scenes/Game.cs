@@ -94,6 +94,7 @@ public static class GameSceneBuilder
         exit.missionSprite = Make.Child<UISprite>(exit.root, "SprMission");
         exit.starRewardSprite = Make.Child<UISprite>(exit.root, "SprStarReward");
         exit.stars = Make.Objects(exit.root, "Star", 3);
+        foreach (GameObject star in exit.stars) star.SetActive(false);
         exit.heartNumObj = Make.Child(exit.root, "HeartNum");
         exit.heartNumLabel = Make.Label(exit.heartNumObj, "LabelHeartNum");
         Make.Child<BackButton>(exit.root, "BackButton").exitPopup = exit;

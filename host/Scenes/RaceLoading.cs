@@ -44,7 +44,7 @@ public static class RaceLoadingScene
                 comCellRacerState cell = Make.Child<comCellRacerState>(set.go, "Racer" + i);
                 cell.emptyPhoto = Make.Child(cell.gameObject, "EmptyPhoto");
                 cell.userPhoto = Make.Child(cell.gameObject, "UserPhoto");
-                cell.userPhoto.AddComponent<MeshRenderer>();
+                cell.userPhoto.AddComponent<MeshRenderer>().material = new Material(null);
                 cell.rootCharacter = Make.Child(cell.gameObject, "RootCharacter");
                 cell.labelLoading = Make.Label(cell.gameObject, "LabelLoading");
                 cell.labelNick = Make.Label(cell.gameObject, "LabelNick");
