@@ -2,7 +2,8 @@
 // events). One command a line; blank lines and lines starting with # are skipped; each command is
 // echoed as "> command".
 //
-//   frames N                       run N frames (1/60 s each)
+//   frames N                       run N frames (1/60 s each); 0: only load a level asked for (its
+//                                  Awakes run, not its first frame)
 //   seconds S                      run S seconds of game time
 //   tree [OBJ]                     the objects (all roots, or OBJ and its children): name, [i] when the
 //                                  name repeats, (inactive), components, label/input texts, sprites, the

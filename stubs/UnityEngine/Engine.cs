@@ -511,7 +511,7 @@ namespace UnityEngine
             s_PendingLevelIndex = index;
         }
 
-        private static void LoadPendingLevel()
+        internal static void LoadPendingLevel()
         {
             s_LevelPending = false;
             string name = s_PendingLevelName;

@@ -25,7 +25,8 @@
 //                                  timeScale scales it): pending Starts, each fixed step due (0.02 s: FixedUpdate,
 //                                  2D physics, WaitForFixedUpdate), Update, coroutines (null, WaitForSeconds),
 //                                  LateUpdate, pending Destroy, input edges cleared, then a pending LoadLevel.
-//   RunFrames(n), RunSeconds(seconds) (frames until that much unscaled time passed),
+//   RunFrames(n), RunSeconds(seconds) (frames until that much unscaled time passed; RunFrames(0) loads a
+//                                  level asked for and runs no frame: its Awakes have run, its Starts not),
 //   RunUntil(cond, maxFrames) -> whether cond became true (checked before each frame).
 //   TouchBegin(x, y, fingerId = 0), TouchEnd(fingerId = 0)
 //   KeyDown(key), KeyUp(key)       input seen by the next frame(s), see Input.cs.
@@ -143,6 +144,7 @@ namespace UnityEngine
 
         public static void RunFrames(int n)
         {
+            if (n == 0 && Engine.s_LevelPending) Engine.LoadPendingLevel();
             for (int i = 0; i < n; i++) Engine.Frame();
         }
 
