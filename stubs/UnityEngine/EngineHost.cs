@@ -20,9 +20,9 @@
 //                                  asset (no lifecycle, not in the scene); Instantiate makes live copies.
 //   BuildPrefab(build)             builds a GameObject in asset mode without registering it.
 //   LoadLevel(name) / LoadLevel(index)
-//                                  = Application.LoadLevel then one Frame() (the load happens at its end).
+//                                  = Application.LoadLevel then one Frame(): the new scene's first frame.
 //   Frame()                        runs one frame (1/60 s of game time, or 1/Application.targetFrameRate;
-//                                  timeScale scales it): pending Starts, each fixed step due (0.02 s: FixedUpdate,
+//                                  timeScale scales it): a LoadLevel asked for between frames, pending Starts, each fixed step due (0.02 s: FixedUpdate,
 //                                  2D physics, WaitForFixedUpdate), Update, coroutines (null, WaitForSeconds),
 //                                  LateUpdate, pending Destroy, input edges cleared, then a pending LoadLevel.
 //   RunFrames(n), RunSeconds(seconds) (frames until that much unscaled time passed; RunFrames(0) loads a
