@@ -234,9 +234,9 @@ public static class Commands
         UISprite sprite = go.GetComponent<UISprite>();
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" sprite=").Append(sprite.spriteName);
         PlayMakerFSM fsm = go.GetComponent<PlayMakerFSM>();
-        if (fsm != null) sb.Append(" fsm=").Append(fsm.FsmName);
         if (fsm != null)
         {
+            sb.Append(" fsm=").Append(fsm.FsmName);
             foreach (FsmString v in fsm.FsmVariables.StringVariables)
                 if (!string.IsNullOrEmpty(v.Value)) sb.Append(' ').Append(v.Name).Append("=\"").Append(v.Value.Replace("\n", "\\n")).Append('"');
         }
