@@ -25,9 +25,8 @@ public class ArrangeUI : MonoBehaviour {
 	void UpdatePosition() {
 		Vector4 boundPos;
 		if (baseBound != null) {
-			Transform bTr = baseBound.transform;
-			boundPos.x = baseBound.bounds.center.x + bTr.position.x;
-			boundPos.y = baseBound.bounds.center.y + bTr.position.y;
+			boundPos.x = baseBound.bounds.center.x;
+			boundPos.y = baseBound.bounds.center.y;
 			boundPos.z = baseBound.bounds.size.x;
 			boundPos.w = baseBound.bounds.size.y;
 		} else {
