@@ -101,8 +101,8 @@ public class AttributeObject : TimerComponent {
 	protected List<Character> attachedTarget = new List<Character>();
 
 	/// <summary>
-	/// Only three delay callbacks exist, so a delayed group at index 3 or above indexes past this
-	/// array.
+	/// Only three delay callbacks exist, so a delayed group at index 3 or above reuses them in
+	/// turn.
 	/// </summary>
 	TimerComponent.onTimer[] arTimerFunc = new TimerComponent.onTimer[3];
 	int waitingTimer = 0;
@@ -286,7 +286,7 @@ public class AttributeObject : TimerComponent {
 			}
 			else {
 				waitingTimer++;
-				StartTimer(group.delayTime, gameObject, arTimerFunc[i], new TimerParam(character, needStore, group));
+				StartTimer(group.delayTime, gameObject, arTimerFunc[i % arTimerFunc.Length], new TimerParam(character, needStore, group));
 			}
 
 			applyAttr = true;
