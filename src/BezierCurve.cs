@@ -78,8 +78,8 @@ public class BezierCurve
 
             case LineMode.Bezier:
                 //실제 트랜스폼에서의 포지션에 기반한 베지어 커브 지점을 return
-                st = trs.TransformPoint(bp.rt * tangentScale);
-                et = trs.TransformPoint(bpnext.lt * tangentScale);
+                st = trs.TransformPoint(bp.p + bp.rt * tangentScale);
+                et = trs.TransformPoint(bpnext.p + bpnext.lt * tangentScale);
 
                 return CubeBezier(s, st, e, et, time);
         }

@@ -162,12 +162,12 @@ public class RaceRulesTests
         curve.lstBezierPoint.Add(new BezierCurve.BezierPoint(10f, 0f));
         curve.lstBezierPoint.Add(new BezierCurve.BezierPoint(10f, 10f));
 
-        // Ends map through the transform; the handles (rt, lt scaled by tangentScale 5, i.e. at
-        // +25 and -25) sit in the transform's space, not beside their points: at the middle
-        // x = 0.125 * 2 + 0.375 * 25 + 0.375 * -25 + 0.125 * 10 = 1.5 locally.
+        // Ends map through the transform; the handles (rt, lt scaled by tangentScale 5, i.e. +25
+        // and -25) sit beside their points: at the middle
+        // x = 0.125 * 2 + 0.375 * 27 + 0.375 * -15 + 0.125 * 10 = 6 locally.
         Assert.Equal(new Vector2(104f, 50f), curve.GetBezierPosition(trs, 0, 0f));
         Assert.Equal(new Vector2(120f, 50f), curve.GetBezierPosition(trs, 0, 1f));
-        Assert.Equal(new Vector2(103f, 50f), curve.GetBezierPosition(trs, 0, 0.5f));
+        Assert.Equal(new Vector2(112f, 50f), curve.GetBezierPosition(trs, 0, 0.5f));
 
         // A straight segment takes its mode from its starting point; the last point has none.
         curve.GetPoint(1).lineMode = BezierCurve.LineMode.Straight;
