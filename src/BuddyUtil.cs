@@ -211,7 +211,7 @@ public static class BuddyUtil
         System.Reflection.FieldInfo[] fields = original.GetType().GetFields();
         foreach (System.Reflection.FieldInfo field in fields)
         {
-            field.SetValue(copy, field.GetValue(original));
+            type.GetField(field.Name).SetValue(copy, field.GetValue(original));
         }
         return copy as T2;
     }
