@@ -9,16 +9,13 @@ public class CharItemGaugeObject : MonoBehaviour {
 	public ItemObject item { get; protected set; }
 
 	/// <summary>
-	/// Returns false when waiting thieves took the item; the gauge is then left empty and the thief
-	/// list cleared.
+	/// Returns false when the first waiting thief took the item; the gauge is then left empty, the
+	/// target's StoleItem took that thief off the list and the others keep waiting.
 	/// </summary>
 	public bool SetItem(ItemObject _item, int itemId) {
 		item = _item;
 		if (item != null && IsHasThief()) {
-			for (int i = 0; i < lstThief.Count; i++) {
-				lstThief[i].StealItem(item, itemId);
-			}
-			lstThief.Clear();
+			lstThief[0].StealItem(item, itemId);
 			item = null;
 			return false;
 		}

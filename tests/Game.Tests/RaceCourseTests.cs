@@ -122,7 +122,8 @@ public class RaceCourseTests
 	}
 
 	// A thief sent to the racer ahead takes the next item it gets (a pool copy never shown before)
-	// and carries it back into its owner's gauge, where the owner's gauge starts it.
+	// and carries it back into its owner's gauge, where the owner's gauge starts it; of three
+	// waiting thieves only the first takes it, the others wait on.
 	[Fact]
 	public void ThiefTakesTheNextItemOfTheRacerAheadBackToItsOwner()
 	{
@@ -131,12 +132,19 @@ public class RaceCourseTests
 		EngineHost.RunSeconds(1f);
 		Character owner = race.mng.nonSortPlayers[1], ahead = race.mng.heroinePlayer;
 		Assert.Equal(new[] { ahead, owner }, race.mng.players);
-		CharItemThief thief = RandomItemMng.Instance.SpawnObject(-1, RaceItems.SPAWN_THIEF, owner).GetComponent<CharItemThief>();
-		owner.SpawnedThief(thief, ahead);
+		CharItemThief[] thieves = new CharItemThief[3];
+		for (int i = 0; i < thieves.Length; i++)
+		{
+			thieves[i] = RandomItemMng.Instance.SpawnObject(-1, RaceItems.SPAWN_THIEF, owner).GetComponent<CharItemThief>();
+			owner.SpawnedThief(thieves[i], ahead);
+		}
 
 		ahead.GotItem(1);
-		ItemObject stolen = thief.item;
+		ItemObject stolen = thieves[0].item;
 		Assert.NotNull(stolen);
+		Assert.Null(thieves[1].item);
+		Assert.Null(thieves[2].item);
+		Assert.True(ahead.source.itemGaugeDummy.IsHasThief());
 		Assert.Same(stolen, owner.source.itemGaugeDummy.item);
 		EngineHost.RunSeconds(1.3f);
 		Assert.Same(owner, stolen.ownerCharacter);
