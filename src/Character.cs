@@ -94,7 +94,9 @@ public class Character : TimerComponent {
 
 	public bool changedStayEnvTime {
 		get {
-			return prevStayEnvTime != (int)stayEnvTime;
+			bool changed = prevStayEnvTime != (int)stayEnvTime;
+			prevStayEnvTime = (int)stayEnvTime;
+			return changed;
 		}
 	}
 
