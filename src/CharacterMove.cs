@@ -46,13 +46,16 @@ public class CharacterMove : ObserverComponent {
 	}
 	
 	/// <summary>
-	/// Target forward speed is highSpeed times skillValue times the obstacle rate, divided by
-	/// toughness only while inside an environment obstacle. Example: 100 * 2 * 0.5 / 1 = 100.
+	/// Target forward speed is highSpeed, times skillValue while the skill is active, times the
+	/// obstacle rate, divided by toughness only while inside an environment obstacle. Example with
+	/// the skill on: 100 * 2 * 0.5 / 1 = 100.
 	/// </summary>
 	private float _currentHighSpeed {
 		get {//변동형
 			float ret = highSpeed;
-			ret *= skillValue;
+			if (_useSkill) {
+				ret *= skillValue;
+			}
 			float env = _speedDecreasingRate;
 			if (enteredEnvObstacle) {
 				env /= toughness;
@@ -163,11 +166,10 @@ public class CharacterMove : ObserverComponent {
 		float applyAcceleration = _isUp ? _verticalAccelerationForUp : verticalAcceleration;	//상승 시 근력 적용
 		nextSpeedY = _lastUpSpeed + applyAcceleration * negative * Time.fixedDeltaTime;
 		
-		// The clamp replaces the speed with the cap in the current push direction. A fast fall
-		// that turns into a rise therefore does not flip instantly through this branch, because
-		// the speed has to grow past the cap first.
+		// The clamp replaces the speed with the cap in the speed's own direction. A fast fall
+		// that turns into a rise therefore does not flip instantly through this branch.
 		if (Mathf.Abs(nextSpeedY) > verticalMaxSpeed) {
-			nextSpeedY = negative * verticalMaxSpeed;
+			nextSpeedY = Mathf.Sign(nextSpeedY) * verticalMaxSpeed;
 		}
 		
 		// Weight is subtracted after the clamp, so the final vertical speed can go slightly past

@@ -244,6 +244,7 @@ namespace UnityEngine
         public static float Acos(float f) { return (float)System.Math.Acos(f); }
         public static float Abs(float f) { return System.Math.Abs(f); }
         public static int Abs(int value) { return System.Math.Abs(value); }
+        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
