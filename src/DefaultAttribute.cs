@@ -164,10 +164,10 @@ public class DefaultAttribute {
 	public bool RemoveByCollision(List<string> lstAttrName) {
 		bool ret = false;
 		if(next != null) {
-			if(next.removeWhenCollision == true) {
+			while(next != null && next.removeWhenCollision == true) {
 				// Remove attribute from linked-list
 				next.use = false;
-				// After unlinking, the new next is checked through its own recursion, so
+				// After unlinking, the new next is checked again by this loop, so
 				// consecutive removable modifiers are all removed.
 				next = next.next;
 				ret = true;

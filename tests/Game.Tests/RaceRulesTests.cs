@@ -124,8 +124,9 @@ public class RaceRulesTests
         EngineHost.RunFrames(1);
         Assert.Equal(10f, controller.maxSpeed, 4);
 
-        // Only modifiers marked removeWhenCollision leave the chain.
+        // Only modifiers marked removeWhenCollision leave the chain, adjacent ones too.
         controller.AttachAttribute(Controller.AttrType.Shield, new AddAttribute { nValue = 1, removeWhenCollision = true });
+        controller.AttachAttribute(Controller.AttrType.Shield, new AddAttribute { nValue = 4, removeWhenCollision = true });
         controller.AttachAttribute(Controller.AttrType.Shield, new AddAttribute { nValue = 2 });
         Assert.True(controller.RemoveAttrByCollision(Controller.AttrType.Shield));
         Assert.Equal(2, controller.shield);
