@@ -329,7 +329,7 @@ namespace DefineBuddy
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwLogin.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -485,7 +485,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -552,7 +552,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -900,7 +900,7 @@ L_RETRY:
 
                     goto L_RETRY;
                 }
-                else if (cntRetry >= m_nRetryCheckNum)
+                else if (!string.IsNullOrEmpty(wwwRequest.error))
                 {
                     DebugLog.e("Error. can not connect server");
                     m_bCheckConnecting = false;
@@ -1040,7 +1040,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1126,7 +1126,7 @@ L_RETRY:
 
                goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1212,7 +1212,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1305,7 +1305,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1404,7 +1404,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1503,7 +1503,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1591,7 +1591,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1666,7 +1666,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1763,7 +1763,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1856,7 +1856,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -1957,7 +1957,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2047,7 +2047,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2128,7 +2128,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2206,7 +2206,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2284,7 +2284,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2352,7 +2352,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2429,7 +2429,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2513,7 +2513,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2591,7 +2591,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2665,7 +2665,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2737,7 +2737,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2813,7 +2813,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2887,7 +2887,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -2962,7 +2962,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -3039,7 +3039,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;
@@ -3115,7 +3115,7 @@ L_RETRY:
 
                 goto L_RETRY;
             }
-            else if (cntRetry >= m_nRetryCheckNum)
+            else if (!string.IsNullOrEmpty(wwwRequest.error))
             {
                 m_bCheckConnecting = false;
                 m_bErrorConnection = true;

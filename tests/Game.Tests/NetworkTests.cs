@@ -139,6 +139,25 @@ public class NetworkTests
         }
     }
 
+    [Fact]
+    public void Login_AServerThatAnswersTheLastRetryLogsIn()
+    {
+        using (GameServer server = Reset())
+        {
+            string url = DefineNetwork.m_urlServer;
+            DefineNetwork.m_urlServer = "http://127.0.0.1:9/";
+            bool done = false;
+            new GameObject("net").AddComponent<NetRunner>().StartCoroutine(Then(DefineNetwork.RequestLoginMessage("racer", "pw"), () => done = true));
+            // The fifth failure's wait ends at about 10 s; the sixth attempt reaches the server.
+            Assert.True(EngineHost.RunUntil(() => Time.time >= 9f, 2000));
+            DefineNetwork.m_urlServer = url;
+            Assert.True(EngineHost.RunUntil(() => done, 2000));
+
+            Assert.False(DefineNetwork.m_bErrorConnection);
+            Assert.NotEqual(string.Empty, DefineNetwork.m_ukey);
+        }
+    }
+
     // One race of the logged-in player on stage 60000, finished first with a replay.
     private static void Race(byte[] replay)
     {
