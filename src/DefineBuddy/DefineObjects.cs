@@ -397,6 +397,7 @@ namespace DefineBuddy
                 // First guess assumes evenly spread thresholds: last min 5000 over 50 rows gives
                 // 100 per row, so exp 1234 guesses row 12.
                 nOffset = exp / (SingletonMonoBehaviour<DataTableManager>.Instance.GetPlayerLevelInfo(nLastIndex - 1).m_MinExp / nLastIndex);
+                nOffset = (nOffset > nLastIndex - 1) ? nLastIndex - 1 : nOffset;
             }
 
             // Search within a window of 10 rows around the guess; with guess 12 the window is rows
