@@ -42,9 +42,8 @@ namespace DefineUtils
             if (_time.Hour == SeasonTime.m_ResetHour && _time.Minute == SeasonTime.m_ResetMin && _time.Second == SeasonTime.m_ResetSec)
                 _time = _time.AddSeconds(-1);                           //서버에서 넘어온 리셋 시간과 일치하는 경우 -1초를 빼준다(Ex. 다음주 수요일 오전 6시시 인 경우 6:00.01이 아닌 6:00시 로 반환)
 
-            // Minutes and seconds are subtracted twice here, so a nonzero reset minute or second
-            // shifts the result by that amount again.
-            _time = _time.AddDays(-SeasonTime.m_ResetDay).AddHours(-SeasonTime.m_ResetHour).AddMinutes(-SeasonTime.m_ResetMin).AddSeconds(-SeasonTime.m_ResetSec).AddMinutes(-SeasonTime.m_ResetMin).AddSeconds(-SeasonTime.m_ResetSec);        //다음주 리셋시간으로 초기화
+            // The reset offset is subtracted once, so the week is measured from the reset moment.
+            _time = _time.AddDays(-SeasonTime.m_ResetDay).AddHours(-SeasonTime.m_ResetHour).AddMinutes(-SeasonTime.m_ResetMin).AddSeconds(-SeasonTime.m_ResetSec);        //다음주 리셋시간으로 초기화
             Debug.Log("_time " + _time);
             DateTime nextResetTime;
             if (_time.Date.DayOfWeek != DayOfWeek.Sunday)           //일요일이 아닌경우 다음 리셋 요일까지 날짜 + 리셋 day,Hour,Min,Sec 더하여 return
