@@ -95,8 +95,7 @@ public static class DeviceAgent
 
     private static void __OpenHtmlWebView(string html, int width, int height, int closeX, int closeY, int closeSize, int round, float borderSize, float br, float bg, float bb, float ba)
     {
-        // When webView is null the UniWebView component is never created, and the SetActive calls
-        // below dereference it anyway.
+        // When webView is null the UniWebView component is never created, so nothing is opened.
         if (UniWebViewInstance.Instance.webView != null)
         {
             if (UniWebViewInstance.Instance.uniWebView == null)
@@ -117,6 +116,11 @@ public static class DeviceAgent
             UniWebViewInstance.Instance.uniWebView.insets.bottom = Screen.height*2;
         }
 
+        if (UniWebViewInstance.Instance.webView == null)
+        {
+            return;
+        }
+
         // Relative links in the HTML resolve against the game's data folder.
         string baseURL = Application.dataPath;
         
@@ -128,8 +132,9 @@ public static class DeviceAgent
 
 	private static void __OpenMailApp (string email, string subject, string body)
 	{
-		// Subject and body are joined into the mailto link without escaping.
-		Application.OpenURL ("mailto:" + email + "?subject=" + subject + "&body=" + body);
+		// Subject and body are escaped before being joined into the mailto link; an absent one
+		// (null) stays empty.
+		Application.OpenURL ("mailto:" + email + "?subject=" + System.Uri.EscapeDataString(subject ?? string.Empty) + "&body=" + System.Uri.EscapeDataString(body ?? string.Empty));
 	}
 
 	private static void __OpenUrl (string url)

@@ -177,6 +177,26 @@ public class PlayMakerActionTests
     }
 
     [Fact]
+    public void MailLinkEscapesTheSubjectAndLeavesAnEmptyBodyEmpty()
+    {
+        EngineHost.Reset();
+        PlayMakerFSM fsm = new GameObject("OptionDialog").AddComponent<PlayMakerFSM>();
+        OpenMailApp mail = new OpenMailApp { email = "help@example.com", subject = "Hi & bye", body = new FsmString() };
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            fsm.RunAction(mail);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Contains("OpenURL: mailto:help@example.com?subject=Hi%20%26%20bye&body=" + Environment.NewLine, log.ToString());
+    }
+
+    [Fact]
     public void FrontPlayersOfTheLastRacerAreTheRacersAheadNearestFirst()
     {
         RaceTests.Race race = RaceTests.StartRace(2, 30f);
