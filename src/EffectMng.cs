@@ -578,9 +578,8 @@ public class EffectMng : SingletonMonoBehaviour<EffectMng>
             for (int i = 0; i < effects.Length; ++i)
             {
                 Effect effect = effects[i];
-                // Runs after every pool is cleared; the true flag also allows asset templates to
-                // be destroyed.
-                DestroyImmediate(effect.obj, true);
+                // Runs after every pool is cleared; only the reference to the template is dropped.
+                effect.obj = null;
             }
 
             effects = null;
