@@ -176,6 +176,8 @@ public class FacebookMng : SNSInterface {
             
             // use default profile picture later.
             SingletonMonoBehaviour<SNSMng>.Instance.FailedDownloadProfilePicture (facebookUserId);
+            url.Dispose();
+            yield break;
         }
         
         Texture2D tex = new Texture2D(setSize, setSize, TextureFormat.ARGB32, false);
