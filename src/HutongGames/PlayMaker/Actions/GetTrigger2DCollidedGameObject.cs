@@ -42,12 +42,12 @@ namespace HutongGames.PlayMaker.Actions
                 var t = go.GetComponent<PlayMakerTrigger2D>();
                 if (t != null)
                 {
-                    // collidedGameObject is null until a trigger has occurred, and it is used
-                    // without a check.
+                    // collidedGameObject is null until a trigger has occurred, and it is checked
+                    // before the component lookup.
                     go = t.collidedGameObject;
                     if (isCharacter)
                     {
-                        var cc = go.GetComponent<CharacterCollider>();
+                        var cc = go != null ? go.GetComponent<CharacterCollider>() : null;
                         // Objects without a CharacterCollider or character leave store unchanged.
                         if (cc != null && cc.character != null)
                         {
