@@ -71,9 +71,9 @@ namespace HutongGames.PlayMaker.Actions
                     }
                 }
 
-                // Linear; e.g. start 0, pos -200, time 1 at 0.25 s gives -50. A time of 0 divides
-                // 0 by 0.
-                var ratio = curTime / time.Value;
+                // Linear; e.g. start 0, pos -200, time 1 at 0.25 s gives -50. A time of 0 jumps
+                // straight to pos.
+                var ratio = time.Value > 0 ? curTime / time.Value : 1f;
                 curPos = (float)(startPos + (pos.Value - startPos) * ratio);
                 // After finishing, started is false, so this final set happens only once.
                 SetScroll(curPos);
@@ -98,6 +98,7 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 
                 delayed = false;
+                curTime = 0;
                 started = true;
 
                 // The spring panel is disabled so it does not pull the view back while scrolling.
