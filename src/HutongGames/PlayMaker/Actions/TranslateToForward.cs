@@ -23,7 +23,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			GameObject go	= base.Fsm.GetOwnerDefaultTarget(this.gameObject);
 			if (go != null) {
-				go.transform.Translate(go.transform.right * this.speed.Value * deltaTime);
+				go.transform.Translate(go.transform.right * this.speed.Value * deltaTime, Space.World);
 			}
 		}
 	}
