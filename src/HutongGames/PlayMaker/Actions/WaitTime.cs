@@ -12,6 +12,7 @@ namespace HutongGames.PlayMaker.Actions
 		[RequiredField]
 		public FsmFloat remainTime;
 		public FsmEvent finishEvent;
+		private float timer;
 
 		public override void Reset()
 		{
@@ -21,6 +22,7 @@ namespace HutongGames.PlayMaker.Actions
 	
 		public override void OnEnter()
 		{
+			this.timer = this.remainTime.Value;
 			if(this.remainTime.Value <= 0.0f) {
 				base.Fsm.Event(finishEvent);
 				base.Finish();
@@ -30,8 +32,8 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnUpdate()
 		{
-			this.remainTime.Value	-= Time.deltaTime;
-			if (this.remainTime.Value <= float.Epsilon) {
+			this.timer	-= Time.deltaTime;
+			if (this.timer <= float.Epsilon) {
 				base.Finish();
 				if(this.finishEvent != null) {
 					base.Fsm.Event(finishEvent);
