@@ -203,6 +203,12 @@ public class ItemObject : AttributeObject
 		curWaitTime = 0.0f;
 		startedGauge = false;
 
+		if (playEffectIndex >= 0)
+		{
+			EffectMng.Instance.StopEffect(waitEffectIndex, playEffectIndex);
+			playEffectIndex = -1;
+		}
+
 		ownerCharacter = null;
 		
 		BuddyUtil.SetParent(RandomItemMng.Instance.transform, transform, false);
