@@ -30,8 +30,8 @@ public class JsonEventRecordedController : Controller
 
         startPos = new Vector2(data.startX, data.startY);
         lstKey = data.lstKey;
-        // lstKey.Count is read before the null check below, so a null list throws here.
-        keyCnt = lstKey.Count;
+        // A null list counts as zero keys.
+        keyCnt = lstKey == null ? 0 : lstKey.Count;
         curKey = null;
         end = (lstKey == null || lstKey.Count == 0);
     }
