@@ -25,6 +25,10 @@ public class JsonRecordedController : Controller
     {
         recordJsonObj = jsonObj;
         keyCnt = recordJsonObj.GetCount();
+        currentIdx = 0;
+        prevPos[0] = Vector2.zero;
+        prevPos[1] = Vector2.zero;
+        prevFrame = 1;
         curJsonObj = null;
         end = false;
     }
@@ -69,7 +73,7 @@ public class JsonRecordedController : Controller
             else
             {
                 //보간법
-                if (prevIdx == currentIdx)
+                if (prevIdx == currentIdx && frame > prevFrame)
                 {
                     Vector2 delta = (prevPos[0] - prevPos[1]);
                     float divideFrame = frame - prevFrame;
