@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.IO;
 
@@ -51,7 +52,7 @@ public class JsonEventKey
 
         if (buildText)
         {
-            text = string.Format("{0},{1},{2:F2},{3:F2}", (int)recordType, frame, x, y);
+            text = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2:F2},{3:F2}", (int)recordType, frame, x, y);
         }
         else
         {
@@ -69,7 +70,7 @@ public class JsonEventKey
 
         if (buildText)
         {
-            text = string.Format("{0},{1},{2},{3:F2},{4:F2}", (int)recordType, frame, obstacleId, x, y);
+            text = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3:F2},{4:F2}", (int)recordType, frame, obstacleId, x, y);
         }
         else
         {
@@ -316,7 +317,7 @@ public class JsonEventRecorder : Recorder
 
         // Header: characterId, name, startRise as 1 or 0, the two speeds, then start x and y,
         // followed by a trailing comma.
-        totalText = string.Format("{0},{1},{2},{3},{4},{5},{6},",
+        totalText = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6},",
             playerData.characterId, playerData.name,
             startRise ? 1 : 0,
             startSpeed, startRiseSpeed,
@@ -328,7 +329,7 @@ public class JsonEventRecorder : Recorder
 
             // Each non-empty block is written as index, key count and base x, followed by its
             // keys. Empty blocks are skipped, which is why the block index is stored.
-            totalText += string.Format("{0},{1},{2},", i, list.Count, arFrameXPos[i]);
+            totalText += string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},", i, list.Count, arFrameXPos[i]);
             for (int j = 0; j < list.Count; j++)
             {
                 totalText += (list[j].text + ",");
@@ -398,10 +399,10 @@ public class JsonEventRecorder : Recorder
             recordData.player.name = arString[1];
             int tempBool; int.TryParse(arString[2], out tempBool);
             recordData.startRise = tempBool == 1;
-            float.TryParse(arString[3], out recordData.startSpeed);
-            float.TryParse(arString[4], out recordData.startRiseSpeed);
-            float.TryParse(arString[5], out recordData.startX);
-            float.TryParse(arString[6], out recordData.startY);
+            float.TryParse(arString[3], NumberStyles.Float, CultureInfo.InvariantCulture, out recordData.startSpeed);
+            float.TryParse(arString[4], NumberStyles.Float, CultureInfo.InvariantCulture, out recordData.startRiseSpeed);
+            float.TryParse(arString[5], NumberStyles.Float, CultureInfo.InvariantCulture, out recordData.startX);
+            float.TryParse(arString[6], NumberStyles.Float, CultureInfo.InvariantCulture, out recordData.startY);
 
             int idx = 7;
             int baseFrame;
@@ -435,7 +436,7 @@ public class JsonEventRecorder : Recorder
 
                 //objectXPos
                 if (idx >= arString.Length) return false;
-                float.TryParse(arString[idx++], out objectXPos);
+                float.TryParse(arString[idx++], NumberStyles.Float, CultureInfo.InvariantCulture, out objectXPos);
 
                 for (int i = 0; i < eachDivideCnt; i++)
                 {
@@ -459,11 +460,11 @@ public class JsonEventRecorder : Recorder
 
                             //x
                             if (idx >= arString.Length) return false;
-                            float.TryParse(arString[idx++], out _x);
+                            float.TryParse(arString[idx++], NumberStyles.Float, CultureInfo.InvariantCulture, out _x);
 
                             //y
                             if (idx >= arString.Length) return false;
-                            float.TryParse(arString[idx++], out _y);
+                            float.TryParse(arString[idx++], NumberStyles.Float, CultureInfo.InvariantCulture, out _y);
 
                             // Turns the relative x back into absolute x by adding the block's base
                             // x.
@@ -478,11 +479,11 @@ public class JsonEventRecorder : Recorder
                         case RECORD_TYPE.IMPACT_MAP_BOT:
                             //x
                             if (idx >= arString.Length) return false;
-                            float.TryParse(arString[idx++], out _x);
+                            float.TryParse(arString[idx++], NumberStyles.Float, CultureInfo.InvariantCulture, out _x);
 
                             //y
                             if (idx >= arString.Length) return false;
-                            float.TryParse(arString[idx++], out _y);
+                            float.TryParse(arString[idx++], NumberStyles.Float, CultureInfo.InvariantCulture, out _y);
 
                             x = objectXPos + _x;
                             y = _y;

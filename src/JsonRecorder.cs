@@ -64,7 +64,7 @@ public class JsonRecorder : Recorder
     {
         // Braces are passed as arguments because literal braces in string.Format must be escaped.
         // Coordinates are rounded to 2 decimals.
-        string target = string.Format("{0}\"F\":{1},\"R\":{2},\"X\":{3:F2},\"Y\":{4:F2}{5},",
+        string target = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}\"F\":{1},\"R\":{2},\"X\":{3:F2},\"Y\":{4:F2}{5},",
             '{',
             frame,
             (int)recordType,
