@@ -191,7 +191,7 @@ public class MapObjectMissionObject : MissionObject
         // 전방 방어막과 투사체 반사는 장애 횟수 카운트에서 제외
         if(colType == CollisionType.Obstruct_SurfNormal || colType == CollisionType.Obstruct_Reflection)
         {
-            colType = CollisionType.Obstruction;
+            return;
         }
 
 		if (obstacleType == colType)
