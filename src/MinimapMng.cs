@@ -70,10 +70,10 @@ public class MinimapMng : SingletonMonoBehaviour<MinimapMng> {
 		// player track is inset 56 px more on each side than the bar ends.
 		int pad = ((int)(Screen.width / 2f * 0.30f));
 		int halfBarPad = pad + 56;
-		float barXPad = halfBarPad / camera.pixelWidth;
+		float barXPad = halfBarPad / (float)camera.pixelWidth;
 		minimapWidth = mapScreenWidth - (mapScreenWidth * barXPad * 2);
 		startXPosition = -minimapWidth / 2f;
-		barXPad = pad / camera.pixelWidth;
+		barXPad = pad / (float)camera.pixelWidth;
 		float xMaxSize = (mapScreenWidth - (mapScreenWidth * barXPad * 2));
 		float xPosition = -xMaxSize / 2f;
 
@@ -455,13 +455,15 @@ public class MinimapMng : SingletonMonoBehaviour<MinimapMng> {
 
 					continue;
 				} else {
-					// Activation is keyed on the marker being hidden, so the count rises once per
-					// showing and alerting records it for the later decrease.
+					// Activation is keyed on the marker being hidden, and alerting keeps the count to
+					// one rise per entry until the later decrease.
 					if (alertObj.gameObject.activeSelf == false) {
 						alertObj.gameObject.SetActive(true);
 						alertObj.animation.Play();
-						lookObj.alerting = true;
-						IncreaseAlertCount();
+						if (lookObj.alerting == false) {
+							lookObj.alerting = true;
+							IncreaseAlertCount();
+						}
 					}
 				}
 
@@ -526,8 +528,10 @@ public class MinimapMng : SingletonMonoBehaviour<MinimapMng> {
 					if (alertObj.gameObject.activeSelf == false) {
 						alertObj.gameObject.SetActive(true);
 						alertObj.animation.Play();
-						lookObj.alerting = true;
-						IncreaseAlertCount();
+						if (lookObj.alerting == false) {
+							lookObj.alerting = true;
+							IncreaseAlertCount();
+						}
 					}
 				}
 
