@@ -87,6 +87,7 @@ public class MultiSoundsComponent : MonoBehaviour {
 					// The count is lowered only when a fade reaches zero, so Update stops scanning
 					// once every fade has finished.
 					if (volume < float.Epsilon) {
+						m_sounds[i].Stop();
 						fadeout[i] = false;
 						fadeoutNum--;
 					}
