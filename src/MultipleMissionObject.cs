@@ -41,7 +41,7 @@ public class MultipleMissionObject : MissionObject
             {
                 for (int i = 0; i < missionObjs.Length; i++)
                 {
-                    if (missionObjs[i].visibleProgress) return true;
+                    if (missionObjs[i] != null && missionObjs[i].visibleProgress) return true;
                 }
             }
             return false;
@@ -148,13 +148,13 @@ public class MultipleMissionObject : MissionObject
     // ---------------------------------------------------
     public override void Release()
     {
-        if (missionIds != null)
+        if (missionObjs != null)
         {
-            for (int i = 0; i < missionIds.Length; i++)
+            for (int i = 0; i < missionObjs.Length; i++)
             {
-                // Assumes every slot was filled; a slot left null by a failed load would throw
-                // here.
-                missionObjs[i].Release();
+                // A slot left null by a failed or unfinished load is skipped.
+                if (missionObjs[i] != null)
+                    missionObjs[i].Release();
             }
         }
         base.Release();
@@ -174,7 +174,7 @@ public class MultipleMissionObject : MissionObject
 			{
 				// Each completed sub-mission adds an equal share. The extra 0.001 keeps the sum
 				// from falling just short of 1 by float rounding, and the result is capped at 1.
-				percent += missionObjs[i].complete ? 1.0f / (float)missionObjs.Length + 0.001f : 0.0f;
+				percent += (missionObjs[i] != null && missionObjs[i].complete) ? 1.0f / (float)missionObjs.Length + 0.001f : 0.0f;
 			}
 		}
 		return Mathf.Min(1.0f, percent);
