@@ -99,9 +99,9 @@ public class ObstacleObject : AttributeObject {
 		trs = transform;
 		fsm = GetComponent< PlayMakerFSM >();
 		
-		// The Animation fallback is taken only when a renderer was assigned in the inspector. The
+		// The Animation fallback is taken whenever no Animation was assigned in the inspector. The
 		// renderer fallback further down runs after this check.
-		if (aniObj == null && obstacleRenderer != null) {
+		if (aniObj == null) {
 			aniObj = animation;
 		}
 		
@@ -357,6 +357,10 @@ public class ObstacleObject : AttributeObject {
     private void OnTriggerEnter2D(Collider2D coll)
     {
         Character character = GetCharacterFromCollider2D(coll);
+        if (character == null)
+        {
+            return;
+        }
         triggerEnterFunc(character);
     }
 
@@ -576,6 +580,10 @@ public class ObstacleObject : AttributeObject {
     private void OnTriggerStay2D(Collider2D coll)
     {
         Character character = GetCharacterFromCollider2D(coll);
+        if (character == null)
+        {
+            return;
+        }
         triggerStayFunc(character);
     }
 
@@ -600,6 +608,10 @@ public class ObstacleObject : AttributeObject {
     private void OnTriggerExit2D(Collider2D coll)
     {
         Character character = GetCharacterFromCollider2D(coll);
+        if (character == null)
+        {
+            return;
+        }
 		
 		// With detach-on-exit turned off, the exit handler and the zone counter are skipped. Only
 		// the once-attach list is still cleaned.
@@ -911,8 +923,7 @@ public class ObstacleObject : AttributeObject {
 		}
 		
 		if( trs != null ) {
-			Vector2 impactPoint = trs.position;
-			PlayImpactEffect( character, impactPoint );
+			PlayImpactEffect( character, Vector3.zero );
 		}
 		PostCollision( character, false );
 		PlayCollisionSound( character );
