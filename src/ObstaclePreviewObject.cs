@@ -84,8 +84,8 @@ public class ObstaclePreviewObject : MonoBehaviour
 			{
 				if(go.transform.position.x < right + ALERT_DIST)
 				{
-					// The index passed is obsIdx, not i, so obs.idx counts previewed obstacles
-					// rather than array positions.
+					// The index passed is obsIdx, which with sorted obstacles equals the array
+					// position i.
 					OBS obs = FindObstacle(go, obsIdx);
 					if(obs != null)
 					{
@@ -93,8 +93,12 @@ public class ObstaclePreviewObject : MonoBehaviour
 						obs.parName = go.transform.parent.name;
 						lstObs.Add(obs);
 					}
-					obsIdx++;
+					obsIdx = i + 1;
 				}
+			}
+			else
+			{
+				obsIdx = i + 1;
 			}
 		}
 
