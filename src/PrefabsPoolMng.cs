@@ -61,8 +61,8 @@ public class PrefabsPoolMng : MonoBehaviour {
                 continue;
             }
             AssetBundle ab = null;
-            // Reaching zero here means the last attempt also failed, even if it had no error.
-            if (0 < retryNum) {
+            // An error here means the last attempt also failed.
+            if (string.IsNullOrEmpty(www.error)) {
                 ab = www.assetBundle;
             } else {
                 Debug.Log("Failed to download assetbundle: " + url);
