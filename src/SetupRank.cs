@@ -977,7 +977,7 @@ public class SetupRank : MonoBehaviour
         }
 
         DefineRank.m_listPrevRanking.Clear();
-        DefineRank.m_listPrevRanking = DefineRank.m_listCurrRanking;
+        DefineRank.m_listPrevRanking.AddRange(DefineRank.m_listCurrRanking);
         DefineRank.m_listCurrRanking.Clear();
         DefineRank.m_listNearBot.Clear();
         yield return StartCoroutine(RequestServerGetRankingList());
