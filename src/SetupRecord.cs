@@ -115,7 +115,7 @@ public class SetupRecord : MonoBehaviour
             // Outside test mode the loop length is the server record count, while listStageRecord
             // has one row per map in the table. The server must not return more records than there
             // are rows.
-            count = arStageRecord.Length;
+            count = arStageRecord != null ? arStageRecord.Length : 0;
 		}
 		// ~Test
 		
