@@ -51,6 +51,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
-        instance = null;
+        if (instance != null && ReferenceEquals(instance.Target, this))
+            instance = null;
     }
 }
