@@ -105,7 +105,7 @@ public class SingletonSubjectMonoBehaviour<T, T2> : MonoBehaviour where T : clas
         }
 
         // Clears the singleton so a later manager can register.
-        instance = null;
+        lock (syncRoot) { if (instance != null && ReferenceEquals(instance.Target, this)) { instance = null; } }
     }
 
     protected virtual void OnEnable() { RegistToObserverOfOtherMng(); }
@@ -176,24 +176,29 @@ public class SingletonSubjectMonoBehaviour<T, T2> : MonoBehaviour where T : clas
         // The counter handles nested dispatch; only the outermost call clears deferred removals.
         ++responsingToObserver;
 
-        List<Observer> lstObserver = GetObserverList((int)eventID);
-        if (lstObserver != null)
+        try
         {
-            for (int i = 0; i < lstObserver.Count; ++i)
+            List<Observer> lstObserver = GetObserverList((int)eventID);
+            if (lstObserver != null)
             {
-                // Skips collected observers but keeps their entries in the list.
-                if (lstObserver[i].observer != null && lstObserver[i]._callback != null)
+                for (int i = 0; i < lstObserver.Count; ++i)
                 {
-                    lstObserver[i]._callback(result);
+                    // Skips collected observers but keeps their entries in the list.
+                    if (lstObserver[i].observer != null && lstObserver[i]._callback != null)
+                    {
+                        lstObserver[i]._callback(result);
+                    }
                 }
             }
         }
-
-        --responsingToObserver;
-
-        if (responsingToObserver == 0)
+        finally
         {
-            CheckDeregistObserver();
+            --responsingToObserver;
+
+            if (responsingToObserver == 0)
+            {
+                CheckDeregistObserver();
+            }
         }
     }
 
