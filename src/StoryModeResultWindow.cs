@@ -44,6 +44,7 @@ public class StoryModeResultWindow : MonoBehaviour
 		homeButton.SetActive(false);
 		retryButton.SetActive(false);
 		rootObj.SetActive(true);
+		collider.enabled = true;
 	}
 	
 	public void OpenWithButton(int exp, int coin)
@@ -57,6 +58,7 @@ public class StoryModeResultWindow : MonoBehaviour
 		homeButton.SetActive(true);
 		retryButton.SetActive(true);
 		rootObj.SetActive(true);
+		collider.enabled = true;
 	}
 
 	private void SetLabel(int exp, int coin)
