@@ -87,12 +87,8 @@ public class StoryModeSceneMng : GameScene
 		++totalProgress;
 		
 		TextAsset infoJson = null;
-		// In test mode the json is never loaded, so infoJson stays null and Awake stops at the
-		// null check below, before LoadGame runs.
-		if (!testMode)
-		{
-			infoJson = PoolManager.Instance.Load(INFO_FILE_NAME) as TextAsset;
-		}
+		// The json is loaded in test mode too, since LoadGame reads the stage entry from it.
+		infoJson = PoolManager.Instance.Load(INFO_FILE_NAME) as TextAsset;
 
 		if (infoJson == null)
 		{
@@ -376,8 +372,8 @@ public class StoryModeSceneMng : GameScene
 	
 	private void LoadCutScene(int idx)
 	{
-		// Named by position in lstCutScene, not by the cut scene number stored at that position.
-		string abName = "CutScene_"+idx;
+		// Named by the cut scene number stored at this position in lstCutScene.
+		string abName = "CutScene_"+lstCutScene[idx];
 		
 		if (!TestServerMng.Instance.useServer)
 		{
