@@ -140,6 +140,9 @@ public class SuccessItemMissionObject : MissionObject
                 if (dicColChar.ContainsKey(param.itemId))
                 {
                     List<Character> lst = dicColChar[param.itemId];
+                    // 이미 목표 갯수에 도달한 아이템은 다시 세지 않음.
+                    if (lst.Count >= targetNum)
+                        break;
                     for (int i = 0; i < tempChar.Count; i++)
                     {
                         // 해당 캐릭터 충돌 없으면 추가.
