@@ -139,9 +139,9 @@ public class TestPlayMng : PlayMng
 					continue;
 				if( parser.Import( file ) )
 				{
-					// replayNames is indexed alongside replayFiles, so it must be at least as
-					// long.
-					parser.recordData.player.name = string.IsNullOrEmpty( replayNames[i] ) ? "replay_" + i : replayNames[i];
+					// replayNames is indexed alongside replayFiles; a missing or empty name
+					// falls back to "replay_" + i.
+					parser.recordData.player.name = ( replayNames == null || i >= replayNames.Length || string.IsNullOrEmpty( replayNames[i] ) ) ? "replay_" + i : replayNames[i];
 					// recordData is added by reference; this relies on Import filling a fresh
 					// object per file, or all entries would share one.
 					lstData.Add( parser.recordData );
