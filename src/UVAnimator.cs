@@ -228,6 +228,11 @@ public class UVAnimator : MonoBehaviour
 	
     void Update()
     {
+        if (!play)
+        {
+            return;
+        }
+
         animatedTime += Time.deltaTime;
         curTime += Time.deltaTime;
 
@@ -278,9 +283,6 @@ public class UVAnimator : MonoBehaviour
 
         if (useUVFlow == true)
         {
-            flowedUV = flowedUV + new Vector2(Time.deltaTime * uFlowPerSecond, Time.deltaTime * vFlowPerSecond);
-            material.mainTextureOffset = uv + flowedUV;
-
             UVFlowAnimation();
         }
     }
@@ -427,7 +429,7 @@ public class UVAnimator : MonoBehaviour
         tx = (curFrameIdx % uc) * tw;
         // Row counts from the bottom of the texture; with uc 2, vc 2, totalFrame 4, frame 0 gives
         // tx 0 and ty 0.5, which is the top-left tile.
-        ty = (totalFrame - curFrameIdx - 1) / uc * th;
+        ty = (vc - 1 - curFrameIdx / uc) * th;
 
         uv = new Vector2(tx, ty);
 
@@ -488,6 +490,10 @@ public class UVAnimator : MonoBehaviour
 
     public void AdjustFrame()
     {
+        if (rdr == null) {
+            rdr = renderer;
+        }
+
         if (rdr == null) {
             Debug.LogWarning("Failed to get renderer. Check MeshRenderer.");
             return;
