@@ -107,6 +107,7 @@ public class UtilAndroidBackButton : MonoBehaviour {
 			fsmChangerDialog.FsmVariables.GetFsmGameObject("nextDialog").Value = goChangeCur;
 			fsmOpenDialog.FsmVariables.GetFsmGameObject("Dialog").Value = goChangeCur;
 			fsmChangerDialog.SendEvent("Event_Back");
+			bChanger = false;
 		}
 
 		bWait = true;
