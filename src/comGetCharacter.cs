@@ -148,6 +148,7 @@ public class comGetCharacter : MonoBehaviour
 				}
 				else
 				{
+					fig.fsm.FsmVariables.GetFsmBool("bHave").Value = true;
 					fig.fsm.SendEvent("Event_StateHave");
 				}
 			}
