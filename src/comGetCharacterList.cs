@@ -260,7 +260,7 @@ public class comGetCharacterList : MonoBehaviour
             GameObject objOut = dialog.FsmVariables.GetFsmGameObject("source").Value;
             if (objOut != null)
             {
-                if (objOut == character.gameObject) return;
+                if (objOut == character.gameObject && character.transform.parent == root.transform && objOut.activeSelf) return;
                 objOut.SetActive(false);
             }
 
