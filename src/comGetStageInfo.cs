@@ -124,7 +124,7 @@ public class comGetStageInfo : MonoBehaviour
         // 0 and 1 and leaves slot 2 dark.
         for (int i = 0; i < arActiveStars.Length; i++)
         {
-            if (i < (DefineNetwork.m_listStageRecordData[tempStageId].starCount))
+            if (tempStageId < DefineNetwork.m_listStageRecordData.Count && i < (DefineNetwork.m_listStageRecordData[tempStageId].starCount))
             {
                 arActiveStars[i].SetActive(true);
                 arDeactiveStars[i].SetActive(false);
