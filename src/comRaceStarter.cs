@@ -520,9 +520,8 @@ public class comRaceStarter : MonoBehaviour {
 		obj.transform.localScale = Vector3.one * scale;
 		obj.transform.localPosition = Vector3.zero + Vector3.down*downPos;
 		cha.SetUIDepth(depth);
-		// GetMask already returns a bit mask, so shifting 1 by it gives a different value than the
-		// layer index.
-		cha.SetUILayer(1 << LayerMask.GetMask("UI"));
+		// SetUILayer takes the UI layer's index, not a mask.
+		cha.SetUILayer(LayerMask.NameToLayer("UI"));
 
 		int charIdx = Convert.ToInt32(characterId);
 		// Character keys are offset by 10000, so a key below that gives a negative table index.
