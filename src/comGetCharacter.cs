@@ -117,10 +117,10 @@ public class comGetCharacter : MonoBehaviour
 
 			// Any SpringPanel still animating would drag the panel away from the position set
 			// below, so all are removed first.
-			SpringPanel[] aa = scrollViewTrs.GetComponents<SpringPanel>();
-			if (aa.Length > 0)
+			SpringPanel[] springs = scrollViewTrs.GetComponents<SpringPanel>();
+			if (springs.Length > 0)
 			{
-				foreach (SpringPanel s in aa)
+				foreach (SpringPanel s in springs)
 				{
 					DestroyImmediate(s);
 				}
