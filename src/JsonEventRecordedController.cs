@@ -20,7 +20,7 @@ public class JsonEventRecordedController : Controller
     JsonEventKey curKey;
     bool end = false;
 
-    bool temptemp = true;
+    bool firstUpdate = true;
 
     public void ImportRecordedData(JsonEventRecorderData data)
     {
@@ -54,9 +54,9 @@ public class JsonEventRecordedController : Controller
         // Frame advances by calcFrameSpeed here rather than through the base update.
         frame += calcFrameSpeed;
 
-        if (temptemp)
+        if (firstUpdate)
         {
-            temptemp = false;
+            firstUpdate = false;
         }
 
         while (true)
