@@ -20,7 +20,7 @@ public class JsonEventRecordedController : Controller
     JsonEventKey curKey;
     bool end = false;
 
-    bool temptemp = true;
+    bool firstUpdate = true;
 
     public void ImportRecordedData(JsonEventRecorderData data)
     {
@@ -30,8 +30,8 @@ public class JsonEventRecordedController : Controller
 
         startPos = new Vector2(data.startX, data.startY);
         lstKey = data.lstKey;
-        // lstKey.Count is read before the null check below, so a null list throws here.
-        keyCnt = lstKey.Count;
+        // A null list counts as zero keys.
+        keyCnt = lstKey == null ? 0 : lstKey.Count;
         curKey = null;
         end = (lstKey == null || lstKey.Count == 0);
     }
@@ -54,9 +54,9 @@ public class JsonEventRecordedController : Controller
         // Frame advances by calcFrameSpeed here rather than through the base update.
         frame += calcFrameSpeed;
 
-        if (temptemp)
+        if (firstUpdate)
         {
-            temptemp = false;
+            firstUpdate = false;
         }
 
         while (true)
