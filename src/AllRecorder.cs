@@ -6,6 +6,7 @@ public class AllRecorder : Recorder
 	bool prevRise;
 	int prevFrame = 0;
 	Vector2 prevPos = Vector2.zero;
+	bool moved;
 
 	public override void ForcedFixedUpdate()
 	{
@@ -38,10 +39,12 @@ public class AllRecorder : Recorder
 				frameDuplication = prevFrame + 1;
 
 				pos = prevPos + step;
-				// Unchanged positions make no key, though prevFrame still moves on.
-				if (pos != prevPos)
+				// Unchanged positions make no key, though prevFrame still moves on; the first one after
+				// a move does, so the replay stops there.
+				if (pos != prevPos || moved)
 				{
 					Record(new AllRecordKey(frameDuplication, RECORD_TYPE.POSITION, pos.x, pos.y));
+					moved = pos != prevPos;
 					prevPos = pos;
 				}
 

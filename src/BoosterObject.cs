@@ -102,7 +102,7 @@ public class BoosterObject : AttributeObject {
 				controller.character.isBooster = false;
 
 				for (int i = 0; i < arAttrs.Length; i++) {
-					arAttrs[i].ResetTimer();
+					arAttrs[i].EndTimer();
 				}
 			}
 		}

@@ -215,7 +215,7 @@ public class JsonTextParser
 
     /// <summary>
     /// Number characters are those strictly between ',' and ':', which covers '-', '.', '/' and
-    /// digits.
+    /// digits, and the exponent's 'e', 'E' and '+'.
     /// </summary>
     int numberMin = ',';
     int numberMax = ':';
@@ -373,7 +373,7 @@ public class JsonTextParser
     private bool ParseNumberObject(JsonObject obj)
     {
         tempIdx = curPos;
-        while ((json[tempIdx] > numberMin) && (json[tempIdx] < numberMax))
+        while (((json[tempIdx] > numberMin) && (json[tempIdx] < numberMax)) || json[tempIdx] == 'e' || json[tempIdx] == 'E' || json[tempIdx] == '+')
         {
             tempIdx++;
         }
@@ -383,7 +383,7 @@ public class JsonTextParser
 
         double d;
         // Parse failure leaves 0; the buffer terminator is not part of the string.
-        double.TryParse(new string(buffer, 0, tempIdx - curPos), out d);
+        double.TryParse(new string(buffer, 0, tempIdx - curPos), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d);
         
         obj.val = d;
         curPos = tempIdx;
@@ -408,8 +408,8 @@ public class JsonTextParser
             {
                 case '{':		depth++; toks = new JsonObjectCollection(string.Empty); toks.depth = depth; if (!ParseObjCollection(toks as JsonObjectCollection)) { depth--; return false; } depth--; token = string.Empty; break;  // Object
 
-                // A quoted element is read as a name followed by a value, so plain string elements
-                // are not read as values.
+                // A quoted element is read as a name followed by a value; one followed by ',' or ']'
+                // is a plain string element.
                 case '"':		curPos--; if (!NextToken()) return false; NextCharacter();
                     switch (nextChar)
                     {
@@ -427,6 +427,8 @@ public class JsonTextParser
                         case '9':		curPos--; depth++; toks = new JsonObject(token); toks.depth = depth; if (!ParseNumberObject(toks)) { depth--; return false; } depth--; break;// 숫자
                         case '{':		depth++; toks = new JsonObjectCollection(token); toks.depth = depth; if (!ParseObjCollection(toks as JsonObjectCollection)) { depth--; return false; } depth--; break; // Objects        
                         case '[':       depth++; toks = new JsonArrayCollection(token); toks.depth = depth; if (!ParseArrayObject(toks as JsonArrayCollection)) { depth--; return false; } depth--; break; // Array
+                        case ',':
+                        case ']':       curPos--; toks = new JsonObject(string.Empty, token); break; // 문자열 원소
 
                         default:        break;
                     }; break;
@@ -445,7 +447,7 @@ public class JsonTextParser
     }
 
     /// <summary>
-    /// Backspace, tab, newline, space and ':' are skipped; carriage return is not.
+    /// Backspace, tab, newline, carriage return, space and ':' are skipped.
     /// </summary>
     private bool SkipSpace()
     {
@@ -456,6 +458,7 @@ public class JsonTextParser
                 case '\b':
                 case '\t':
                 case '\n':
+                case '\r':
                 case ':':
                 case ' ':
                     break;

@@ -54,8 +54,8 @@ public class CharItemThief : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Registers with the target's gauge first, so a thief spawned while the target holds an item
-	/// steals it during AddThief.
+	/// Registers with the target's gauge once placed on it, so a thief spawned while the target
+	/// holds an item steals it during AddThief from its start height.
 	/// </summary>
 	public void Initiate(Character _owner, Character _target) {
 		if (trs == null) {
@@ -65,9 +65,9 @@ public class CharItemThief : MonoBehaviour {
 		allowDown = false;
 		owner = _owner;
 		target = _target;
-		target.source.itemGaugeDummy.AddThief(this);
 		trs.parent = target.source.itemGaugeDummyTrs;
 		trs.localPosition = Vector3.zero;
+		target.source.itemGaugeDummy.AddThief(this);
 		gameObject.SetActive(true);
 		curTime = 0;
 		fsm.SendEvent("SPAWN");

@@ -110,6 +110,13 @@ public class DefaultAttribute {
 		}
 	}
 
+	/// <summary>
+	/// Runs the timer out, so the next Update takes the modifier off the chain.
+	/// </summary>
+	public void EndTimer() {
+		curTime = time;
+	}
+
 	public virtual bool _CalcBool(bool _value) {
 		return _value;
 	}
@@ -203,7 +210,7 @@ public class DefaultAttribute {
 	/// Each call advances modifier time by a fixed 0.02, about one default physics step. A modifier
 	/// with time 1 and a tenacity-aware rate of 0.8 ends after 0.8.
 	/// </summary>
-	public void Update(float _tenacityRate = 0f) {
+	public void Update(float _tenacityRate = 1f) {
 		if(next != null
 		   && next.time > float.Epsilon) {
 

@@ -104,8 +104,10 @@ public class FileDownloadMng : SingletonMonoBehaviour<FileDownloadMng>
         }
         else
         {
-            // On failure the callback is never called, so callers get no notice.
+            // On failure the callback still runs, so callers see it through Load returning null.
             Debug.Log("Failed to get assetbundle from downloaded file: " + url);
+            if (callback != null)
+                callback(fileName, param);
         }
 
         yield return null;

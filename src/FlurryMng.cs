@@ -245,7 +245,15 @@ public class FlurryMng : SingletonMonoBehaviour<FlurryMng>
     private void LogEventWithParameters(string eventName, Hashtable parameters)
     {
         if (FlurryAgent == null) return;
-        EventRecordStatus status = JavaObjectToEventRecordStatus(FlurryAgent.CallStatic<AndroidJavaObject>("logEvent", eventName, parameters, false));
+        // A Hashtable can't cross JNI: the parameters go over as a java.util.HashMap of strings.
+        using (AndroidJavaObject map = new AndroidJavaObject("java.util.HashMap"))
+        {
+            foreach (DictionaryEntry parameter in parameters)
+            {
+                map.Call<AndroidJavaObject>("put", parameter.Key.ToString(), parameter.Value.ToString());
+            }
+            EventRecordStatus status = JavaObjectToEventRecordStatus(FlurryAgent.CallStatic<AndroidJavaObject>("logEvent", eventName, map, false));
+        }
     }
 
     private void LogError(string errorId, string msg)

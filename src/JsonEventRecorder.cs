@@ -363,10 +363,8 @@ public class JsonEventRecorder : Recorder
         if (System.IO.File.Exists(path))
         {
             byte[] bytes = System.IO.File.ReadAllBytes(path);
-            // This path already decompresses the bytes, and Import(byte[]) decompresses a second
-            // time.
-            byte[] decompressed = QuickLZ.decompress(bytes);
-            return Import(decompressed);
+            // Import(byte[]) decompresses the file's bytes.
+            return Import(bytes);
         }
 
         return false;

@@ -353,8 +353,8 @@ public class RandomItemMng : SingletonSubjectMonoBehaviour<RandomItemMng, Random
 	}
 
 	/// <summary>
-	/// The returned object is still inactive. A minimap alert fires when alertMinimapLeft is set,
-	/// or when alertMinimapRight is set and MinimapMng exists.
+	/// The returned object is still inactive. A minimap alert fires when alertMinimapLeft or
+	/// alertMinimapRight is set and MinimapMng exists.
 	/// </summary>
 	public GameObject SpawnObject(int id, int idx, Character owner) {
 		if (idx < 0 || this.spawnObjects == null || idx >= this.spawnObjects.Length) {
@@ -365,8 +365,8 @@ public class RandomItemMng : SingletonSubjectMonoBehaviour<RandomItemMng, Random
 		GameObject obj = this.spawnObjects[idx].GetObject(owner, id);
 		
 		if (obj != null) {
-			if (this.spawnObjects[idx].alertMinimapLeft || 
-			    (this.spawnObjects[idx].alertMinimapRight && SingletonMonoBehaviour<MinimapMng>.Instance != null)) {
+			if ((this.spawnObjects[idx].alertMinimapLeft || this.spawnObjects[idx].alertMinimapRight) &&
+			    SingletonMonoBehaviour<MinimapMng>.Instance != null) {
 				SingletonMonoBehaviour<MinimapMng>.Instance.Alert(obj, this.spawnObjects[idx].alertIndex, 
 				                                                  this.spawnObjects[idx].alertMinimapLeft,
 				                                                  this.spawnObjects[idx].alertMinimapRight, true);
@@ -400,8 +400,8 @@ public class RandomItemMng : SingletonSubjectMonoBehaviour<RandomItemMng, Random
 
 				if (objs[i] != null) {
 					objs[i].SetActive(true);
-					if (this.spawnObjects[idx].alertMinimapLeft || 
-					    (this.spawnObjects[idx].alertMinimapRight && SingletonMonoBehaviour<MinimapMng>.Instance != null)) {
+					if ((this.spawnObjects[idx].alertMinimapLeft || this.spawnObjects[idx].alertMinimapRight) &&
+					    SingletonMonoBehaviour<MinimapMng>.Instance != null) {
 						SingletonMonoBehaviour<MinimapMng>.Instance.Alert(objs[i], this.spawnObjects[idx].alertIndex, 
 						                                                  this.spawnObjects[idx].alertMinimapLeft,
 						                                                  this.spawnObjects[idx].alertMinimapRight, true);
@@ -441,9 +441,9 @@ public class RandomItemMng : SingletonSubjectMonoBehaviour<RandomItemMng, Random
 	public int GetRandomItemIndex(Character character, int charIdx) {
 		if (this.items != null && this.items.Length > 0) {
 			int rank = character.ranking;
-			// Rank is checked against the number of rate sets, not against the 4 rank rows.
-			if (rank <= 0 || rank > this.itemRateDataTable.Length) {
-				Debug.LogError("Ranking system error!! character: " + character.name + ", player: " + character.playerName + ", ranking: " + rank + ", len: " + this.itemRateDataTable.Length);
+			// Rank is checked against the 4 rank rows of the rate set.
+			if (rank <= 0 || rank > this.itemRateTable[charIdx].Length) {
+				Debug.LogError("Ranking system error!! character: " + character.name + ", player: " + character.playerName + ", ranking: " + rank + ", len: " + this.itemRateTable[charIdx].Length);
 				return -1;
 			}
 			int itemIdx;

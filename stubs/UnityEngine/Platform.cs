@@ -9,6 +9,7 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         internal AndroidJavaObject() { }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
         public void CallStatic(string methodName, params object[] args) { }

@@ -42,6 +42,25 @@ public class DataTableTests
         Assert.Null(mng.GetCharacter(-1));
     }
 
+    // The game's JSON reader (story info, sign-in answers): plain string elements, exponents and
+    // CR LF lines, with numbers read the same in a culture that writes 1,5.
+    [Fact]
+    public void JsonReadsStringArraysExponentsAndCrLfInAnyCulture()
+    {
+        System.Globalization.CultureInfo culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        culture.NumberFormat.NumberDecimalSeparator = ",";
+        culture.NumberFormat.NumberGroupSeparator = ".";
+        System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = culture;
+        JsonObjectCollection obj = BuddyRunJson.Parse("{\r\n\"ids\" : [\"a\", \"b\"],\r\n\"big\" : 1.5e2,\r\n\"half\" : 0.5\r\n}") as JsonObjectCollection;
+        System.Globalization.CultureInfo.CurrentCulture = before;
+
+        JsonArrayCollection ids = obj.GetObject("ids") as JsonArrayCollection;
+        Assert.Equal(new object[] { "a", "b" }, ids.list.ConvertAll(o => o.GetValue()).ToArray());
+        Assert.Equal(150.0, obj.GetObject("big").GetValue());
+        Assert.Equal(0.5, obj.GetObject("half").GetValue());
+    }
+
     [Fact]
     public void ExpMapsToPlayerLevelThroughTheLevelTable()
     {

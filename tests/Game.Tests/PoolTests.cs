@@ -69,6 +69,14 @@ public class PoolTests
 		Assert.Same(table, PoolManager.Instance.Load("DT_BotName"));
 		PoolManager.Instance.Unload("Tables");
 		Assert.Null(PoolManager.Instance.Load("DT_BotName"));
+
+		// A bundle that can't be had calls back too, after its retries, with nothing in the pool.
+		got = null;
+		DefineBuddy.DefineNetwork.m_urlAssetServer = System.IO.Path.GetTempPath() + "no-server-" + System.Guid.NewGuid() + "/";
+		new GameObject("FileDownloadMng").AddComponent<FileDownloadMng>().DownloadAssetBundle("Datas/Tables.assetbundle", "Tables", AssetbundleType.Data, FileDownloadMng.LoadType.Multiple, (ab, p) => got = ab + p, "!");
+		Assert.True(EngineHost.RunUntil(() => got != null, 20));
+		Assert.Equal("Tables!", got);
+		Assert.Null(PoolManager.Instance.Load("DT_BotName"));
 	}
 
 	static PartsSlot Slot(int id, string name, int partsId, string objName, int otherId, string otherObj)

@@ -149,5 +149,51 @@ public class RaceCourseTests
 		EngineHost.RunSeconds(1.3f);
 		Assert.Same(owner, stolen.ownerCharacter);
 		Assert.Same(owner.source.itemGaugeDummyTrs, stolen.trs.parent);
+
+		// A thief sent while its target holds an item takes it at once, from its start height.
+		CharItemThief late = RandomItemMng.Instance.SpawnObject(-1, RaceItems.SPAWN_THIEF, ahead).GetComponent<CharItemThief>();
+		ahead.SpawnedThief(late, owner);
+		Assert.Same(stolen, late.item);
+		Assert.Equal(late.startUpPos, late.transform.localPosition.y);
+	}
+
+	// A crash ends a running booster: the frame speed is back to 1 at once.
+	[Fact]
+	public void ACrashEndsTheRunningBooster()
+	{
+		Race race = StartRace(0, 3, Bot(1, "bot1"));
+		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+		Character heroine = race.mng.heroinePlayer;
+		Controller controller = heroine.GetComponent<Controller>();
+		heroine.source.boosterObject.AttachAttrsToCharacter(heroine, false);
+		EngineHost.RunSeconds(0.1f);
+		Assert.True(heroine.isBooster);
+		Assert.Equal(1.5f, controller.frameSpeed);
+
+		heroine.RemoveFrameSpeedByCollision();
+		EngineHost.RunSeconds(0.1f);
+		Assert.False(heroine.isBooster);
+		Assert.Equal(1f, controller.frameSpeed);
+	}
+
+	// A racer's item odds are its rank's row of its rate set, however many sets the map has; a
+	// spawn that alerts the minimap goes on without one.
+	[Fact]
+	public void ItemOddsTakeTheRankRowAndSpawnsAlertOnlyWithAMinimap()
+	{
+		Race race = StartRace(0, 3);
+		Assert.True(EngineHost.RunUntil(() => race.mng.startedGame, 600));
+		Character heroine = race.mng.heroinePlayer;
+		MapMng.Instance.arItemRate = new[] { MapMng.Instance.arItemRate[0] };
+		RandomItemMng.Instance.Initiate();
+		heroine.ranking = 2;
+		Assert.InRange(RandomItemMng.Instance.GetRandomItemIndex(heroine, 0), 0, RandomItemMng.Instance.items.Length - 1);
+		heroine.ranking = 5;
+		Assert.Equal(-1, RandomItemMng.Instance.GetRandomItemIndex(heroine, 0));
+
+		Object.DestroyImmediate(MinimapMng.Instance.gameObject);
+		RandomItemMng.Instance.spawnObjects[0].alertMinimapLeft = true;
+		Assert.NotNull(RandomItemMng.Instance.SpawnObject(1, 0, heroine));
+		RandomItemMng.Instance.SpawnObjectsByPositions(1, 0, heroine, null, new[] { Vector2.zero });
 	}
 }

@@ -131,6 +131,12 @@ public class RaceRulesTests
         Assert.True(controller.RemoveAttrByCollision(Controller.AttrType.Shield));
         Assert.Equal(2, controller.shield);
         Assert.False(controller.RemoveAttrByCollision(Controller.AttrType.Shield));
+
+        // Without a rate, a tenacity-aware modifier runs its own time.
+        DefaultAttribute chain = new DefaultAttribute();
+        chain.Insert(new MulAttribute { fValue = 2f, time = 1f, applyTenacity = true });
+        chain.Update();
+        Assert.NotNull(chain.next);
     }
 
     [Fact]

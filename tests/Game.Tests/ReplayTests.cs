@@ -165,8 +165,13 @@ public class ReplayTests
         }
         recorder.OnArrivedGoal(new PlayerData(5, "json"));
 
+        // A recording file under Resources imports by name.
+        string file = "json-run-" + System.Guid.NewGuid() + ".bytes";
+        string path = Path.Combine(Application.dataPath, "Resources", file);
+        File.WriteAllBytes(path, recorder.GetBytes());
         JsonEventRecorder imported = new JsonEventRecorder();
-        Assert.True(imported.Import(recorder.GetBytes()));
+        Assert.True(imported.Import(file));
+        File.Delete(path);
         JsonEventRecorderData data = imported.recordData;
         Assert.Equal(5, data.player.characterId);
         Assert.Equal("json", data.player.name);
@@ -186,6 +191,34 @@ public class ReplayTests
             JsonEventKey key = data.lstKey[i];
             Assert.Equal(RECORD_TYPE.POSITION, key.recordType);
             Assert.Equal(new[] { 1001f + i, (1001 + i) * 0.5f, 1f }, new[] { key.frame, key.x, key.y });
+        }
+    }
+
+    // A run keyed by position each step replays there and stops where the runner stood.
+    [Fact]
+    public void AllRecordedRunStopsWhereTheRunnerStood()
+    {
+        EngineHost.Reset();
+        PlayMng playMng = new GameObject("PlayMng").AddComponent<PlayMng>();
+        playMng.animationOrder = new int[(int)AniType.Size];
+        Controller rec;
+        Character runner = MakeRacer("runner", MakeData(), out rec);
+        AllRecorder recorder = new AllRecorder();
+        recorder.Initiate(rec, 0, runner.playerData);
+        for (int step = 1; step <= 8; step++)
+        {
+            rec.ForcedFixedUpdate();
+            runner.trs.position = new Vector3(Mathf.Min(step, 4), 0f, 0f);
+            recorder.ForcedFixedUpdate();
+        }
+
+        AllRecordedController ghostCtrl;
+        Character ghost = MakeRacer("ghost", MakeData(), out ghostCtrl);
+        ghostCtrl.ImportRecordedData(new RecordPlayerData { keys = recorder.lstRecordKey.ToArray() });
+        for (int step = 1; step <= 8; step++)
+        {
+            ghostCtrl.ForcedFixedUpdate();
+            Assert.Equal(Mathf.Min(step, 4), ghost.trs.position.x);
         }
     }
 
